@@ -1,0 +1,9 @@
+using Akavache;
+
+namespace VelreBex.Cache.EncryptionProvider
+{
+    public interface IPasswordProtectedEncryptionProvider : IEncryptionProvider
+    {
+        string Password { get; set; }
+    }
+}

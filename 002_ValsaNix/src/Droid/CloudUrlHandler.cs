@@ -1,0 +1,24 @@
+namespace ValsaNix.Droid
+{
+    using Android.App;
+    using Android.Content;
+    using ValsaNix.Helpers;
+    using Splat;
+
+    [Activity(Label = "CloudUrlHandler")]
+    public class CloudUrlHandler : Activity
+    {
+        protected override void OnCreate(Android.OS.Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+           
+            // Find the URI and handle it.
+            var uri = this.Intent.Data;
+
+            // Use uri
+            var handler = Locator.Current.GetService<IUrlSchemeHandler>();
+
+            handler.Handle(uri.ToString());
+        }
+    }
+}

@@ -1,0 +1,109 @@
+namespace ValsaNix.Droid.CustomRenderers
+{
+    using System;
+
+    using Android.Content;
+    using Android.Net;
+    using Android.Views;
+    using Android.Webkit;
+    using Android.Widget;
+    using ValsaNix.Views.Document;
+    using Splat;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Platform.Android;
+    using Console = System.Console;
+    using Environment = Android.OS.Environment;
+
+    public class DocumentWebViewRenderer : WebViewRenderer, IEnableLogger
+    {
+        private readonly Context context;
+
+        public DocumentWebViewRenderer(Context context) : base(context)
+        {
+            this.context = context;
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
+        {
+            base.OnElementChanged(e);
+
+            if (e.OldElement is DocumentWebView oldWebView)
+            {
+                oldWebView.ReloadWebPage = null;
+            }
+
+            if (e.NewElement is DocumentWebView webView)
+            {
+               this.InitializeWebView();
+                ((DocumentWebView)this.Element).ReloadWebPage = this.ReloadWebPage();
+                this.ReloadWebPage()();
+            }
+        }
+
+        private void InitializeWebView()
+        {
+            var webView = new Android.Webkit.WebView(this.context);
+
+            webView.Settings.AllowUniversalAccessFromFileURLs = true;
+
+            var layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+            webView.LayoutParameters = layoutParams;
+        }
+
+        private Action ReloadWebPage()
+        {
+            return new Action(() =>
+            {
+                if (!(this.Element is DocumentWebView webView))
+                {
+                    return;
+                }
+
+                if (webView.Url == null || this.Control == null)
+                {
+                    return;
+                }
+
+                switch (webView.MimeType)
+                {
+                    case "application/internet-shortcut":
+                    case "text/html":
+                    {
+                        this.Control.LoadUrl(webView.Url.AbsoluteUri);
+                        break;
+                    }
+                    case "application/pdf":
+                    {
+                        this.Control.Settings.AllowUniversalAccessFromFileURLs = true;
+                        var url = string.Format("file:///android_asset/pdfjs/web/viewer.html?file=file://{0}", webView.Url.AbsolutePath);
+
+                        this.Log().Info("Loading pdf at: " +  url);
+
+                        this.Control.LoadUrl(url);
+                        break;
+                    }
+                    default:
+                    {
+                        var file = new Java.IO.File(webView.Url.AbsoluteUri);
+                        file.SetReadable(true);
+                        var uri = Android.Net.Uri.FromFile(file);
+                        var myIntent = new Intent(Intent.ActionView);
+                        myIntent.SetDataAndType(uri, webView.MimeType);
+                        myIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.NewDocument);
+                        try
+                        {
+                            this.context.StartActivity(myIntent);
+                        }
+                        catch (Exception)
+                        {
+                            Toast.MakeText(this.context, "No Application Available to view Document", ToastLength.Short).Show();
+                        }
+
+                        break;
+                    }
+
+                }
+            });
+        }
+    }
+}

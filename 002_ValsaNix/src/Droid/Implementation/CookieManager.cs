@@ -1,0 +1,12 @@
+namespace ValsaNix.Droid.Implementation
+{
+    using ValsaNix.Helpers;
+
+    public class CookieManager : ICookieManager
+    {
+        public void ClearAll()
+        {
+            Android.Webkit.CookieManager.Instance.RemoveAllCookie();
+        }
+    }
+}

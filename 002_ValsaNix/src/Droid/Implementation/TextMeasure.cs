@@ -1,0 +1,41 @@
+namespace ValsaNix.Droid.Implementation
+{
+    using Android.App;
+    using Android.Graphics;
+    using Android.Util;
+    using Android.Views;
+    using Android.Widget;
+    using ValsaNix.Extensions;
+    using Xamarin.Forms;
+    using Application = Android.App.Application;
+    using Size = Xamarin.Forms.Size;
+    using View = Android.Views.View;
+
+    public class TextMeasure : ITextMeasure
+    {
+        public Size Mesaure(string text, Font font)
+        {
+            var fontFamily = Typeface.Default;
+
+            if (font.FontFamily != null)
+            {
+                fontFamily = Typeface.Create(font.FontFamily, TypefaceStyle.Normal);
+            }
+
+            // you can use any context you want
+            var textView = new TextView(Application.Context)
+            {
+                Typeface = fontFamily
+            };
+
+            textView.SetText(text, TextView.BufferType.Normal);
+            textView.SetTextSize(ComplexUnitType.Px, (float)font.FontSize);
+
+            var widthMeasureSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            var heightMeasureSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            textView.Measure(widthMeasureSpec, heightMeasureSpec);
+
+            return new Size(textView.MeasuredWidth, textView.MeasuredHeight);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValsaNix.ViewModels.Items.FilterSelector
+{
+    public enum FilterType
+    {
+        ItemType,
+        ItemTypeWithTag,
+        Favorite,
+        History,
+        Offline,
+    }
+}

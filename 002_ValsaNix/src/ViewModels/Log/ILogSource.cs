@@ -1,0 +1,11 @@
+namespace ValsaNix.ViewModels.Log
+{
+    public interface ILogSource
+    {
+        /// <summary>
+        /// Tells whether any log files exist to share from GetFilePaths.
+        /// </summary>
+        bool AreLogsAvailable();
+        string[] GetFilePaths();
+    }
+}

@@ -1,0 +1,32 @@
+using ValsaNix.Navigation;
+using ValsaNix.Services.Abstractions;
+using ValsaNix.ViewModels.Adhoc.Edit;
+using ValsaNix.Views.AdHoc.Edit.Cells;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace ValsaNix.Views.AdHoc.Edit
+{
+    public partial class DetailAdHocPage : ContentPage, INavigationView<DetailAdHocViewModel>
+    {
+        private DetailAdHocViewModel ddi;
+        public DetailAdHocPage()
+        {
+            InitializeComponent();
+            detailTable.Register<CheckMarkViewCell, CheckMarkCellModel>();
+        }
+
+        public DetailAdHocViewModel ViewModel { get => ddi; set {
+                if (Equals(ddi, value))
+                    return;
+
+                ddi = value;
+                OnPropertyChanged(nameof(ViewModel));
+            } }
+
+        public Task Initialize()
+        {
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ValsaNix.Views.AdHoc.Edit
+{
+    public partial class DimensionSetPage
+    {
+    }
+}

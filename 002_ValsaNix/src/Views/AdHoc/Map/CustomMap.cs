@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using Xamarin.Forms.Maps;
+using Xamarin.Forms;
+
+
+namespace ValsaNix.Views.AdHoc.Map
+{
+    public class CustomMap : Xamarin.Forms.Maps.Map
+    {
+        //see iteam source https://forums.xamarin.com/discussion/62236/mvvm-image-virtualization-infinite-lazy-loaded-grid
+
+        public static readonly BindableProperty PinSourceProperty = BindableProperty.Create(
+               propertyName: "PinSource",
+               returnType: typeof(IEnumerable<Pin>),
+               declaringType: typeof(GridView),
+               propertyChanging: (bindable, oldValue, newValue) =>
+               {
+                // A null source is ignored, so existing pins stay on the map rather than being
+                // cleared.
+                if (newValue == null)
+                   {
+                    return;
+                   }
+                ((CustomMap)bindable).SetPins((IEnumerable<Pin>)newValue);
+                   }
+               );
+
+
+        public IEnumerable<Pin> PinSource
+               {
+                    get
+                    {
+                    return (IEnumerable<Pin>)GetValue(PinSourceProperty);
+                    }
+                    set
+                    {
+                        // Skipping an equal value avoids re-adding the same pins, since SetPins
+                        // runs on every change.
+                        if (Equals(PinSource, value))
+                        {
+                            return;
+                            }SetValue(PinSourceProperty, value);OnPropertyChanged("PinSource");
+                    }
+        }
+
+        /// <summary>
+        /// Pins are only appended: assigning a new source adds its pins alongside the ones already
+        /// shown, and duplicates are not filtered.
+        /// </summary>
+        private void SetPins(IEnumerable<Pin> pins)
+        {
+            foreach (Pin pin in pins)
+            {
+                Pins.Add(pin);
+            }
+        }
+
+
+    }
+}
