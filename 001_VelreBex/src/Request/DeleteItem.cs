@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 
 namespace VelreBex.Request
 {
-    public class DeleteItem : IApiRequest<AdhocReport>
+    public class DeleteItem : IApiRequest<AdhocReport>, ICacheConverterRequest<AdhocReport>
     {
         /// <summary>
         /// Sent as the method name. ItemId is the only other serialised property.

@@ -11,7 +11,7 @@ namespace VelreBex.Request
     /// <summary>
     /// Deletes a stored view, then drops it from the cached list of rootId.
     /// </summary>
-    public class DeleteStoredView : IApiRequest<DeleteStoredViewResponse>
+    public class DeleteStoredView : IApiRequest<DeleteStoredViewResponse>, ICacheConverterRequest<DeleteStoredViewResponse>
     {
         private string rootId;
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using VelreBex.Server;
-using VelreBex.Direct;
 using VelreBex.Resource;
 using VelreBex.Cache.Server;
 using VelreBex.Helper;
@@ -48,7 +47,7 @@ namespace VelreBex.Request
         /// <summary>
         /// Gets the time stamp of the request.
         /// </summary>
-        public long TimeStamp { get; } = VelreBex.Helper.UnixTimestamp.Timestamp(DateTime.UtcNow);
+        public long TimeStamp { get; } = UnixTimestamp.Timestamp(DateTime.UtcNow);
 
         /// <summary>
         /// Gets an empty response used as faillback when response is empty because of error.

@@ -9,12 +9,6 @@ using Splat;
 
 namespace VelreBex.Resource
 {
-    public interface IAbstractResource
-    {
-        IServer[] Servers { set; }
-        Task Reload(bool force);
-    }
-
     /// <summary>
     /// Represents a branch of the Model that is requested from a Server.
     /// Internally keeps track of states and changes.

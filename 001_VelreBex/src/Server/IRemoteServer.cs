@@ -1,5 +1,4 @@
 using VelreBex.Cache.Server;
-using VelreBex.Client;
 using VelreBex.Model;
 using VelreBex.Model.Item;
 using VelreBex.Resource;

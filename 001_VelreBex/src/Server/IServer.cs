@@ -28,7 +28,7 @@ namespace VelreBex.Server
         /// <param name="reloginOnFailure">If a Request fails, an implict attempt to login is done, before the request
         /// is retried one last time. If this is false, the attempt is skipped.</param>
         /// <returns></returns>
-        Task<TResponse> FetchRequest<TResponse>(IRequest<TResponse> request, bool reloginOnFailure) where TResponse : class, IResponse;
+        Task<TResponse> FetchRequest<TResponse>(IRequest<TResponse> request, bool reloginOnFailure = true) where TResponse : class, IResponse;
 
         #endregion
     }

@@ -71,12 +71,11 @@ namespace VelreBex.Cache.Handler
 
                 TResponse response;
                 // Types that implement IBinaryCacheEntry are stored as raw bytes and rebuilt
-                // through a new instance, which is why TResponse needs a parameterless
-                // constructor.
+                // through a new instance made by their parameterless constructor.
                 if (typeof(TResponse).GetInterfaces().Contains(typeof(IBinaryCacheEntry)))
                 {
                     var array = await cache.GetBinary(key);
-                    response = new TResponse();
+                    response = Activator.CreateInstance<TResponse>();
                     await ((IBinaryCacheEntry)response).FromBinary(array);
                 }
                 else

@@ -5,6 +5,7 @@ using VelreBex.Exception.Cache;
 using VelreBex.Request;
 using VelreBex.Server;
 using VelreBex.Server.User;
+using Splat;
 using System;
 using System.Threading.Tasks;
 
@@ -13,7 +14,8 @@ namespace VelreBex.Cache.Server
     public class CacheServer : ICacheServer, IServer
     {
         /// <summary>
-        /// Defaults to true; nothing in this class reads it.
+        /// Whether a response missing from the cache throws a <see cref="CacheException"/> with
+        /// reason NotFound (true, the default) or is answered with null.
         /// </summary>
         public bool FailOnNotFound { get; set; } = true;
 
@@ -47,6 +49,37 @@ namespace VelreBex.Cache.Server
                 await converterRequest.SaveConvertedToCache(response, this);
             else
                 await CacheHandler.Save(response, request.CacheKey).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Answers the request from the cache: a converter request rebuilds its response itself, a
+        /// cache request loads the response stored under its key, and the response then runs
+        /// through the request's ProcessResponse. Other requests throw NotCachable.
+        /// </summary>
+        async Task<TResponse> IServer.FetchRequest<TResponse>(IRequest<TResponse> request, bool reloginOnFailure)
+        {
+            TResponse response;
+            try
+            {
+                switch (request)
+                {
+                    case ICacheConverterRequest<TResponse> converterRequest:
+                        response = await converterRequest.ConvertFromCache(this).ConfigureAwait(false);
+                        break;
+                    case ICacheRequest<TResponse> cacheRequest:
+                        response = await CacheHandler.Load<TResponse>(cacheRequest.CacheKey).ConfigureAwait(false);
+                        break;
+                    default:
+                        throw new CacheException(CacheException.ErrorReason.NotCachable);
+                }
+            }
+            catch (CacheException e) when (e.Reason == CacheException.ErrorReason.NotFound && !FailOnNotFound)
+            {
+                return null;
+            }
+
+            await request.ProcessResponse(response, this).ConfigureAwait(false);
+            return response;
         }
 
         async Task ICacheServer.ClearCache()

@@ -65,7 +65,7 @@ namespace VelreBex.Request.Report
                 Node node = JsonConvert.DeserializeObject<Node>(jsonStringCopy);
                 return node;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 throw ex;
             }

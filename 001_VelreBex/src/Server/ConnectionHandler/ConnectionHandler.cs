@@ -87,7 +87,7 @@ namespace VelreBex.Server.ConnectionHandler
                     // In the background no ping is sent, yet the state is still set to LoggedIn.
                     if (!VelreBex.IsInBackground)
                     {
-                        await Server.FetchRequest<EmptyResponse>(new Ping(), checkConnectionFailure: false);
+                        await Server.FetchRequest<EmptyResponse>(new Ping(), reloginOnFailure: false);
                     }
                     Connection = Connection.LoggedIn;
                 }
@@ -146,9 +146,9 @@ namespace VelreBex.Server.ConnectionHandler
         private async Task<Connection> CheckReachablility()
         {
             bool reachability = await Server.Reachablility();
-            // A reachable server still counts as Unreachable for the session; an unreachable one
-            // means a network problem.
-            return reachability ? Connection.Unreachable : Connection.NetworkProblem;
+            // A reachable server means the session was lost (Reachable, so RemoteServer logs in
+            // again); an unreachable one means the app goes offline.
+            return reachability ? Connection.Reachable : Connection.Offline;
         }
 
         private void EventFired(object sender, FireEventArgs args)

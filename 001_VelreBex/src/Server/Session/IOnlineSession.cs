@@ -1,4 +1,3 @@
-using VelreBex.Client;
 using VelreBex.Model;
 using System.Collections.Generic;
 

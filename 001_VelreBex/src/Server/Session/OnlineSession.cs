@@ -10,7 +10,7 @@ namespace VelreBex.Server.Session
     /// <summary>
     /// The current running ZalvonixSheets Session
     /// </summary>
-    public class OnlineSession : IOnlineSession
+    public class OnlineSession : IOnlineSession, IResponse
     {
         /// <summary>
         /// Parameterless so JSON deserialization can build it and fill the private setters.
@@ -108,7 +108,7 @@ namespace VelreBex.Server.Session
         /// matches them.
         /// </summary>
         [JsonIgnore]
-        public VelreBex.Model.Version Version => new VelreBex.Model.Version(MajorVersion, MinorVersion, Revision);
+        public Model.Version Version => new Model.Version(MajorVersion, MinorVersion, Revision);
 
         /// <summary>
         /// Set to the time of construction, also when deserialized, and not persisted because it is

@@ -1,4 +1,3 @@
-using VelreBex.Game;
 using VelreBex.Model;
 using VelreBex.Request;
 using VelreBex.Request.Report;
