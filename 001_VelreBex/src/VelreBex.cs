@@ -39,6 +39,7 @@ namespace VelreBex
             resolver.RegisterLazySingleton<ICacheServer>(() => new CacheServer());
             resolver.RegisterLazySingleton<IConnectionHandler>(() => new ConnectionHandler { FireEvents = new IFireEvent[] { new IntervalTimer(), new ConnectivityHandler() } });
             resolver.RegisterLazySingleton<IResourceContainer>(() => new ResourceContainer());
+            resolver.RegisterLazySingleton<IBitmapLoader>(() => new PlatformBitmapLoader());
         }
     }
 }

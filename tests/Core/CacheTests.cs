@@ -56,6 +56,7 @@ namespace Tests.Core
             await Assert.ThrowsAnyAsync<System.Exception>(() => Open("wrong").Load<UserRights>("rights"));
             var missing = await Assert.ThrowsAsync<CacheException>(() => Open("secret").Load<UserRights>("other"));
             Assert.Equal(CacheException.ErrorReason.NotFound, missing.Reason);
+            File.Delete(path);
         }
 
         [Fact]
