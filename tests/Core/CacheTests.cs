@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Akavache;
 using Newtonsoft.Json;
+using Splat;
 using VelreBex.Cache.EncryptionProvider;
 using VelreBex.Cache.Handler;
 using VelreBex.Cache.Server;
@@ -36,6 +37,14 @@ namespace Tests.Core
             Assert.Equal(CacheException.ErrorReason.NotFound, miss.Reason);
             var notCachable = await Assert.ThrowsAsync<CacheException>(() => server.FetchRequest(new RenameItem()));
             Assert.Equal(CacheException.ErrorReason.NotCachable, notCachable.Reason);
+
+            // A preview image is cached as its bytes and read back through the registered loader.
+            VelreBex.VelreBex.Init();
+            var preview = new PreviewImageRequest { Item = new Document { ItemId = "G-H-d1" } };
+            await cache.SaveResponse(preview, new PreviewImage { Image = await new PlatformBitmapLoader().Load(new MemoryStream(new byte[] { 1, 2, 3 }), null, null) });
+            var bytes = new MemoryStream();
+            await (await server.FetchRequest(preview)).Image.Save(CompressedBitmapFormat.Png, 1f, bytes);
+            Assert.Equal(new byte[] { 1, 2, 3 }, bytes.ToArray());
 
             // In front of a remote server a miss is answered with null, so the remote one is asked.
             cache.FailOnNotFound = false;
