@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android: Forms.Init, the platform services, ExportRenderer,
 // Platform and FormsAppCompatActivity, which shows the app's page and creates its renderers as Android would.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -284,9 +285,13 @@ namespace Xamarin.Forms.Platform.Android
             return (IVisualElementRenderer)bindable.GetValue(RendererProperty);
         }
 
+        /// <summary>
+        /// Attaches the renderer; an element with a renderer takes part in Xamarin.Forms layout.
+        /// </summary>
         public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
         {
             bindable.SetValue(RendererProperty, value);
+            bindable.IsPlatformEnabled = value != null;
         }
 
         /// <summary>
@@ -341,9 +346,11 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>
-    /// The activity that hosts a Xamarin.Forms application: it shows the top modal page (else the
-    /// main page), creates renderers for it and its elements, lays it out over the screen whenever
-    /// the main looper goes idle, and passes the lifecycle and the back button to the application.
+    /// The activity that hosts a Xamarin.Forms application. Whenever the main looper goes idle it
+    /// shows the page on the screen: the top modal page (else the main page), followed down through
+    /// shells, navigation, flyout and tabbed pages to the page they display. Renderers are created
+    /// for that page and its elements (and for the pages of the other tabs, which Android keeps
+    /// ready) and laid out over the screen. Lifecycle and back button go to the application.
     /// </summary>
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
@@ -354,7 +361,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>
         /// The page on the screen.
         /// </summary>
-        public Page ShownPage => this.application?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? this.application?.MainPage;
+        public Page ShownPage => Displayed(this.application?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? this.application?.MainPage);
 
         /// <summary>
         /// The view that holds the renderer of the shown page.
@@ -363,7 +370,8 @@ namespace Xamarin.Forms.Platform.Android
 
         public override void OnBackPressed()
         {
-            if (this.ShownPage?.SendBackButtonPressed() != true)
+            var top = this.application?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? this.application?.MainPage;
+            if (top?.SendBackButtonPressed() != true)
             {
                 base.OnBackPressed();
             }
@@ -415,6 +423,35 @@ namespace Xamarin.Forms.Platform.Android
             this.Show();
         }
 
+        private static Page Displayed(Page page)
+        {
+            switch (page)
+            {
+                case Shell shell:
+                    (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
+                    return shell.CurrentPage == null ? shell : Displayed(shell.CurrentPage);
+                case FlyoutPage flyout:
+                    return Displayed(flyout.IsPresented ? flyout.Flyout : flyout.Detail) ?? flyout;
+                case IPageContainer<Page> container:
+                    return container.CurrentPage == null ? page : Displayed(container.CurrentPage);
+                default:
+                    return page;
+            }
+        }
+
+        private static IEnumerable<Page> Tabs(Page page)
+        {
+            for (var parent = page?.Parent; parent != null; parent = parent.Parent)
+            {
+                if (parent is TabbedPage tabbed)
+                {
+                    return tabbed.Children.Select(Displayed).Where(tab => tab != page);
+                }
+            }
+
+            return Enumerable.Empty<Page>();
+        }
+
         private void Show()
         {
             var page = this.ShownPage;
@@ -423,16 +460,25 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
 
-            var renderer = Platform.GetRenderer(page) ?? Platform.CreateRendererWithContext(page, this);
-            if (this.root.GetChildAt(0) != renderer.View)
+            var display = Display.Main;
+            var screen = new Rectangle(0, 0, display.WidthPixels / display.Density, display.HeightPixels / display.Density);
+            foreach (var shown in new[] { page }.Concat(Tabs(page)))
             {
-                this.root.RemoveAllViews();
-                (renderer.View.Parent as ViewGroup)?.RemoveView(renderer.View);
-                this.root.AddView(renderer.View);
+                var renderer = Platform.GetRenderer(shown) ?? Platform.CreateRendererWithContext(shown, this);
+                shown.Layout(screen);
+                if (shown == page && this.root.GetChildAt(0) != renderer.View)
+                {
+                    this.root.RemoveAllViews();
+                    (renderer.View.Parent as ViewGroup)?.RemoveView(renderer.View);
+                    this.root.AddView(renderer.View);
+                }
+                else if (shown != page)
+                {
+                    renderer.View.Measure(Platform.Exactly(display.WidthPixels), Platform.Exactly(display.HeightPixels));
+                    renderer.View.Layout(0, 0, display.WidthPixels, display.HeightPixels);
+                }
             }
 
-            var display = Display.Main;
-            page.Layout(new Rectangle(0, 0, display.WidthPixels / display.Density, display.HeightPixels / display.Density));
             this.root.Measure(Platform.Exactly(display.WidthPixels), Platform.Exactly(display.HeightPixels));
             this.root.Layout(0, 0, display.WidthPixels, display.HeightPixels);
         }

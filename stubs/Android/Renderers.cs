@@ -17,6 +17,7 @@ using AWebView = Android.Webkit.WebView;
 
 [assembly: ExportRenderer(typeof(Page), typeof(PageRenderer))]
 [assembly: ExportRenderer(typeof(ScrollView), typeof(ScrollViewRenderer))]
+[assembly: ExportRenderer(typeof(Label), typeof(LabelRenderer))]
 [assembly: ExportRenderer(typeof(Entry), typeof(EntryRenderer))]
 [assembly: ExportRenderer(typeof(Picker), typeof(PickerRenderer))]
 [assembly: ExportRenderer(typeof(ImageButton), typeof(ImageButtonRenderer))]
@@ -107,8 +108,8 @@ namespace Xamarin.Forms.Platform.Android
                 var view = pair.Value.View;
                 var left = (int)Math.Round(this.host.Context.ToPixels(bounds.X));
                 var top = (int)Math.Round(this.host.Context.ToPixels(bounds.Y));
-                var width = (int)Math.Round(this.host.Context.ToPixels(bounds.Width));
-                var height = (int)Math.Round(this.host.Context.ToPixels(bounds.Height));
+                var width = (int)Math.Round(this.host.Context.ToPixels(Math.Max(0, bounds.Width)));
+                var height = (int)Math.Round(this.host.Context.ToPixels(Math.Max(0, bounds.Height)));
                 view.Measure(Platform.Exactly(width), Platform.Exactly(height));
                 view.Layout(left, top, left + width, top + height);
             }
@@ -296,6 +297,46 @@ namespace Xamarin.Forms.Platform.Android
                 this.Control.Measure(Platform.Exactly(r - l), Platform.Exactly(b - t));
                 this.Control.Layout(0, 0, r - l, b - t);
             }
+        }
+    }
+
+    /// <summary>
+    /// Shows a label's text at its font size, so that Xamarin.Forms layout gets the text's size.
+    /// </summary>
+    public class LabelRenderer : ViewRenderer<Label, TextView>
+    {
+        public LabelRenderer(Context context)
+            : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+            {
+                if (this.Control == null)
+                {
+                    this.SetNativeControl(new TextView(this.Context));
+                }
+
+                this.UpdateText();
+            }
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == Label.TextProperty.PropertyName || e.PropertyName == Label.FormattedTextProperty.PropertyName || e.PropertyName == Label.FontSizeProperty.PropertyName)
+            {
+                this.UpdateText();
+            }
+        }
+
+        private void UpdateText()
+        {
+            this.Control.SetText(this.Element.FormattedText?.ToString() ?? this.Element.Text, TextView.BufferType.Normal);
+            this.Control.TextSize = (float)this.Element.FontSize;
         }
     }
 
