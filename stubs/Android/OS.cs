@@ -132,13 +132,19 @@ namespace Android.OS
         }
 
         /// <summary>
-        /// Runs every message that is due, including those posted meanwhile, then raises <see cref="Idle"/>.
-        /// Returns the number of messages run.
+        /// Runs the messages that are due and were posted before this call, in order, then raises
+        /// <see cref="Idle"/>; messages they post wait for the next call. Returns the number run.
         /// </summary>
         public int RunPending()
         {
+            long last;
+            lock (this.queue)
+            {
+                last = this.order;
+            }
+
             var count = 0;
-            while (this.TakeDue(out var action))
+            while (this.TakeDue(last, out var action))
             {
                 action();
                 count++;
@@ -184,7 +190,7 @@ namespace Android.OS
             return this.queue.Exists(message => message.Due <= now);
         }
 
-        private bool TakeDue(out Action action)
+        private bool TakeDue(long before, out Action action)
         {
             lock (this.queue)
             {
@@ -193,7 +199,7 @@ namespace Android.OS
                 for (var i = 0; i < this.queue.Count; i++)
                 {
                     var message = this.queue[i];
-                    if (message.Due <= now && (index < 0 || message.Due < this.queue[index].Due
+                    if (message.Due <= now && message.Order < before && (index < 0 || message.Due < this.queue[index].Due
                         || (message.Due == this.queue[index].Due && message.Order < this.queue[index].Order)))
                     {
                         index = i;
