@@ -122,11 +122,6 @@ namespace Android.Content
             return this.extras.TryGetValue(name, out var value) ? value as string[] : null;
         }
 
-        public IParcelable GetParcelableExtra(string name)
-        {
-            return this.extras.TryGetValue(name, out var value) ? value as IParcelable : null;
-        }
-
         public Intent PutExtra(string name, string value)
         {
             this.extras[name] = value;

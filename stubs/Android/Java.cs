@@ -126,16 +126,6 @@ namespace Java.Lang
         {
             return (int)this.Value;
         }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Integer other && other.IntValue() == this.IntValue();
-        }
-
-        public override int GetHashCode()
-        {
-            return this.IntValue();
-        }
     }
 
     /// <summary>
