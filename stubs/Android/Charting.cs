@@ -88,23 +88,16 @@ namespace MikePhil.Charting.Components
 
         public XAxisPosition Position { get; set; } = XAxisPosition.Top;
 
-        public sealed class XAxisPosition : Object
+        public sealed class XAxisPosition : Java.Lang.Enum
         {
-            private readonly string name;
-
             private XAxisPosition(string name)
+                : base(name)
             {
-                this.name = name;
             }
 
             public static XAxisPosition Top { get; } = new XAxisPosition("TOP");
 
             public static XAxisPosition Bottom { get; } = new XAxisPosition("BOTTOM");
-
-            public override string ToString()
-            {
-                return this.name;
-            }
         }
     }
 
@@ -239,23 +232,16 @@ namespace MikePhil.Charting.Data
             this.LineMode = mode;
         }
 
-        public sealed class Mode : Object
+        public sealed class Mode : Java.Lang.Enum
         {
-            private readonly string name;
-
             private Mode(string name)
+                : base(name)
             {
-                this.name = name;
             }
 
             public static Mode Linear { get; } = new Mode("LINEAR");
 
             public static Mode CubicBezier { get; } = new Mode("CUBIC_BEZIER");
-
-            public override string ToString()
-            {
-                return this.name;
-            }
         }
     }
 
@@ -277,23 +263,16 @@ namespace MikePhil.Charting.Data
             this.ValueLineVariableLength = enabled;
         }
 
-        public sealed class ValuePosition : Object
+        public sealed class ValuePosition : Java.Lang.Enum
         {
-            private readonly string name;
-
             private ValuePosition(string name)
+                : base(name)
             {
-                this.name = name;
             }
 
             public static ValuePosition InsideSlice { get; } = new ValuePosition("INSIDE_SLICE");
 
             public static ValuePosition OutsideSlice { get; } = new ValuePosition("OUTSIDE_SLICE");
-
-            public override string ToString()
-            {
-                return this.name;
-            }
         }
     }
 

@@ -115,6 +115,24 @@ namespace Java.Lang
         }
     }
 
+    /// <summary>
+    /// A Java enum constant, known by its name.
+    /// </summary>
+    public abstract class Enum : Object
+    {
+        private readonly string name;
+
+        protected Enum(string name)
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return this.name;
+        }
+    }
+
     public sealed class Integer : Object
     {
         public Integer(int value)

@@ -27,14 +27,6 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color(0);
 
-        public byte A => (byte)(this.argb >> 24);
-
-        public byte R => (byte)(this.argb >> 16);
-
-        public byte G => (byte)(this.argb >> 8);
-
-        public byte B => (byte)this.argb;
-
         public static implicit operator int(Color c)
         {
             return c.argb;
@@ -61,21 +53,14 @@ namespace Android.Graphics
 
     public class PorterDuff : Java.Lang.Object
     {
-        public sealed class Mode : Java.Lang.Object
+        public sealed class Mode : Java.Lang.Enum
         {
-            private readonly string name;
-
             private Mode(string name)
+                : base(name)
             {
-                this.name = name;
             }
 
             public static Mode SrcAtop { get; } = new Mode("SRC_ATOP");
-
-            public override string ToString()
-            {
-                return this.name;
-            }
         }
     }
 
