@@ -361,17 +361,18 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>
         /// The page on the screen.
         /// </summary>
-        public Page ShownPage => Displayed(this.application?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? this.application?.MainPage);
+        public Page ShownPage => Displayed(this.TopPage);
 
         /// <summary>
         /// The view that holds the renderer of the shown page.
         /// </summary>
         public AView ContentView => this.root;
 
+        private Page TopPage => this.application?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? this.application?.MainPage;
+
         public override void OnBackPressed()
         {
-            var top = this.application?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? this.application?.MainPage;
-            if (top?.SendBackButtonPressed() != true)
+            if (this.TopPage?.SendBackButtonPressed() != true)
             {
                 base.OnBackPressed();
             }
