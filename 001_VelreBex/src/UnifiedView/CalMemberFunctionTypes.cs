@@ -1,4 +1,3 @@
-using VelreBex.UnifiedView.Builders;
 using VelreBex.UnifiedView.Model;
 using VelreBex.UnifiedView.DatabaseServer;
 using Newtonsoft.Json;

@@ -58,7 +58,7 @@ namespace VelreBex.UnifiedView
         /// at a later point. The formatted XML is verbose and should be used for debugging. Default is not formatted.
         /// </summary>
         /// <returns></returns>
-        string ToXml(bool formatted);
+        string ToXml(bool formatted = false);
 
         #endregion
     }

@@ -18,6 +18,7 @@ namespace VelreBex.UnifiedView
         PickListDefinitionOrder = 7,
         PickListAscending = 8,
         PickListDescending = 9,
-        StoredSubsetAsis = 10
+        StoredSubsetAsis = 10,
+        NoFilter = 11
     }
 }

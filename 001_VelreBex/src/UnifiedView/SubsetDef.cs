@@ -1008,7 +1008,7 @@ namespace VelreBex.UnifiedView
 					if (!string.IsNullOrEmpty(filter))
 					{
 						// byLevel is not used; only the id paths are taken.
-						string[] idPaths = ViewCommon.ParseBasicFilter(filter, pathMode, out int byLevel);
+						string[] idPaths = ViewCommon.ParseBasicFilter(filter, pathMode, out int byLevel).ToArray();
 						foreach (string idPath in idPaths)
 						{
 							// Paths are gathered before RemoveBasics, because the basics are the

@@ -158,14 +158,17 @@ namespace VelreBex.UnifiedView
 
         /// <summary>
         /// Maps a sorting filter string back to its type, ignoring the final path-mode character.
-        /// Example: "1;2;;0;;2;1;;;1" gives SortDescending.
+        /// Example: "1;2;;0;;2;1;;;1" gives SortDescending. A missing or empty filter gives NoFilter.
         /// </summary>
         public static SortingFilterType GetSortingType(string sortingFilter)
         {
+            if (string.IsNullOrEmpty(sortingFilter))
+            {
+                return SortingFilterType.NoFilter;
+            }
             // Older filters end in ";True". Rewriting that to ";2" first keeps the one-character
             // trim below from cutting into "True".
             sortingFilter = ConvertSortingFilter(sortingFilter, 2);
-            // Throws on an empty string, because Remove would get a negative index.
             var shortSortingFilter = sortingFilter.Remove(sortingFilter.Length - 1);
             switch (shortSortingFilter)
             {
@@ -333,6 +336,16 @@ namespace VelreBex.UnifiedView
             sb.Append(ParametersSeparator);
             sb.Append(relativeLevels);
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Structural filter showing the element with its descendents down to the given number of
+        /// relative levels (levelStart 0, levelEnd descendents); without children levelEnd is 0, the
+        /// collapsed form.
+        /// </summary>
+        public static string CreateStructuralFilter(string element, bool withChildren, int descendents)
+        {
+            return CreateStructuralFilter(element, 0, false, null, "", null, null, 0, withChildren ? descendents : 0, true);
         }
 
         public static string[] ParseStructuralFilter(string structuralFilter)

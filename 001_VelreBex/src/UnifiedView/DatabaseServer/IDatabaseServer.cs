@@ -1,4 +1,3 @@
-using VelreBex.UnifiedView.Builders;
 using VelreBex.UnifiedView.Model;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -17,6 +17,7 @@ namespace VelreBex.UnifiedView.Model
     {
         Header = 0,
         Row = 1,
-        Column = 2
+        Column = 2,
+        Side = 3
     }
 }

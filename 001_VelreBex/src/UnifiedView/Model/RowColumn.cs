@@ -1,4 +1,3 @@
-using VelreBex.Exception.Index;
 using System.ComponentModel.DataAnnotations;
 
 namespace VelreBex.UnifiedView.Model

@@ -15,7 +15,7 @@ namespace VelreBex.UnifiedView.Request
     /// Runs a view on the server and marks each returned axis element with its drill state.
     /// UnifiedView must be set before any other member is read.
     /// </summary>
-    public class ExecuteView : MemberwiseEquatable<ExecuteView>, IApiRequest<ViewData>
+    public class ExecuteView : MemberwiseEquatable<ExecuteView>, IApiRequest<ViewData>, ICacheRequest<ViewData>
     {
         /// <summary>
         /// The cache entry is keyed by the view guid only, so changes to the same view reuse the
@@ -35,13 +35,13 @@ namespace VelreBex.UnifiedView.Request
 
         public string Cube => UnifiedView.Cube;
         /// <summary>
-        /// Sent as Base64 of the UTF-8 view XML, without selection detail.
+        /// Sent as Base64 of the UTF-8 view XML, unformatted.
         /// </summary>
         public string ViewDefinition
         {
             get
             {
-                var viewXml = UnifiedView.ToXml(serializeSelectionDetail: false);
+                var viewXml = UnifiedView.ToXml(false);
                 byte[] bytes = Encoding.UTF8.GetBytes(viewXml);
                 return Convert.ToBase64String(bytes);
             }

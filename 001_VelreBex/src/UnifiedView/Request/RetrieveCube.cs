@@ -10,7 +10,7 @@ namespace VelreBex.UnifiedView.Request
     /// <summary>
     /// Requests the dimensions of one cube. The response needs no post-processing.
     /// </summary>
-    public class RetrieveCube : MemberwiseEquatable<RetrieveCube>, IApiRequest<DimensionList>
+    public class RetrieveCube : MemberwiseEquatable<RetrieveCube>, IApiRequest<DimensionList>, ICacheRequest<DimensionList>
     {
         [MemberwiseEqualityIgnore]
         [JsonIgnore]

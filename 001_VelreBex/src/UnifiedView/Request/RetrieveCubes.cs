@@ -10,7 +10,7 @@ namespace VelreBex.UnifiedView.Request
  /// <summary>
  /// Requests the cubes of one database. The response is used as received.
  /// </summary>
- public class RetrieveCubes : MemberwiseEquatable<RetrieveCubes>,IApiRequest<CubeList>
+ public class RetrieveCubes : MemberwiseEquatable<RetrieveCubes>,IApiRequest<CubeList>, ICacheRequest<CubeList>
     {
         [MemberwiseEqualityIgnore]
         [JsonIgnore]

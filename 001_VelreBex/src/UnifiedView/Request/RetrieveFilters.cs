@@ -10,7 +10,7 @@ namespace VelreBex.UnifiedView.Request
     /// <summary>
     /// Requests the stored filters of one dimension. The response is used as received.
     /// </summary>
-    public class RetrieveFilters : MemberwiseEquatable<RetrieveFilters>, IApiRequest<ServerFilterList>
+    public class RetrieveFilters : MemberwiseEquatable<RetrieveFilters>, IApiRequest<ServerFilterList>, ICacheRequest<ServerFilterList>
     {
         [MemberwiseEqualityIgnore]
         [JsonIgnore]

@@ -15,7 +15,7 @@ namespace VelreBex.UnifiedView.Request
     /// Request that saves a stored view on the server and then patches the cached report list so it
     /// shows the saved view without a new fetch.
     /// </summary>
-    public class SaveStoredViewRequest : IApiRequest<SaveStoredViewResponse>
+    public class SaveStoredViewRequest : IApiRequest<SaveStoredViewResponse>, ICacheConverterRequest<SaveStoredViewResponse>
     {
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         public string User { get; set; }
@@ -96,7 +96,7 @@ namespace VelreBex.UnifiedView.Request
                 return;
             }
 
-            var rootGroup = await cache.FetchRequest<Group>(this.RetrieveListRequest, throwFallback: false);
+            var rootGroup = await cache.FetchRequest<Group>(this.RetrieveListRequest, false);
             // An existing entry is replaced at the same index so the list keeps its order; a new
             // view is appended at the end.
             var itemIndex = rootGroup.Elements.FindIndex((i) => i.ItemId == this.storedView.ItemId);
