@@ -43,12 +43,9 @@ using ValsaNix.Views.Log;
 using ValsaNix.Views.Login;
 using ValsaNix.Views.Navigation.Items;
 using ValsaNix.Views.Report;
-using ValsaNix.Views.Reports;
 using ValsaNix.Views.Settings;
-using ValsaNix.Views.Settings.GroupHierarchy;
 using ValsaNix.Views.Settings.Licenses;
 using ValsaNix.Views.Startup;
-using ValsaNix.Views.Theme;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -59,7 +56,6 @@ using Splat;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using IFingerIdAuthService = ValsaNix.ViewModels.Login.IFingerIdAuthService;
 using ItemsPage = ValsaNix.Views.Navigation.Items.ItemsPage;
 
 namespace ValsaNix
@@ -174,7 +170,7 @@ namespace ValsaNix
             Locator.CurrentMutable.RegisterLazySingleton<ISamlService>(() => new SamlService());
             Locator.CurrentMutable.RegisterConstant<IVersionService>(new VersionService());
             
-            VelreBex.Init();
+            VelreBex.VelreBex.Init();
             var accountManager = new AccountManager();
             Locator.CurrentMutable.RegisterConstant<IAccountManager>(accountManager);
 

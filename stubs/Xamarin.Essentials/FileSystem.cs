@@ -9,6 +9,11 @@ namespace Xamarin.Essentials
     public static class FileSystem
     {
         /// <summary>
+        /// The folder for the app's own data.
+        /// </summary>
+        public static string AppDataDirectory => AppDataStore.Folder;
+
+        /// <summary>
         /// A folder for data that can be made again.
         /// </summary>
         public static string CacheDirectory => Directory.CreateDirectory(Path.Combine(AppDataStore.Folder, "cache")).FullName;

@@ -1,6 +1,4 @@
-using VelreBex.Cache.Item;
 using VelreBex.Cache.Server;
-using VelreBex.Log;
 using VelreBex.Model.Item;
 using VelreBex.Request;
 using VelreBex.Server;
@@ -9,7 +7,7 @@ using VelreBex.Server.User;
 using ValsaNix.Extensions;
 using ValsaNix.Models.Account;
 using ValsaNix.Models.Settings;
-using ValsaNix.Views.Account.SecuritySetting;
+using static ValsaNix.Views.Account.SecuritySetting;
 
 using Splat;
 using System.Linq;

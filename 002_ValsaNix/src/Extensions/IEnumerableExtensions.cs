@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using VelreBex.Model.Tracing;
 using Splat;
 
 namespace ValsaNix.Extensions

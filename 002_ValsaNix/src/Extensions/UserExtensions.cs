@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using VelreBex.Server.User;
 using ValsaNix.Models.Account;
-using ValsaNix.ViewModels.Server.Users.Authentication;
 
 namespace ValsaNix.Extensions
 {

@@ -64,11 +64,17 @@ namespace ValsaNix.Shell
                 OnPropertyChanged();
             }
         }
+
+        public IEnumerable<ToolbarItem> MenuItems
+        {
+            get => (IEnumerable<ToolbarItem>)GetValue(MenuItemsProperty);
+            set => SetValue(MenuItemsProperty, value);
+        }
         #endregion
         
         public Task Initialize()
         {
-            SetBinding(MenuItemsProperty, nameof(ViewModel.MenuItems));
+            this.SetBinding(MenuItemsProperty, nameof(ViewModel.MenuItems));
             
             reportPage.BindingContext = reportPage.ViewModel = ViewModel.ReportItemsViewModel as ItemsViewModel;
             reportPage.Initialize();

@@ -110,7 +110,7 @@ namespace ValsaNix.ViewModels
                 this.Log().Info("Navigate To Settings...");
 
                 var accountManager = Locator.Current.GetService<IAccountManager>();
-                Account account = accountManager.ActiveAccount;
+                Models.Account.Account account = accountManager.ActiveAccount;
                 var accountSetting = Locator.Current.GetService<IAccountSettingManager>()
                                             .GetAccountSetting(Server.User.Identifier);
                 var settingsModel = new SettingsViewModel(account, accountSetting, Server);
@@ -140,10 +140,10 @@ namespace ValsaNix.ViewModels
                 RefreshCommand = refreshCommand,
                 ViewState = viewState, 
                 ChangeFilterCommand = changeFilterCommand, 
-                Reorganizer = new ReorganizeItems(new List<ItemType> { ItemType.ReportGroup, 
-                                                                       ItemType.OnlineReport,
+                Reorganizer = new ReorganizeItems(new List<ItemType> { ItemType.Frameset, 
+                                                                       ItemType.Report,
                                                                        ItemType.Alias }),
-                HistoryHandler = new ItemHistoryHandler(ItemType.ReportGroup)
+                HistoryHandler = new ItemHistoryHandler(ItemType.Frameset)
             };
             AdhocItemsViewModel = new ItemsViewModel
             {
@@ -151,10 +151,10 @@ namespace ValsaNix.ViewModels
                 RefreshCommand = refreshCommand,
                 ViewState = viewState,
                 ChangeFilterCommand = changeFilterCommand,
-                Reorganizer = new ReorganizeItems(new List<ItemType> { ItemType.OnlineReportAdHoc, 
+                Reorganizer = new ReorganizeItems(new List<ItemType> { ItemType.AdhocReport, 
                                                                        ItemType.Alias,
-                                                                       ItemType.OnlineViewAdHoc }),
-                HistoryHandler = new ItemHistoryHandler(ItemType.OnlineReportAdHoc)
+                                                                       ItemType.StoredViews }),
+                HistoryHandler = new ItemHistoryHandler(ItemType.AdhocReport)
             };
             DocumentsItemsViewModel = new ItemsViewModel
             {
@@ -288,7 +288,7 @@ namespace ValsaNix.ViewModels
                 // The spinner reflects only user-started loads; background loads update items
                 // without it.
                 vm.IsRefreshing = update.New.IsUserInitiated;
-                vm.UpdateItems(update.New.Content, update.New.State == State.InProgress);
+                vm.UpdateItems(update.New.Content, update.New.State == VelreBex.Resource.State.Loading);
             });
 
             // Only a new exception raises a dialog. Later updates that carry the same exception as
@@ -296,7 +296,7 @@ namespace ValsaNix.ViewModels
             // here.
             if (update.New.Exception != null && !Equals(update.New.Exception, update.Old?.Exception))
             {
-                if (update.New.Exception is RequestException requestException && requestException.Reason == RequestException.ErrorReason.Unauthorized)
+                if (update.New.Exception is RequestException requestException && requestException.Reason == RequestException.ErrorReason.InvalidSession)
                     return;
                 DisplayError(update.New.Exception);
             }
@@ -389,7 +389,7 @@ namespace ValsaNix.ViewModels
             server.ItemResource.Reload(true);
         }
 
-        private void ConnectionChanged(object sender, ConnectionHandler.Connection connection)
+        private void ConnectionChanged(object sender, Connection connection)
         {
             // The previous mode is kept so that filters, empty texts and tab availability are
             // rebuilt only when the offline state actually flips.
@@ -397,7 +397,7 @@ namespace ValsaNix.ViewModels
             ChangeStateOfSettingCommand(connection);
             switch (connection)
             {
-                case ConnectionHandler.Connection.Online:
+                case Connection.Reachable:
                     this.Log().Info("Going to Online Mode");
                     isOffline = false;
                     // Plain Online with a stored login error means the session could not be
@@ -411,7 +411,7 @@ namespace ValsaNix.ViewModels
                             });
                     }
                     break;
-                case ConnectionHandler.Connection.ValidOnline:
+                case Connection.LoggedIn:
                     isOffline = false;
                     // The hierarchy picker must finish before the backend alert is checked, so the
                     // two dialogs never overlap. RootId validation below does not wait for either.
@@ -422,7 +422,7 @@ namespace ValsaNix.ViewModels
                         });              
                     ValidateRootIdWithGroupHierarchies();
                     break;
-                case ConnectionHandler.Connection.Offline:
+                case Connection.Offline:
                     isOffline = true;
                     this.Log().Info("Going to Offline Mode");
                     // Losing the connection without offline mode enabled in the settings leaves
@@ -555,8 +555,8 @@ namespace ValsaNix.ViewModels
             AdhocItemsViewModel.SelectedFilter = selectedOption;
             DocumentsItemsViewModel.SelectedFilter = selectedOption;
 
-            var reportFilterSelector = new FilterSelector(new[] { ItemType.ReportGroup, ItemType.OnlineReport }, ReportItemsViewModel.HistoryHandler);
-            var adhocFilterSelector = new FilterSelector(new[] { ItemType.OnlineReportAdHoc, ItemType.OnlineViewAdHoc }, AdhocItemsViewModel.HistoryHandler);
+            var reportFilterSelector = new FilterSelector(new[] { ItemType.Frameset, ItemType.Report }, ReportItemsViewModel.HistoryHandler);
+            var adhocFilterSelector = new FilterSelector(new[] { ItemType.AdhocReport, ItemType.StoredViews }, AdhocItemsViewModel.HistoryHandler);
             var documentsFilterSelector = new FilterSelector(new[] { ItemType.Document }, DocumentsItemsViewModel.HistoryHandler);
 
             // base filter
@@ -593,7 +593,7 @@ namespace ValsaNix.ViewModels
 
             // update items
             var root = server?.ItemResource.ContentState.Content;
-            bool refreshing = server?.ItemResource.ContentState.State == State.InProgress;
+            bool refreshing = server?.ItemResource.ContentState.State == VelreBex.Resource.State.Loading;
             ReportItemsViewModel.UpdateItems(root, refreshing);
             AdhocItemsViewModel.UpdateItems(root, refreshing);
             DocumentsItemsViewModel.UpdateItems(root, refreshing);
@@ -674,7 +674,7 @@ namespace ValsaNix.ViewModels
                 // to the V1 mobile backend. For example, 2020.2 gives no alert, while 2020.3 and
                 // 2021.0 do.
                 if (((onlineSession.MajorVersion > 2020) || (onlineSession.MajorVersion == 2020 && onlineSession.MinorVersion >= 3)) &&
-                    Server.SessionHandler.BackEndVersion == SessionHandler.BackEndVersion.V1)
+                    Server.SessionHandler.BackEndVersion == VelreBex.Server.SessionHandler.BackEndVersion.V1)
                 {
                     var dialogs = Locator.Current.GetService<IUserDialogs>();
                     dialogs.AlertAsync(AppResources.Legacy_Mobile_Backend_Alert_Message, AppResources.Legacy_Mobile_Backend_Alert_Title);
@@ -685,7 +685,7 @@ namespace ValsaNix.ViewModels
                 // whether or not the alert was shown.
                 Analytics.TrackEvent("Mobile - Backend Version", new Dictionary<string, string>
                 {
-                    {"mobile-backend version", Server.SessionHandler.BackEndVersion == SessionHandler.BackEndVersion.V1 ? "v1" : "v2"},
+                    {"mobile-backend version", Server.SessionHandler.BackEndVersion == VelreBex.Server.SessionHandler.BackEndVersion.V1 ? "v1" : "v2"},
                     {"major, minor version", onlineSession.MajorVersion.ToString() + "." + onlineSession.MinorVersion.ToString()}
                 });
             }
@@ -724,7 +724,7 @@ namespace ValsaNix.ViewModels
             }
         }
 
-        private void ChangeStateOfSettingCommand(ConnectionHandler.Connection connection)
+        private void ChangeStateOfSettingCommand(Connection connection)
         {
             Device.BeginInvokeOnMainThread(() => {
                 // Settings stay disabled for the account whose identifier equals this fixed GUID.
@@ -733,7 +733,7 @@ namespace ValsaNix.ViewModels
                 // changes.
                 bool IsBetaServer = Server?.User?.Identifier.Equals(new Guid("04030201-0605-0807-0901-020304050607")) ?? false;
                 if (!IsBetaServer &&
-                    (connection == ConnectionHandler.Connection.Offline || connection == ConnectionHandler.Connection.ValidOnline))
+                    (connection == Connection.Offline || connection == Connection.LoggedIn))
                 {
                     (settingsCommand as AsyncCommand).IsEnabled = true;
                 }

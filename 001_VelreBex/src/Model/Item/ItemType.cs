@@ -21,5 +21,11 @@ namespace VelreBex.Model.Item
 
         [EnumMember(Value = "storedviews")]
         StoredViews,
+
+        /// <summary>
+        /// A link to another item.
+        /// </summary>
+        [EnumMember(Value = "alias")]
+        Alias,
     }
 }

@@ -33,7 +33,12 @@ namespace VelreBex.Server.ConnectionHandler
         /// <summary>
         /// Set after LoggedOut is reported by the session handler.
         /// </summary>
-        LoggedOut
+        LoggedOut,
+
+        /// <summary>
+        /// working on local data only, without the server
+        /// </summary>
+        Local
     }
 
     public interface IConnectionHandler

@@ -1,4 +1,3 @@
-using VelreBex.Cache.ViewCache;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;

@@ -138,7 +138,7 @@ namespace ValsaNix.Models.Items
 				{
 					imageSource = ImageSource.FromFile("Folder");
 				}
-				else if (ItemType == VelreBex.Model.Item.ItemType.StoredView)
+				else if (ItemType == VelreBex.Model.Item.ItemType.StoredViews)
 				{
 					imageSource = ImageSource.FromFile("IconStoredView");
 				}
@@ -234,17 +234,17 @@ namespace ValsaNix.Models.Items
 			imageResource.OnChange += (sender, update) =>
 			{
 				// Updates that arrive while on a local connection are ignored.
-				if (server.ConnectionHandler.Connection == ConnectionHandler.Connection.Local)
+				if (server.ConnectionHandler.Connection == VelreBex.Server.ConnectionHandler.Connection.Local)
 				{
 					return;
 				}
 
-				if (update.New.State == State.Complete && update.New.Content?.Image != null)
+				if (update.New.State == State.Finished && update.New.Content?.Image != null)
 				{
 					// Encoding runs on the thread pool rather than in the change handler.
 					ThreadPool.QueueUserWorkItem(async state => await PrepareStream(update));
 				}
-				else if (update.New.State == State.Complete)
+				else if (update.New.State == State.Finished)
 				{
 					ImageSource = null;
 				}

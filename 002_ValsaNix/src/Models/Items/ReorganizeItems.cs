@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using VelreBex.Model.Item;
+using VelreBex.Server;
 using Xamarin.Forms;
 
 namespace ValsaNix.Models.Items
@@ -18,5 +20,13 @@ namespace ValsaNix.Models.Items
 		public event PropertyChangedEventHandler? PropertyChanged;
 
 		public IList<ItemType>? ItemTypes { get; private set; }
+
+		/// <summary>
+		/// Wraps each item, in the given order, for display; folders count the items of <see cref="ItemTypes"/> in them.
+		/// </summary>
+		public IEnumerable<IItemWrapper> GetList(IEnumerable<Base> itemList, IRemoteServer server)
+		{
+			return itemList.Select(item => new ItemWrapper<Base>(server, item, ItemTypes)).ToList();
+		}
 	}
 }

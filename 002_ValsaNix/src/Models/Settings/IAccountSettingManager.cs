@@ -1,5 +1,4 @@
 using VelreBex.Model;
-using VelreBex.Security.Jwt;
 using ValsaNix.Models.Account;
 using System;
 using System.Collections;

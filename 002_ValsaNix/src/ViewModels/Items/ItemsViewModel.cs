@@ -11,6 +11,7 @@ using VelreBex.Model.Item;
 using VelreBex.Helper;
 using VelreBex.Cache.Theme;
 using VelreBex.Cache.ItemCache;
+using VelreBex.Resx;
 using ValsaNix.Models.Items;
 using ValsaNix.Navigation;
 using ValsaNix.ViewModels.Reports;
@@ -31,7 +32,7 @@ namespace ValsaNix.ViewModels.Items
 {
     // Item View Model
     [AddINotifyPropertyChangedInterface]
-    public class ItemsViewModel : IItemsViewModel, ISplitNavigationModel
+    public class ItemsViewModel : IItemsViewModel, ISplitNavigationModel, IEnableLogger
     {
         private object defaultReportSettingLockObject = new object();
         private int defaultReportOpened = 0; // Use int for Interlocked which op. only support int, long or ref
@@ -198,6 +199,11 @@ namespace ValsaNix.ViewModels.Items
         public bool IsEmptyVisible { get; set; } = false;
 
         public bool ItemsAreaVisible => !IsEmptyVisible;
+
+        /// <summary>
+        /// Shown in the grid when the folder has no items.
+        /// </summary>
+        public string GridEmptyMessage => AppResources.ItemsGrid_EmptyMessage;
 
         public NavigationType NavigationType => NavigationType.Stack; // push different ViewModel on stack when selelcted item is group
 
@@ -445,15 +451,15 @@ namespace ValsaNix.ViewModels.Items
                     break;
                 case ItemType.Report:
                 // Both report types open in the same web view.
-                case ItemType.JustInTerReport:
-                    var reportViewModel = new ReportWebViewModel(Server, SelectedItem.BaseItem as Report);
+                case ItemType.Frameset:
+                    var reportViewModel = new ReportWebViewModel(Server, SelectedItem.BaseItem as VelreBex.Model.Item.Report);
                     navigationService.NavigateTo(reportViewModel);
                     break;
                 case ItemType.AdhocReport:
                     var adhocViewModel = new AdHocTabBarViewModel(SelectedItem.BaseItem as AdhocReport, Server, null);
                     navigationService.NavigateTo(adhocViewModel);
                     break;
-                case ItemType.UserAdhoc:
+                case ItemType.StoredViews:
                     var userAdhocViewModel = new AdHocTabBarViewModel(SelectedItem.BaseItem, Server, null);
                     navigationService.NavigateTo(userAdhocViewModel);
                     break;
@@ -461,7 +467,7 @@ namespace ValsaNix.ViewModels.Items
                     DocumentViewModel documentViewModel = new DocumentViewModel
                     {
                         Server = Server,
-                        Document = SelectedItem.BaseItem as Document
+                        Document = SelectedItem.BaseItem as VelreBex.Model.Item.Document
                     };
                     navigationService.NavigateTo(documentViewModel);
                     break;
@@ -518,7 +524,7 @@ namespace ValsaNix.ViewModels.Items
         {
             // No default report is opened while the app runs in the background, and the flag is
             // left unchanged for the next update.
-            if (VelreBex.IsInBackground)
+            if (VelreBex.VelreBex.IsInBackground)
             {
                 return;
             }
@@ -534,7 +540,7 @@ namespace ValsaNix.ViewModels.Items
                     {
                         var defaultReport = root.AllElements.FirstOrDefault(item =>
                         {
-                            if ((item is Report report) && (report.Tags?.Contains("default_report") == true))
+                            if ((item is VelreBex.Model.Item.Report report) && (report.Tags?.Contains("default_report") == true))
                             {
                                 return true;
                             }
@@ -554,7 +560,7 @@ namespace ValsaNix.ViewModels.Items
                                 // Setting SelectedItem runs OnSelectedItemChanged through the
                                 // PropertyChanged.Fody naming convention. That opens the report
                                 // view and records the report in the history.
-                                SelectedItem = new ItemWrapper<Report>(Server, (Report)defaultReport);
+                                SelectedItem = new ItemWrapper<VelreBex.Model.Item.Report>(Server, (VelreBex.Model.Item.Report)defaultReport);
                             }
                         }
                     }

@@ -6,7 +6,6 @@ using ValsaNix.ViewModels.Account;
 using ValsaNix.ViewModels.Login;
 using ValsaNix.ViewModels.TabBar;
 using ValsaNix.Views;
-using ValsaNix.Views.TabBar;
 using Microsoft.AppCenter.Analytics;
 using PropertyChanged;
 using Splat;

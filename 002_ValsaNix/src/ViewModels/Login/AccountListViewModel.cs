@@ -6,7 +6,6 @@ using Akavache;
 using Acr.UserDialogs;
 using VelreBex.Resx;
 using ValsaNix.Extensions;
-using ValsaNix.Libraries;
 using ValsaNix.Models.Account;
 using ValsaNix.Models.Settings;
 using ValsaNix.Navigation;

@@ -16,13 +16,12 @@ using Splat;
 using Xamarin.Forms;
 using VelreBex.Resx;
 using VelreBex;
-using ValsaNix.Views.Account.SecuritySetting;
+using static ValsaNix.Views.Account.SecuritySetting;
 using Plugin.Fingerprint;
 using Acr.UserDialogs;
 using System.Collections.Generic;
 using Plugin.Fingerprint.Abstractions;
 using Microsoft.AppCenter.Analytics;
-using ValsaNix.Models.Database;
 
 namespace ValsaNix.ViewModels.Login
 {
@@ -411,7 +410,7 @@ namespace ValsaNix.ViewModels.Login
         /// </summary>
         /// <returns>A task.</returns>
         /// <param name="account">Account.</param>
-        public async Task<VelreBex.Server.IRemoteServer> Login(Account account)
+        public async Task<VelreBex.Server.IRemoteServer> Login(Models.Account.Account account)
         {
             // The setting may be null, in which case a null RootId is passed on.
             var accountSetting = Locator.Current.GetService<IAccountSettingManager>().GetAccountSetting(account.Identifier);
@@ -425,7 +424,7 @@ namespace ValsaNix.ViewModels.Login
             {
                 // In the background, a single sign-on server is returned without logging in.
                 // HasException is left as it was and no Login event is recorded.
-                if (VelreBex.IsInBackground)
+                if (VelreBex.VelreBex.IsInBackground)
                 {
                     return server;
                 }
@@ -477,7 +476,7 @@ namespace ValsaNix.ViewModels.Login
                                 // continue to the main screen.
                                 HasException = false;
                                 break;
-                            case LoginException.ErrorReason.NotFound:
+                            case LoginException.ErrorReason.NotFoud:
                                 await DisplayLoginError(loginException);
                                 // The dialog is shown, then the flag is cleared, so navigation
                                 // still follows.
@@ -511,7 +510,7 @@ namespace ValsaNix.ViewModels.Login
         /// Check if the user is allowed to log in
         /// </summary>
         /// <returns>task</returns>
-        public async Task<bool> CheckAuthorization(Account account, SettingType? overrideSetting = null)
+        public async Task<bool> CheckAuthorization(Models.Account.Account account, SettingType? overrideSetting = null)
         {
             // Records the effective setting, so a recursive fallback logs a second event with
             // "Password".
@@ -633,12 +632,12 @@ namespace ValsaNix.ViewModels.Login
             // message and title.
             switch (error.Reason)
             {
-                case LoginException.ErrorReason.Credentials:
+                case LoginException.ErrorReason.WrongCredentials:
                     await dialogs.AlertAsync(AppResources.Login_Error_Creds_Message,
                                              AppResources.Login_Error_Creds_Message);
                     break;
 
-                case LoginException.ErrorReason.Server:
+                case LoginException.ErrorReason.ServerProblem:
                     await dialogs.AlertAsync($"{AppResources.Login_Error_Server_Message}",
                                              AppResources.Login_Error_Server_Message);
                     break;
@@ -648,12 +647,12 @@ namespace ValsaNix.ViewModels.Login
                                              AppResources.Login_Error_License_Expired);
                     break;
 
-                case LoginException.ErrorReason.License:
+                case LoginException.ErrorReason.LicenseLimit:
                     await dialogs.AlertAsync(AppResources.Login_Error_License_Message,
                                              AppResources.Login_Error_License_Message);
                     break;
 
-                case LoginException.ErrorReason.NotFound:
+                case LoginException.ErrorReason.NotFoud:
                     await dialogs.AlertAsync(AppResources.Login_Error_NotFound_Message,
                                              AppResources.Login_Error_Failed_Title);
                     break;

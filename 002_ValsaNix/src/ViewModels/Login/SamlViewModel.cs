@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Akavache;
 using VelreBex.Server.SessionHandler;
 using VelreBex.Server.User;
-using ValsaNix.Libraries;
 using ValsaNix.Navigation;
 using Microsoft.AppCenter.Analytics;
 using PropertyChanged;

@@ -13,7 +13,6 @@ using VelreBex.Model.Report;
 using VelreBex.Request.Report;
 using VelreBex.Server;
 using VelreBex.Server.Session;
-using VelreBex.Web.Client;
 using ValsaNix.Models.Settings;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
@@ -35,7 +34,7 @@ namespace ValsaNix.ViewModels.Reports
         private double screenWidth, screenheight;
 
         private readonly IRemoteServer remoteServer;
-        private readonly Report reportItem;
+        private readonly VelreBex.Model.Item.Report reportItem;
 
         private State state;
         private bool validatedSize;
@@ -60,7 +59,7 @@ namespace ValsaNix.ViewModels.Reports
         private DeviceOrientations initialOrientation = DeviceOrientations.Undefined;
         private bool reportReLoadingFlag = false;
 
-        public ReportWebViewModel(IRemoteServer remoteServer, Report report)
+        public ReportWebViewModel(IRemoteServer remoteServer, VelreBex.Model.Item.Report report)
         {
             this.remoteServer = remoteServer;
             this.reportItem = report;
@@ -439,7 +438,7 @@ namespace ValsaNix.ViewModels.Reports
             }
 
 
-            Report item = reportItem;
+            VelreBex.Model.Item.Report item = reportItem;
 
             if (item.Tags == null)
             {

@@ -16,7 +16,6 @@ using ValsaNix.ViewModels.Settings.Cells;
 using ValsaNix.Views.Settings.Cells;
 using PropertyChanged;
 using Splat;
-using Xam.Plugin.DownloadManager;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

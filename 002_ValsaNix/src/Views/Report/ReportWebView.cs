@@ -59,6 +59,23 @@ namespace ValsaNix.Views.Report
             }
         }
 
+        private string jdxToken;
+        /// <summary>
+        /// The session token of the signed-in user.
+        /// </summary>
+        public string JdxToken
+        {
+            get => jdxToken;
+            set
+            {
+                if (!string.Equals(jdxToken, value, StringComparison.Ordinal))
+                {
+                    jdxToken = value;
+                    OnPropertyChanged(nameof(JdxToken));
+                }
+            }
+        }
+
         private string velvodorToken;
         public string VelvodorToken
         {

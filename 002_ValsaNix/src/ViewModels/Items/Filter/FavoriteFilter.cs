@@ -51,7 +51,7 @@ namespace ValsaNix.ViewModels.Items.Filter
                 // The device-tag check applies only when Report or Dataset is among the chosen
                 // types and the current account has FilterByDevice set; otherwise every favourite
                 // is kept.
-                if ((itemTypes.Contains(ItemType.Report) || itemTypes.Contains(ItemType.Dataset)) &&
+                if ((itemTypes.Contains(ItemType.Report) || itemTypes.Contains(ItemType.Frameset)) &&
                     Locator.Current.GetService<IAccountSettingManager>().CurrentAccountSetting.FilterByDevice)
                 {
                     // Items with no tags are treated as untagged and dropped.

@@ -87,7 +87,7 @@ namespace ValsaNix.ViewModels.Items.Filter
         {
             if (item.ItemType != ItemType.Group && ((ItemBase) item).ItemId == itemId)
             {
-                if ((itemTypes.Contains(ItemType.Report) || itemTypes.Contains(ItemType.Dataset)) &&
+                if ((itemTypes.Contains(ItemType.Report) || itemTypes.Contains(ItemType.Frameset)) &&
                     Locator.Current.GetService<IAccountSettingManager>().CurrentAccountSetting.FilterByDevice)
                 {
                     if (((ItemBase) item).Tags != null && ((ItemBase) item).Tags.Contains(tag))

@@ -19,7 +19,7 @@ namespace ValsaNix.ViewModels.Items.Filter
         public ItemTypeFilterForTags(string tag)
         {
             this.tag = tag;
-            itemTypes = new List<ItemType> {ItemType.Dataset, ItemType.Report};
+            itemTypes = new List<ItemType> {ItemType.Frameset, ItemType.Report};
         }
 
         public async Task<IEnumerable<Base>> FilterAsync(IEnumerable<Base> items)

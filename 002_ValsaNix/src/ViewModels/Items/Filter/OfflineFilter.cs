@@ -40,7 +40,7 @@ namespace ValsaNix.ViewModels.Items.Filter
         private bool IfAvailableOffline(Base item)
         {
             return (item.ItemType == ItemType.Document &&
-                    cacheItem.CacheDict.Keys.Contains(((Document) item).ItemId)) ||
+                    cacheItem.CacheDict.Keys.Contains(((VelreBex.Model.Item.Document) item).ItemId)) ||
                    (item.ItemType == ItemType.Group &&
                     ((Group) item).InvokeCondition(IfAvailableOffline).Contains(true));
         }

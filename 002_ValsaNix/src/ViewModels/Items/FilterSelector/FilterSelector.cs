@@ -29,7 +29,7 @@ namespace ValsaNix.ViewModels.Items.FilterSelector
                     // The device tag filter is used only when report types are absent and the
                     // account enables filtering by device; otherwise the plain type filter is
                     // used.
-                    if (itemTypes.Contains(ItemType.AdhocReport) == false && itemTypes.Contains(ItemType.OfflineReport) == false
+                    if (itemTypes.Contains(ItemType.AdhocReport) == false && itemTypes.Contains(ItemType.Document) == false
                         && currentSetting.FilterByDevice == true)
                     { 
                         this.Log().Info("ItemTypeFilterForTags filter is selected");
@@ -68,7 +68,7 @@ namespace ValsaNix.ViewModels.Items.FilterSelector
             // The offline filter is offered only for offline-report lists or when the parent group
             // contains an offline report somewhere below it; other filters are always available.
             return filterType == FilterType.Offline
-                ? itemTypes.Contains(ItemType.OfflineReport) || IsOfflineFilterAvailable(parentItem)
+                ? itemTypes.Contains(ItemType.Document) || IsOfflineFilterAvailable(parentItem)
                 : true;
         }
 
@@ -81,8 +81,8 @@ namespace ValsaNix.ViewModels.Items.FilterSelector
 
             // Checks groups recursively: an item of type Other is treated as a Group and searched
             // for any offline report, so a non-Group item of that type would fail the cast.
-            return item.ItemType == ItemType.OfflineReport
-                   || (item.ItemType == ItemType.Other && ((Group)item).InvokeCondition(IsOfflineFilterAvailable, false).Contains(true));
+            return item.ItemType == ItemType.Document
+                   || (item.ItemType == ItemType.Group && ((Group)item).InvokeCondition(IsOfflineFilterAvailable, false).Contains(true));
         }
 
         #region GetDeviceType

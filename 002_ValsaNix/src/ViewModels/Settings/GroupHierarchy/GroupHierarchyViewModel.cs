@@ -2,7 +2,6 @@ using VelreBex.Model;
 using VelreBex.Resx;
 using VelreBex.Server;
 using VelreBex.Server.Session;
-using ValsaNix.Commands;
 using ValsaNix.Navigation;
 using ValsaNix.ViewModels.Account;
 using ValsaNix.ViewModels.Settings.Cells;
