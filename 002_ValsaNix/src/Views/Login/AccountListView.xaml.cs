@@ -1,10 +1,8 @@
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using VelreBex.Resx;
-using ValsaNix.CustomControls;
 using ValsaNix.Extensions;
 using ValsaNix.Navigation;
-using ValsaNix.ViewModels.CommandMenu;
 using ValsaNix.ViewModels.Login;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
