@@ -192,12 +192,9 @@ namespace ValsaNix.ViewModels.Account
                 return;
             }
 
-            var account = OldAccount?.GetCopy() ?? new Models.Account.Account
-            {
-                Identifier = Guid.NewGuid(),
-                LogoBase64 = string.Empty,
-                WallpaperBase64 = string.Empty
-            };
+            var account = OldAccount?.GetCopy() ?? new Models.Account.Account { Identifier = Guid.NewGuid() };
+            account.LogoBase64 = OldAccount?.LogoBase64 ?? string.Empty;
+            account.WallpaperBase64 = OldAccount?.WallpaperBase64 ?? string.Empty;
             account.Name = NameModel.Value;
             account.Url = UrlModel.Value;
             account.IsSaml = SamlModel.IsSaml;

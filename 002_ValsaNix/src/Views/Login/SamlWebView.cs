@@ -20,7 +20,7 @@ namespace ValsaNix.Views.Login
                 if (object.Equals(ShouldLoadUri, value))
                     return;
                 SetValue(ShouldLoadUriProperty, value);
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(ShouldLoadUri));
             }
         }
     }
