@@ -28,6 +28,8 @@ using ValsaNix.ViewModels.Adhoc.Edit;
 using Splat;
 using Xamarin.Forms;
 using Base = VelreBex.Model.Item.Base;
+using State = VelreBex.Resource.State;
+using StoredView = VelreBex.Model.Item.StoredView;
 
 namespace ValsaNix.ViewModels.Adhoc
 {
@@ -586,7 +588,7 @@ namespace ValsaNix.ViewModels.Adhoc
         {
             this.Info($"[ADHOC]: Data changed {update.New.State}");
 
-            if (update.New.State == State.Error && update.New.Exception != null)
+            if (update.New.State == State.Failed && update.New.Exception != null)
             {
                 var message = update.New.Exception.Message;
 

@@ -157,8 +157,8 @@ namespace ValsaNix.ViewModels.Adhoc
             RowHeaderCount = data.Rows.Count;
 
             // Gives one list per header level, true where an element repeats the one before it.
-            BlankRowHeaders = data.Rows.Select(headers => headers.Select(h => h.SameAsPrevious).ToList()).ToList();
-            BlankColumnHeaders = data.Columns.Select(headers => headers.Select(h => h.SameAsPrevious).ToList()).ToList();                        
+            BlankRowHeaders = data.Rows.Select(headers => (IList<bool>)headers.Select(h => h.SameAsPrevious).ToList()).ToList();
+            BlankColumnHeaders = data.Columns.Select(headers => (IList<bool>)headers.Select(h => h.SameAsPrevious).ToList()).ToList();                        
 
             var result = ConvertData(data);
             if (result != null)

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
-using ValsaNix.CustomPinAdapter;
 using ValsaNix.Views.AdHoc.Charts;
 using ValsaNix.Views.AdHoc.Map;
 

@@ -240,5 +240,13 @@ namespace ValsaNix.ViewModels.Adhoc.Charts
         {
             PropertyChanged?.Invoke(this, eventArgs);
         }
+
+        /// <summary>
+        /// Raises PropertyChanged for the named property.
+        /// </summary>
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+        }
     }
 }

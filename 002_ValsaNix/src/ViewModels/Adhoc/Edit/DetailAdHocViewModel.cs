@@ -4,12 +4,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using VelreBex.Resx;
 using VelreBex.UnifiedView.Model;
-using ValsaNix.Annotations;
 using ValsaNix.Extensions;
 using ValsaNix.Navigation;
-using ValsaNix.Properties;
 using ValsaNix.ViewModels.Account;
-using ValsaNix.ViewModels.Jobs;
 using Splat;
 using Xamarin.Forms;
 

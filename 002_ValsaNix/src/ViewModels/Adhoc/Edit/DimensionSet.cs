@@ -24,13 +24,13 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             for (int i = 0; i < dimensions.Count; i++)
             {
                 this.DimensionDic.Add(i.ToString(), dimensions[i]);
-                Subset subset = new Subset(i.ToString(), false);
+                Subset subset = new Subset(i.ToString(), false, null);
                 // Header cells sit on row 6, starting at column C (index 2): the first dimension
                 // gets "$C$6", the second "$D$6".
                 subset.CellRef = "$" + GetCellReference(i + 2) + "$6";
                 SubsetGroup[AxisType.Header].Add(subset);
                 SubsetDef subsetDef = new SubsetDef(i.ToString(), i, false);
-                subsetDef.Sorting = ViewCommon.SortingFilter(0, SortingFilterType.Element);
+                subsetDef.Sorting = ViewCommon.SortingFilter(0, SortingFilterType.HeaderSortingFilter);
                 SubsetDefs.Add(i.ToString(), subsetDef);
             }
         }
@@ -397,7 +397,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             {
                 case AxisType.Header:
                     {
-                        subsetDef.Sorting = ViewCommon.SortingFilter(2, SortingFilterType.Element);
+                        subsetDef.Sorting = ViewCommon.SortingFilter(2, SortingFilterType.HeaderSortingFilter);
                         subsetDef.RemoveStructurals();
                         // The Sum label here matches the Rule name set in UpdateView, so the basic
                         // entry points at that calculated member.
@@ -423,7 +423,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                     }
                 case AxisType.Column:
                     {
-                        subsetDef.Sorting = ViewCommon.SortingFilter(2, SortingFilterType.SecElement);
+                        subsetDef.Sorting = ViewCommon.SortingFilter(2, SortingFilterType.SortConsolidationOrder);
                         List<string> allStructurals2 = subsetDef.GetAllStructurals();
                         subsetDef.RemoveBasics();
                         if (allStructurals2 != null && allStructurals2.Count >= 1)
@@ -449,7 +449,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                     }
                 case AxisType.Row:
                     {
-                        subsetDef.Sorting = ViewCommon.SortingFilter(2, SortingFilterType.SecElement);
+                        subsetDef.Sorting = ViewCommon.SortingFilter(2, SortingFilterType.SortConsolidationOrder);
                         List<string> allStructurals = subsetDef.GetAllStructurals();
                         subsetDef.RemoveBasics();
                         if (allStructurals != null && allStructurals.Count >= 1)

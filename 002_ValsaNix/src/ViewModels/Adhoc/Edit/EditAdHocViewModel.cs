@@ -25,6 +25,7 @@ using PropertyChanged;
 using Splat;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using StoredView = VelreBex.Model.Item.StoredView;
 
 namespace ValsaNix.ViewModels.Adhoc.Edit
 {
@@ -72,7 +73,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 			// Vintage back ends work with stored views rather than ad-hoc reports, so the whole
 			// screen switches mode here. Only in StoredView mode is a StoredView created, which
 			// the description and write-access handlers rely on.
-			adhocReportType = remoteServer.BackEndVersion == SessionHandler.BackEndVersion.Vintage ? AdhocReportType.StoredView : AdhocReportType.Adhoc;
+			adhocReportType = remoteServer.BackEndVersion == VelreBex.Server.SessionHandler.BackEndVersion.V1 ? AdhocReportType.StoredView : AdhocReportType.Adhoc;
 
 			if (adhocReportType == AdhocReportType.StoredView)
 			{

@@ -317,13 +317,13 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             // the result carries the edited axis.
             switch (AxisType)
             {
-                case AxisType.COLUMN:
+                case AxisType.Column:
                     View.Rows.SwitchSkip(true);
                     break;
-                case AxisType.ROW:
+                case AxisType.Row:
                     View.Columns.SwitchSkip(true);
                     break;
-                case AxisType.HEADER:
+                case AxisType.Header:
                     View.Columns.SwitchSkip(true);
                     View.Columns.SwitchSkip(true);
                     break;
@@ -711,7 +711,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 this.Log().Debug($"Rule function: {rule.Function}");
             }
 
-            if (axisType == AxisType.HEADER)
+            if (axisType == AxisType.Header)
             {
                 this.Log().Debug("Element: " + subsetDef.GetBasicFirstElement(view.PathMode));
                 this.Log().Debug($"Default dimension: {subsetDef.DefaultDimension}");
@@ -725,7 +725,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             // neither.
             view.RestrictToAxis(axisType);
 
-            if (axisType != AxisType.HEADER)
+            if (axisType != AxisType.Header)
             {
                 // Zero suppression is turned off for row and column subsets, and each subset on
                 // that axis is limited, before the expansion.
@@ -745,11 +745,11 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             if (subsetDef.HasStoredFilter() && subsetDef.StoredFilterInherited())
             {
                 subsetDef.SortingAsis = null;
-                subsetDef.Sorting = ViewCommon.SortingFilter(view.PathMode, SortingFilterType.SORT_ASIS);
+                subsetDef.Sorting = ViewCommon.SortingFilter(view.PathMode, SortingFilterType.StoredSubsetAsis);
             }
             else
             {
-                subsetDef.Sorting = ViewCommon.SortingFilter(view.PathMode, SortingFilterType.LABEL_ASC);
+                subsetDef.Sorting = ViewCommon.SortingFilter(view.PathMode, SortingFilterType.SortAscending);
             }
         }
 
@@ -826,7 +826,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 subsetDef.ExpandElements(expandStructurals, // list containing the element names
                                          selectedElements,
                                          view.PathMode,
-                                         rootLevel: GetRootLevel(view)); // remaining elements are not expanded
+                                         level: GetRootLevel(view)); // remaining elements are not expanded
             }
         }
 
@@ -871,7 +871,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                     }
 
                     int header_root = GetRootLevel(view);
-                    subsetDef.ExpandElements(expandStructurals, view.PathMode, rootLevel: header_root);
+                    subsetDef.ExpandElements(expandStructurals, view.PathMode, level: header_root);
                 }
                 else
                 {
@@ -888,7 +888,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                         string basicFirstElement = subsetDef.GetBasicFirstElement(View.PathMode);
                         elementsToExpand.Add(basicFirstElement);
                         int header_root = GetRootLevel(view);
-                        subsetDef.ExpandElements(elementsToExpand, view.PathMode, rootLevel: header_root);
+                        subsetDef.ExpandElements(elementsToExpand, view.PathMode, level: header_root);
                     }
                     else if (!subsetDef.DefaultDimension && subsetDef.CountStructurals() > 0)
                     {
@@ -911,7 +911,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 }
                 else
                 {
-                    subsetDef.ExpandElements(new HashSet<string>(rule.GetElements()), view.PathMode, rootLevel: GetRootLevel(view));
+                    subsetDef.ExpandElements(new HashSet<string>(rule.GetElements()), view.PathMode, level: GetRootLevel(view));
                 }
             }
         }

@@ -21,6 +21,7 @@ using Xamarin.Forms;
 using VelreBex.Resource;
 using VelreBex.Server.SessionHandler;
 using VelreBex.Server.User;
+using StoredView = VelreBex.UnifiedView.Model.StoredView;
 
 namespace ValsaNix.ViewModels.Adhoc.Edit
 {
@@ -244,7 +245,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 					await DismissTheView();
 					// This runs after the dialog is dismissed. Only the cache servers are
 					// reloaded, and a failure here still reaches the catch below.
-					if(editViewModel.RemoteServer.BackEndVersion == BackEndVersion.Bedrock)
+					if(editViewModel.RemoteServer.BackEndVersion == BackEndVersion.V2)
 					{
 						var retrieveStoredViewRequest = new RetrieveStoredView
 						{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text;
-using VelreBex.UnifiedView.Rest.Model.Request;
 using VelreBex.UnifiedView;
 using VelreBex.UnifiedView.Model;
 using VelreBex.UnifiedView.Request;
@@ -11,7 +10,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using VelreBex.Server;
 using VelreBex.Server.User;
-using VelreBex.UnifiedView.Rest.Model.Response;
 using VelreBex.Request;
 using System.IO.IsolatedStorage;
 using Splat;
@@ -28,7 +26,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
         private string selectedStoredView;
         private string selectedColumn;
         private string selectedRow;
-        private UnifiedView.UnifiedView currentView;
+        private UnifiedView currentView;
         private IList<string> databases;
         private IList<Cube> cubes;
         private IList<Dimension> dimensionList;
@@ -44,7 +42,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             InitializeDetails();
         }
 
-        public EditViewModel(UnifiedView.UnifiedView unifiedView, IRemoteServer remoteServer)
+        public EditViewModel(UnifiedView unifiedView, IRemoteServer remoteServer)
         {
             var view = unifiedView;
             RemoteServer = remoteServer;
@@ -136,7 +134,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             }
         }
 
-        public void SetView(UnifiedView.UnifiedView view)
+        public void SetView(UnifiedView view)
         {
             // The copy keeps the source Guid, which is what matches the view to its stored view in
             // UpdateStoredView and the view_storedView observer.
@@ -201,7 +199,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
         public async Task UpdateStoredView()
         {
             var viewDetail = Details[Detail.Identifier.View];
-            if (viewDetail.Value is UnifiedView.UnifiedView view)
+            if (viewDetail.Value is UnifiedView view)
             {
                 var storedViewsDetail = Details[Detail.Identifier.StoredViews];
                 if (storedViewsDetail.Value is IList<StoredView> storedViewsList)
@@ -324,7 +322,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                {
                    if (latest.State == State.Finished
                        && Details.ContainsKey(Detail.Identifier.View)
-                       && Details[Detail.Identifier.View].Value is UnifiedView.UnifiedView view
+                       && Details[Detail.Identifier.View].Value is UnifiedView view
                        && Details[Detail.Identifier.StoredViews].Value is IList<StoredView> storedViewsList)
                    {
                        var storedView = storedViewsList.FirstOrDefault(strdView => strdView.Guid.Equals(view.Guid));
@@ -364,7 +362,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
               {
                   var dimensionSet = latest.State == State.Finished ? latest.Value as DimensionSet : null;
 
-                  var column = dimensionSet?.SubsetGroup[AxisType.COLUMN].FirstOrDefault();
+                  var column = dimensionSet?.SubsetGroup[AxisType.Column].FirstOrDefault();
                   if (column != null
                   && dimensionSet.DimensionDic[column.Id] is Dimension columnDim)
                   {
@@ -375,7 +373,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                       SelectedColumn = string.Empty;
                   }
 
-                  var row = dimensionSet?.SubsetGroup[AxisType.ROW].FirstOrDefault();
+                  var row = dimensionSet?.SubsetGroup[AxisType.Row].FirstOrDefault();
                   if (row != null
                   && dimensionSet.DimensionDic[row.Id] is Dimension rowDim)
                   {
@@ -391,7 +389,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             Add("view".GetHashCode(),
              Detail.Identifier.View, (old, latest) =>
              {
-                 if (latest.Value is UnifiedView.UnifiedView unifiedView)
+                 if (latest.Value is UnifiedView unifiedView)
                  {
                      View = unifiedView;
                  }
@@ -451,7 +449,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             }
         }
 
-        public UnifiedView.UnifiedView View
+        public UnifiedView View
         {
             get => currentView;
             private set
@@ -694,12 +692,12 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
         /// </summary>
         private DimensionSet LoadOriginalDimensions(IList<Dimension> dimensionsList)
         {
-            UnifiedView.UnifiedView view = null;
+            UnifiedView view = null;
             // initialCube is set only by the constructor that takes a view, so a model created
             // without a view always gets the default dimension set.
             if (initialCube != null && Details.ContainsKey(Detail.Identifier.View))
             {
-                view = Details[Detail.Identifier.View].Value as UnifiedView.UnifiedView;
+                view = Details[Detail.Identifier.View].Value as UnifiedView;
                 if (view != null)
                 {
                     var database = Details[Detail.Identifier.Database].Value as string;
@@ -725,7 +723,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
         /// Each dimension goes into the first of header, columns or rows whose subset has its id. A
         /// dimension on none of them gets a default header subset with the standard sorting.
         /// </summary>
-        private DimensionSet CreateDimensionSet(UnifiedView.UnifiedView view, IList<Dimension> dimensionsList)
+        private DimensionSet CreateDimensionSet(UnifiedView view, IList<Dimension> dimensionsList)
         {
             var dimensionSet = new DimensionSet();
             for (var i = 0; i < dimensionsList.Count; i++)
@@ -736,7 +734,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 var subset = view.Headers.GetSubset(id);
                 if (subset != null)
                 {
-                    dimensionSet.SubsetGroup[AxisType.HEADER].Add(subset);
+                    dimensionSet.SubsetGroup[AxisType.Header].Add(subset);
                     dimensionSet.SubsetDefs.Add(id, view.SubsetDefForId(id));
                     var rule = subset.Rule;
                     if (rule != null)
@@ -763,7 +761,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                     var columns = view.Columns.GetSubset(id);
                     if (columns != null)
                     {
-                        dimensionSet.SubsetGroup[AxisType.COLUMN].Add(columns);
+                        dimensionSet.SubsetGroup[AxisType.Column].Add(columns);
                         dimensionSet.SubsetDefs.Add(id, view.SubsetDefForId(id));
 
                         var subsetDef = view.SubsetDefForId(id);
@@ -788,7 +786,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                         var rows = view.Rows.GetSubset(id);
                         if (rows != null)
                         {                            
-                            dimensionSet.SubsetGroup[AxisType.ROW].Add(rows);
+                            dimensionSet.SubsetGroup[AxisType.Row].Add(rows);
                             dimensionSet.SubsetDefs.Add(id, view.SubsetDefForId(id));
 
                             var subsetDef = view.SubsetDefForId(id);
@@ -807,11 +805,11 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                         }
                         else
                         {
-                            var defaultSubset = new Subset(i.ToString(), false);
-                            dimensionSet.SubsetGroup[AxisType.HEADER].Add(defaultSubset);
+                            var defaultSubset = new Subset(i.ToString(), false, null);
+                            dimensionSet.SubsetGroup[AxisType.Header].Add(defaultSubset);
 
                             var subsetDef = new SubsetDef(i.ToString(), i, false);
-                            subsetDef.Sorting = ViewCommon.SortingFilter();
+                            subsetDef.Sorting = ViewCommon.SortingFilter(view.PathMode, SortingFilterType.HeaderSortingFilter);
                             dimensionSet.SubsetDefs.Add(i.ToString(), subsetDef);
                         }
                     }
@@ -918,7 +916,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             Detail detail = new Detail(string.Empty, State.Loading);
             
             View = Details.ContainsKey(Detail.Identifier.View) 
-                   ? (Details[Detail.Identifier.View].Value as UnifiedView.UnifiedView) ?? CreateView()
+                   ? (Details[Detail.Identifier.View].Value as UnifiedView) ?? CreateView()
                    : CreateView();
             var view = View;
             if (view != null)
@@ -1010,7 +1008,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
         /// Returns null until both a database and a cube are selected, which leaves View null in
         /// UpdateContent.
         /// </summary>
-        private UnifiedView.UnifiedView CreateView()
+        private UnifiedView CreateView()
         {
             if (string.IsNullOrEmpty(Database) || Cube == null)
             {
@@ -1018,7 +1016,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             }
             else
             {
-                var unifiedView = new UnifiedView.UnifiedView();
+                var unifiedView = new UnifiedView();
                 unifiedView.Database = Database;
                 unifiedView.Cube = Cube.Name;
                 return unifiedView;

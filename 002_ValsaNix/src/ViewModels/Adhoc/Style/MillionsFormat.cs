@@ -14,5 +14,13 @@ namespace ValsaNix.ViewModels.Adhoc.Style
             else
                 return rawformat.Contains("M");
         }
+
+        /// <summary>
+        /// Shows the value in millions with up to two decimals, e.g. 1234567 gives "1.23M".
+        /// </summary>
+        public string GetFormattedString(double value)
+        {
+            return (value / 1000000).ToString("#,0.##") + "M";
+        }
     }
 }

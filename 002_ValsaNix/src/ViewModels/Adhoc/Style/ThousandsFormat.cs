@@ -14,5 +14,13 @@ namespace ValsaNix.ViewModels.Adhoc.Style
             else
                 return rawformat.Contains("K");
         }
+
+        /// <summary>
+        /// Shows the value in thousands with up to two decimals, e.g. 1234567 gives "1,234.57K".
+        /// </summary>
+        public string GetFormattedString(double value)
+        {
+            return (value / 1000).ToString("#,0.##") + "K";
+        }
     }
 }

@@ -1,5 +1,4 @@
 using ValsaNix.Navigation;
-using ValsaNix.Services.Abstractions;
 using ValsaNix.ViewModels.Adhoc.Edit;
 using ValsaNix.Views.AdHoc.Edit.Cells;
 using System.Threading.Tasks;

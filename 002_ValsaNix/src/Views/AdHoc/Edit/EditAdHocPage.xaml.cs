@@ -1,5 +1,4 @@
 using ValsaNix.Navigation;
-using ValsaNix.Services.Platform;
 using ValsaNix.ViewModels.Adhoc.Edit;
 using System;
 using System.Reactive.Disposables;

@@ -1,5 +1,4 @@
 using ValsaNix.Navigation;
-using ValsaNix.Services;
 using ValsaNix.ViewModels.Adhoc.Edit;
 using ValsaNix.ViewModels.Adhoc.Edit.Cells;
 using System.Threading.Tasks;

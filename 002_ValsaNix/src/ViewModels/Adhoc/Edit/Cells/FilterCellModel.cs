@@ -22,7 +22,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit.Cells
 			Element = element;
 			// The drill button shows for every drill state except Hidden. The flag is set once
 			// here and does not follow later changes to the element.
-			IsDrillButtonVisible = element.DrillState != AxisDrillState.Hidden;
+			IsDrillButtonVisible = element.DrillState != AxisDrillState.None;
 			// The name is copied once, so a later rename of the element does not reach this cell.
 			Name = element.Name;
 		}
