@@ -205,7 +205,7 @@ namespace ValsaNix
             Locator.CurrentMutable.RegisterConstant<IUrlSchemeHandler>(new UrlSchemeHandler());
             Locator.CurrentMutable.RegisterConstant<ISecureStorage>(new SecureStorageDevice());
             Locator.CurrentMutable.RegisterConstant<IThemeHandler>(new Models.ThemeHandler());
-            Locator.CurrentMutable.RegisterConstant<IFileSystem>(new FileSystem());
+            Locator.CurrentMutable.RegisterConstant<IFileSystem>(new System.IO.Abstractions.FileSystem());
             
             Locator.CurrentMutable.RegisterConstant<IFormatFinder>(new FormatFinder());
             // "Style" and "Format" are contract names that separate two implementations of the

@@ -202,7 +202,7 @@ namespace ValsaNix.ViewModels
 
                 TabViewModels.ForEach(vm => vm.Server = server);
                 // History is kept per user, keyed by the user identifier.
-                TabViewModels.ForEach(vm => vm.HistoryHandler.Initialize(server.User.Identifier.ToString()));
+                IEnumerableExtensions.ForEach(TabViewModels, vm => vm.HistoryHandler.Initialize(server.User.Identifier.ToString()));
 
                 List<ToolbarItem> menuItems = new List<ToolbarItem>{ settingsItem, logoutItem };
                 MenuItems = menuItems;
@@ -283,7 +283,7 @@ namespace ValsaNix.ViewModels
 
         private void ItemsChanged(object sender, ContentState<Group>.Update update)
         {
-            TabViewModels.ForEach(vm =>
+            IEnumerableExtensions.ForEach(TabViewModels, vm =>
             {
                 // The spinner reflects only user-started loads; background loads update items
                 // without it.

@@ -8,6 +8,7 @@ using VelreBex.Server;
 using VelreBex.Server.Session;
 using ValsaNix.Extensions;
 using ValsaNix.Models.Account;
+using ValsaNix.Models.Settings;
 using ValsaNix.Navigation;
 using ValsaNix.ViewModels.Account;
 using ValsaNix.ViewModels.Settings.GroupHierarchy;

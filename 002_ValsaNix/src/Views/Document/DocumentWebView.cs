@@ -37,7 +37,7 @@ namespace ValsaNix.Views.Document
                 if (Url != value)
                 {
                     SetValue(UrlProperty, value);
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(Url));
                 }
             }
         }
@@ -52,7 +52,7 @@ namespace ValsaNix.Views.Document
                 if (!string.Equals(MimeType, value, StringComparison.Ordinal))
                 {
                     SetValue(MimeTypeProperty, value);
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(MimeType));
                 }
             }
         }
@@ -66,7 +66,7 @@ namespace ValsaNix.Views.Document
                 if (!object.Equals(ReloadWebPage, value))
                 {
                     SetValue(ReloadWebPageProperty, value);
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(ReloadWebPage));
                 }
             }
         }
@@ -79,7 +79,7 @@ namespace ValsaNix.Views.Document
                 if (!object.Equals(DidNavigate, value))
                 {
                     SetValue(DidNavigateProperty, value);
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(DidNavigate));
                 }
             }
         }

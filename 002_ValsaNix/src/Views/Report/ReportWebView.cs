@@ -40,7 +40,7 @@ namespace ValsaNix.Views.Report
                 if (!string.Equals(reportURL, value, StringComparison.Ordinal))
                 {
                     reportURL = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(ReportURL));
                 }
             }
         }
@@ -54,7 +54,7 @@ namespace ValsaNix.Views.Report
                 if (!string.Equals(token, value, StringComparison.Ordinal))
                 {
                     token = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(Token));
                 }
             }
         }
@@ -85,7 +85,7 @@ namespace ValsaNix.Views.Report
                 if (!string.Equals(velvodorToken, value, StringComparison.Ordinal))
                 {
                     velvodorToken = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(VelvodorToken));
                 }
             }
         }
@@ -98,7 +98,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(NavigateToReportDocumentPage, value))
                 {
                     SetValue(NavigateToReportDocumentPageProperty, value);
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(NavigateToReportDocumentPage));
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(evaluateScriptAsync, value))
                 {
                     evaluateScriptAsync = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(EvaluateScriptAsync));
                 }
             }
         }
@@ -130,7 +130,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(zoomElement, value))
                 {
                     zoomElement = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(ZoomElement));
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(getPageTitle, value))
                 {
                     getPageTitle = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(GetPageTitle));
                 }
             }
         }
@@ -158,7 +158,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(loadReport, value))
                 {
                     loadReport = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(LoadReport));
                 }
             }
         }
@@ -172,7 +172,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(reloadWebPage, value))
                 {
                     reloadWebPage = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(ReloadWebPage));
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(webViewConfigurationFinished, value))
                 {
                     webViewConfigurationFinished = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(WebViewConfigurationFinished));
                 }
             }
         }
@@ -203,7 +203,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(startCheck, value))
                 {
                     startCheck = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(StartCheck));
                 }
             }
         }
@@ -217,7 +217,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(enableScrolling, value))
                 {
                     enableScrolling = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(EnableScrolling));
                 }
             }
         }
@@ -235,7 +235,7 @@ namespace ValsaNix.Views.Report
                 if (!object.Equals(cookies, value))
                 {
                     cookies = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(Cookies));
                 }
             }
         }
@@ -253,7 +253,7 @@ namespace ValsaNix.Views.Report
                 if (!string.Equals(PageTitle, value, StringComparison.Ordinal))
                 {
                     SetValue(PageTitleProperty, value);
-                    OnPropertyChanged();
+                    OnPropertyChanged(nameof(PageTitle));
                 }
             }
         }
