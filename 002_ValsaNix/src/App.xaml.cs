@@ -26,6 +26,7 @@ using ValsaNix.ViewModels.Adhoc.Edit;
 using ValsaNix.ViewModels.Adhoc.Style;
 using ValsaNix.ViewModels.Document;
 using ValsaNix.ViewModels.Items;
+using ValsaNix.ViewModels.LandingPage;
 using ValsaNix.ViewModels.Log;
 using ValsaNix.ViewModels.Login;
 using ValsaNix.ViewModels.Report;
@@ -200,6 +201,10 @@ namespace ValsaNix
             Locator.Current.GetService<INavigationService>().Register<ReportDocumentPage, ReportDocumentViewModel>();
             Locator.Current.GetService<INavigationService>().Register<ItemsPage, ItemsViewModel>();
             Locator.Current.GetService<INavigationService>().Register<Shell.SplitViewPage, SplitViewModel>();
+            Locator.Current.GetService<INavigationService>().Register<StartupView, StartupViewModel>();
+            Locator.Current.GetService<INavigationService>().Register<LoginPage, LoginViewModel>();
+            Locator.Current.GetService<INavigationService>().Register<Views.LandingPage.LandingPageView, LandingPageViewModel>();
+            Locator.Current.GetService<INavigationService>().Register<AccountListView, AccountListViewModel>();
             Locator.CurrentMutable.RegisterConstant<ICacheItemHandler>(new DocumentCacheHandler());
             Locator.CurrentMutable.RegisterConstant<IXamarinFormsDevice>(new FormsDeviceWrapper());
             Locator.CurrentMutable.RegisterConstant<IUrlSchemeHandler>(new UrlSchemeHandler());

@@ -98,6 +98,10 @@ namespace Tests.App
             Assert.NotNull(Shown(inShell, shell.CurrentItem.CurrentItem.Navigation));
             await service.NavigateBackFrom(inShell);
             Assert.Null(Shown(inShell, shell.CurrentItem.CurrentItem.Navigation));
+            await service.NavigateTo(modal);
+            Assert.Single(shell.Navigation.ModalStack);
+            await service.NavigateBackFrom(modal);
+            Assert.Empty(shell.Navigation.ModalStack);
 
             await Assert.ThrowsAsync<InvalidOperationException>(() => service.NavigateTo(new UnregisteredModel()));
         }

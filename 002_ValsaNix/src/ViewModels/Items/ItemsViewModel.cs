@@ -332,7 +332,7 @@ namespace ValsaNix.ViewModels.Items
             if (pushedViewModel != null)
             {
                     // The parent's wrapped entries are matched by the pushed group's ItemId.
-                    Group group = wrapped.FirstOrDefault(i => i.Id == pushedGroup.ItemId) as Group;
+                    Group group = wrapped.FirstOrDefault(i => i.Id == pushedGroup.ItemId)?.BaseItem as Group;
                 if (group != null)
                 {
                     pushedViewModel.Filter = Filter;
