@@ -519,9 +519,13 @@ namespace Stubs.Server
                 ["ItemId"] = id,
                 ["Name"] = item.Name,
                 ["ItemType"] = item.Type,
-                ["ParentGroupId"] = item.Parent == null ? this.data.RootId : this.ItemId(item.Parent),
-                ["Timestamp"] = item.Timestamp
+                ["ParentGroupId"] = item.Parent == null ? this.data.RootId : this.ItemId(item.Parent)
             };
+            // Only a saved item carries the time of its last change.
+            if (item.Timestamp.HasValue)
+            {
+                json["Timestamp"] = item.Timestamp;
+            }
             if (item.Type == "group")
             {
                 var children = allowed == null ? item.Elements : this.Filter(item.Elements, allowed);
@@ -647,7 +651,7 @@ namespace Stubs.Server
             item.View = view;
             item.IsFavorite = (bool?)Node(body, "IsFavorite") ?? item.IsFavorite;
             item.Tags = Node(body, "Tags")?.AsArray().Select(t => (string)t).ToList() ?? item.Tags;
-            item.Timestamp = (long?)Node(body, "TimeStamp") ?? item.Timestamp;
+            item.Timestamp = (long?)Node(body, "TimeStamp") ?? DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             return new JsonObject { ["ItemId"] = this.ItemId(item), ["TimeStamp"] = item.Timestamp };
         }
 

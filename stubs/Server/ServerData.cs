@@ -31,7 +31,7 @@ namespace Stubs.Server
         public string Name { get; set; }
         public List<string> Tags { get; set; } = new List<string>();
         public bool IsFavorite { get; set; }
-        public long Timestamp { get; set; }
+        public long? Timestamp { get; set; }
         public Item Parent { get; set; }
         public List<Item> Elements { get; set; }
         public string View { get; set; }
