@@ -56,9 +56,24 @@ namespace Stubs.Server
         public ServerData Data => this.data;
 
         /// <summary>
-        /// While false, every connection is dropped without an answer, as by a server that is gone.
+        /// While false, the server's port is closed, as by a server that is gone; sessions stay.
         /// </summary>
-        public bool Answering { get; set; } = true;
+        public bool Answering
+        {
+            get => this.listener != null;
+            set
+            {
+                if (value && this.listener == null)
+                {
+                    this.listener = this.Listen(this.Port, this.Handle);
+                }
+                else if (!value && this.listener != null)
+                {
+                    this.listener.Close();
+                    this.listener = null;
+                }
+            }
+        }
 
         /// <summary>
         /// Starts listening; port 0 picks a free port.
@@ -130,11 +145,6 @@ namespace Stubs.Server
 
         private async Task Answer(HttpListenerContext context, Func<HttpListenerContext, Task> handler)
         {
-            if (!this.Answering)
-            {
-                context.Response.Abort();
-                return;
-            }
             try
             {
                 await handler(context).ConfigureAwait(false);
