@@ -20,7 +20,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit.Cells
 		{
 			// A null element throws on the next line.
 			Element = element;
-			// The drill button shows for every drill state except Hidden. The flag is set once
+			// The drill button shows for every drill state except None. The flag is set once
 			// here and does not follow later changes to the element.
 			IsDrillButtonVisible = element.DrillState != AxisDrillState.None;
 			// The name is copied once, so a later rename of the element does not reach this cell.
