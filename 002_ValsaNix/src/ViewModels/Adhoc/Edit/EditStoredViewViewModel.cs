@@ -90,7 +90,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 
 			// Bind Commands
 			CancelCommand = new Command(async () => await Cancel());
-			SaveCommand = new Command(async () => await Save());
+			SaveCommand = new Command(async () => await Save(), () => IsSaveEnable);
 		}
 
 		/// <summary>
@@ -107,6 +107,14 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 		/// This value signals if the save button should be visible or not.
 		/// </summary>
 		public bool IsSaveEnable { get; private set; } = false;
+
+		/// <summary>
+		/// Called by Fody when IsSaveEnable changes; the save button follows the command's CanExecute.
+		/// </summary>
+		private void OnIsSaveEnableChanged()
+		{
+			(SaveCommand as Command)?.ChangeCanExecute();
+		}
 
 		/// <summary>
 		/// Gets or sets the cancel command for the cancel button in the navigation bar.
