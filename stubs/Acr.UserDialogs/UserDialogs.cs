@@ -35,6 +35,11 @@ namespace Acr.UserDialogs
         public static IUserDialogs Instance { get; } = new ResponderUserDialogs();
 
         /// <summary>
+        /// The activity given to <see cref="Init"/>, over which dialogs would show; null before.
+        /// </summary>
+        public static Android.App.Activity Activity { get; private set; }
+
+        /// <summary>
         /// Is shown each alert; the alert is closed when the task completes.
         /// </summary>
         public static Func<AlertConfig, Task> AlertResponder { get; set; }
@@ -53,6 +58,11 @@ namespace Acr.UserDialogs
         /// Picks one option of each action sheet; null or the cancel option cancels.
         /// </summary>
         public static Func<ActionSheetConfig, Task<ActionSheetOption>> ActionSheetResponder { get; set; }
+
+        public static void Init(Android.App.Activity activity)
+        {
+            Activity = activity;
+        }
 
         private class ResponderUserDialogs : IUserDialogs
         {

@@ -75,6 +75,16 @@ namespace Plugin.Fingerprint
         /// </summary>
         public static Func<string, FingerprintAuthenticationResultStatus> Authenticator { get; set; }
 
+        /// <summary>
+        /// Finds the activity the sensor's prompt would show over; null until set.
+        /// </summary>
+        public static Func<Android.App.Activity> CurrentActivityResolver { get; private set; }
+
+        public static void SetCurrentActivityResolver(Func<Android.App.Activity> resolver)
+        {
+            CurrentActivityResolver = resolver;
+        }
+
         private class FingerprintDevice : IFingerprint
         {
             public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication)

@@ -7,7 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using ValsaNix.Models;
-using ValsaNix.ViewModels.AccountPicker;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform;
 using Xamarin.Forms.Platform.Android;

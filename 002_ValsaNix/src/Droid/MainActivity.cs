@@ -136,14 +136,14 @@ namespace ValsaNix.Droid
             base.OnResume();
             // OnResume and OnPause keep this flag in step with foreground state; it is true from
             // the pause until the next resume.
-            VelreBex.IsInBackground = false;
+            VelreBex.VelreBex.IsInBackground = false;
             this.Log().Info("IsInBackground: false");
         }
 
         protected override void OnPause()
         {
             base.OnPause();
-            VelreBex.IsInBackground = true;
+            VelreBex.VelreBex.IsInBackground = true;
             this.Log().Info("IsInBackground: true");
         }
 

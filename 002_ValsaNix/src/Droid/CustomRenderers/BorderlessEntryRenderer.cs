@@ -3,7 +3,7 @@ using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
 using ValsaNix.Views;
-using ValsaNix.Views.Filter;
+using ValsaNix.Views.Account;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;

@@ -4,16 +4,11 @@ namespace ValsaNix.Droid.CustomRenderers
     using System.Reactive.Linq;
     using System.Reactive.Subjects;
     using Android.Content;
-    using Android.Net.Http;
     using Android.Runtime;
     using Android.Webkit;
     using VelreBex;
-    using VelreBex.Communication.Exceptions;
-    using VelreBex.Model.Account;
-    using ValsaNix.CustomRenderers;
     using ValsaNix.Droid.CustomRenderers.Helpers;
     using ValsaNix.Droid.Implementation;
-    using ValsaNix.Repositories;
     using Plugin.CurrentActivity;
     using Splat;
     using Xamarin.Forms;

@@ -18,7 +18,7 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
             // Data is what notifies the table to relayout.
             if (e.PropertyName == nameof(GridView.Source) && Control.Adapter is GridAdapter adapter)
             {
-                var sizes = Element.UpdateSizes(Element.Source, new CellSizeHandler(Context));
+                (System.Collections.Generic.IList<double> Width, System.Collections.Generic.IList<double> Height) sizes = Element.UpdateSizes(Element.Source, new CellSizeHandler(Context));
                 adapter.Decorations = Element.CreateDecorations();
                 adapter.ColumnWidths = sizes.Width;
                 adapter.RowHeights = sizes.Height;

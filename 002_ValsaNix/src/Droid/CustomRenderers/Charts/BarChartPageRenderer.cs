@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Views;
-using ValsaNix.CustomRenderers.Charts;
 using ValsaNix.ViewModels.Adhoc.Charts;
 using ValsaNix.ViewModels.Adhoc.Charts.ChartData;
 using ValsaNix.Views.AdHoc.Charts;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Java.Lang;
-using ValsaNix.CustomRenderers.Charts;
 using MikePhil.Charting.Data;
 using MikePhil.Charting.Formatter;
 using Xamarin.Forms.Platform.Android;

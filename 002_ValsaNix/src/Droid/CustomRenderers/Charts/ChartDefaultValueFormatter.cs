@@ -1,5 +1,4 @@
 using System;
-using ValsaNix.CustomRenderers.Charts;
 using MikePhil.Charting.Components;
 using MikePhil.Charting.Data;
 using MikePhil.Charting.Formatter;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Android.Content;
-using ValsaNix.CustomRenderers.Charts;
 using ValsaNix.ViewModels.Adhoc.Charts;
 using ValsaNix.ViewModels.Adhoc.Charts.ChartData;
 using ValsaNix.Views.AdHoc.Charts;

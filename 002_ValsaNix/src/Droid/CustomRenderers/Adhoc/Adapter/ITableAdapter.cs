@@ -38,7 +38,7 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc.Adapter
 
         bool IsViewFixed(IndexPath indexPath);
 
-        View GetView(int row, int column, View convertView, ViewGroup parent);
+        global::Android.Views.View GetView(int row, int column, global::Android.Views.View convertView, ViewGroup parent);
 
         void RegisterDataSetObserver(DataSetObserver observer);
 
