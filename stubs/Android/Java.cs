@@ -1,4 +1,4 @@
-// Stand-in for Android (Mono.Android): the Java object model, Java.Lang, Java.IO and Android.Runtime.
+// Stand-in for Android (Mono.Android): the Java object model, Java.Lang, Java.IO, Java.Util and Android.Runtime.
 using System;
 using System.Threading;
 using Android.Runtime;
@@ -215,6 +215,40 @@ namespace Java.IO
         public override string ToString()
         {
             return this.Path;
+        }
+    }
+}
+
+namespace Java.Util
+{
+    /// <summary>
+    /// A language and country; the device's default is the culture this machine runs in.
+    /// </summary>
+    public sealed class Locale : Java.Lang.Object
+    {
+        private Locale(string language, string country)
+        {
+            this.Language = language;
+            this.Country = country;
+        }
+
+        public static Locale Default
+        {
+            get
+            {
+                var parts = System.Globalization.CultureInfo.CurrentUICulture.Name.Split('-');
+                var country = parts.Length > 1 && parts[parts.Length - 1].Length == 2 ? parts[parts.Length - 1] : string.Empty;
+                return new Locale(parts[0], country);
+            }
+        }
+
+        public string Language { get; }
+
+        public string Country { get; }
+
+        public override string ToString()
+        {
+            return this.Country.Length == 0 ? this.Language : this.Language + "_" + this.Country;
         }
     }
 }

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(ValsaNix.Droid.DeviceOrientationHandler))]
 namespace ValsaNix.Droid
 {
     using System;

@@ -4,6 +4,7 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ValsaNix.Views.Account.TableViewWithColoredSections), typeof(ValsaNix.Droid.TableViewWithColoredSectionsRenderer))]
 namespace ValsaNix.Droid
 {
     public class TableViewWithColoredSectionsRenderer : Xamarin.Forms.Platform.Android.TableViewRenderer

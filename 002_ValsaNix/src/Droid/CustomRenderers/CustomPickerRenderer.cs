@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ValsaNix.Views.Navigation.Items.Controls.CustomPicker), typeof(ValsaNix.Droid.CustomRenderers.CustomPickerRenderer))]
 namespace ValsaNix.Droid.CustomRenderers
 {
     using Android.Content;

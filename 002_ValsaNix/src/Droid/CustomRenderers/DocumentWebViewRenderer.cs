@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ValsaNix.Views.Document.DocumentWebView), typeof(ValsaNix.Droid.CustomRenderers.DocumentWebViewRenderer))]
 namespace ValsaNix.Droid.CustomRenderers
 {
     using System;

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ValsaNix.Views.Login.SamlWebView), typeof(ValsaNix.Droid.CustomRenderers.SamlWebViewRenderer))]
 namespace ValsaNix.Droid.CustomRenderers
 {
     using System.Reactive;

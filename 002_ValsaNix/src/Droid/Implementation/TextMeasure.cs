@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(ValsaNix.Droid.Implementation.TextMeasure))]
 namespace ValsaNix.Droid.Implementation
 {
     using Android.App;

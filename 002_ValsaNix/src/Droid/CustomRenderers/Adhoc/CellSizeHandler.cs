@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Size = Xamarin.Forms.Size;
 
+[assembly: Dependency(typeof(ValsaNix.Droid.CustomRenderers.Adhoc.CellSizeHandler))]
 namespace ValsaNix.Droid.CustomRenderers.Adhoc
 {
     /// <summary>
@@ -15,7 +16,10 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
         private readonly Context context;
         private readonly Dictionary<System.Type, IVisualElementRenderer> renderes = new Dictionary<System.Type, IVisualElementRenderer>();
 
-        public CellSizeHandler() { context = null; }
+        /// <summary>
+        /// Measures in the current activity, as DependencyService creates it.
+        /// </summary>
+        public CellSizeHandler() : this(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity) { }
 
         public CellSizeHandler(Context context)
         {

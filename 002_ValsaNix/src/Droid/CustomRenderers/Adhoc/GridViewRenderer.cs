@@ -6,6 +6,7 @@ using ValsaNix.Views.AdHoc;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(GridView), typeof(ValsaNix.Droid.CustomRenderers.Adhoc.GridViewRenderer))]
 namespace ValsaNix.Droid.CustomRenderers.Adhoc
 {
     public class GridViewRenderer : ViewRenderer<GridView, TableFixHeaders>

@@ -12,6 +12,8 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(BarChartPage), typeof(ValsaNix.Droid.CustomRenderers.Charts.BarChartPageRenderer))]
+[assembly: ExportRenderer(typeof(LineChartPage), typeof(ValsaNix.Droid.CustomRenderers.Charts.LineChartPageRenderer))]
 namespace ValsaNix.Droid.CustomRenderers.Charts
 {
     /// <summary>

@@ -7,6 +7,7 @@ using MikePhil.Charting.Charts;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(PieChartPage), typeof(ValsaNix.Droid.CustomRenderers.Charts.PieChartPageRenderer))]
 namespace ValsaNix.Droid.CustomRenderers.Charts
 {
     /// <summary>
