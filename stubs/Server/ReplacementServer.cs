@@ -418,12 +418,14 @@ namespace Stubs.Server
         }
 
         /// <summary>
-        /// The session of the token header, or of the X-JDX-Token or JDX_SID cookie; idle sessions
-        /// expire.
+        /// The session of the token header; without that header, of the X-JDX-Token or JDX_SID
+        /// cookie. A header naming a closed session is refused even when a cookie holds a newer
+        /// one (the cookie of a login still in progress). Idle sessions expire.
         /// </summary>
         private Session FindSession(HttpListenerRequest request)
         {
-            var candidates = new[] { request.Headers["X-JDX-Token"], request.Cookies["X-JDX-Token"]?.Value, request.Cookies["JDX_SID"]?.Value };
+            var header = request.Headers["X-JDX-Token"];
+            var candidates = string.IsNullOrEmpty(header) ? new[] { request.Cookies["X-JDX-Token"]?.Value, request.Cookies["JDX_SID"]?.Value } : new[] { header };
             foreach (var token in candidates.Where(t => !string.IsNullOrEmpty(t)))
             {
                 if (this.sessions.TryGetValue(token, out var session))
