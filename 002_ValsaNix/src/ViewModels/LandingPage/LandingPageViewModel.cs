@@ -25,7 +25,7 @@ namespace ValsaNix.ViewModels.LandingPage
         /// constructor.
         /// </summary>
         public const string DemoIdentifier = "04030201-0605-0807-0901-020304050607";
-        private const string DemoServerUrl = "https://demo.example";
+        private static string DemoServerUrl => Xamarin.Essentials.Preferences.Get("zalvonix.demo_server_url", "https://demo.example");
         private const string DemoUsername = "test";
 
         private string DemoPassword => "DEMO_PASSWORD_PLACEHOLDER";
