@@ -240,6 +240,13 @@ namespace Stubs.Launcher
                         picker.SelectedIndex = index >= 0 ? index : int.TryParse(value, out var number) && number > 0 && number <= items.Count ? number - 1 : throw new ArgumentException("no such item: " + value);
                     }, enabled: enabled);
                     return;
+                case Image image:
+                    if (summary != null && image.Source is FileImageSource file)
+                    {
+                        summary.Add("(" + file.File + ")");
+                    }
+
+                    return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
                     {
@@ -289,7 +296,7 @@ namespace Stubs.Launcher
                     return;
             }
 
-            if (element is View view && Tapper(view) != null && summary == null)
+            if (element is View view && Tapper(view) != null)
             {
                 var row = new List<string>();
                 var target = this.Add(depth, string.Empty, Tapper(view), enabled: enabled);
