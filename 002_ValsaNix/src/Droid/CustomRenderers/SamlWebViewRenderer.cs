@@ -1,19 +1,15 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ValsaNix.Views.Login.SamlWebView), typeof(ValsaNix.Droid.CustomRenderers.SamlWebViewRenderer))]
 namespace ValsaNix.Droid.CustomRenderers
 {
     using System.Reactive;
     using System.Reactive.Linq;
     using System.Reactive.Subjects;
     using Android.Content;
-    using Android.Net.Http;
     using Android.Runtime;
     using Android.Webkit;
     using VelreBex;
-    using VelreBex.Communication.Exceptions;
-    using VelreBex.Model.Account;
-    using ValsaNix.CustomRenderers;
     using ValsaNix.Droid.CustomRenderers.Helpers;
     using ValsaNix.Droid.Implementation;
-    using ValsaNix.Repositories;
     using Plugin.CurrentActivity;
     using Splat;
     using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Android.Content;
-using ValsaNix.CustomRenderers.Charts;
 using ValsaNix.ViewModels.Adhoc.Charts;
 using ValsaNix.ViewModels.Adhoc.Charts.ChartData;
 using ValsaNix.Views.AdHoc.Charts;
@@ -8,6 +7,7 @@ using MikePhil.Charting.Charts;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(PieChartPage), typeof(ValsaNix.Droid.CustomRenderers.Charts.PieChartPageRenderer))]
 namespace ValsaNix.Droid.CustomRenderers.Charts
 {
     /// <summary>
