@@ -88,6 +88,7 @@ namespace Stubs.Launcher
                 Show(Settle());
             }
 
+            Console.WriteLine(activity.IsFinishing ? "(the app has closed)" : "(quit)");
             activity.PerformPause();
             activity.PerformDestroy();
             Pump(TimeSpan.FromMilliseconds(200), () => false);

@@ -45,7 +45,6 @@ namespace Stubs.Launcher
             if (dialog != null)
             {
                 title.Append("dialog: ").Append(dialog.Title);
-                shownPage = top;
                 if (dialog.Message != null)
                 {
                     this.Add(0, dialog.Message);
@@ -95,7 +94,7 @@ namespace Stubs.Launcher
             }
 
             this.Targets = this.targets;
-            var lines = new StringBuilder().Append("== ").Append(title).Append(" (").Append(shownPage?.GetType().Name).AppendLine(") ==");
+            var lines = new StringBuilder().Append("== ").Append(title).Append(shownPage == null ? string.Empty : " (" + shownPage.GetType().Name + ")").AppendLine(" ==");
             for (var i = 0; i < this.targets.Count; i++)
             {
                 lines.Append(' ', this.targets[i].Depth * 2).Append('[').Append(i + 1).Append("] ").AppendLine(this.targets[i].Text);
