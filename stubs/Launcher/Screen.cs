@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using ValsaNix.Models.AdHoc;
 using ValsaNix.Views.AdHoc;
 using Xamarin.Forms;
@@ -277,7 +278,7 @@ namespace Stubs.Launcher
                         var texts = cells.Select(cell => string.Join(" ", this.Texts(this.Content(grid.DataTemplate, cell, grid)))).ToList();
                         this.Add(depth, "grid row: " + string.Join(" | ", texts), pick: value =>
                         {
-                            var index = texts.FindIndex(text => string.Equals(text, value, StringComparison.OrdinalIgnoreCase));
+                            var index = texts.FindIndex(text => string.Equals(Regex.Replace(text, @"^\(\w+\) ", string.Empty), value, StringComparison.OrdinalIgnoreCase));
                             grid.SelectedCommand?.Execute(cells[index >= 0 ? index : int.Parse(value) - 1]);
                         });
                     }
