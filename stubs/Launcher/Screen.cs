@@ -50,6 +50,7 @@ namespace Stubs.Launcher
                 {
                     this.Add(0, dialog.Message);
                 }
+
                 if (dialog.HasEntry)
                 {
                     this.Add(0, "entry: " + dialog.Text, type: text => dialog.Text = text);
