@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Runtime.CompilerServices;
-using Android.OS;
 using Plugin.DownloadManager.Abstractions;
 using Splat;
 using ValsaNix.Droid;
@@ -31,27 +29,13 @@ namespace Tests.Droid
         [Fact]
         public void StartShowsTheLandingPageWithTheServicesRegistered()
         {
-            var data = Directory.CreateTempSubdirectory();
-            System.Environment.SetEnvironmentVariable("VALSANIX_DATA", data.FullName);
-            var activity = new MainActivity();
-            try
+            using (var phone = new Phone())
             {
-                Looper.PrepareMainLooper();
-                Application.Current = null;
-                activity.PerformCreate(null);
-                activity.PerformResume();
-
-                Assert.True(Looper.MainLooper.RunUntil(() => activity.ShownPage is LandingPageView, TimeSpan.FromSeconds(20)));
-                Assert.NotNull(Platform.GetRenderer(activity.ShownPage));
+                Assert.True(phone.Until(() => phone.Shown is LandingPageView));
+                Assert.NotNull(Platform.GetRenderer(phone.Shown));
                 Assert.NotNull(Locator.Current.GetService<INavigationService>());
                 Assert.IsType<ValsaNix.Droid.Implementation.TextMeasure>(Locator.Current.GetService<ITextMeasure>());
                 Assert.IsType<ValsaNix.Droid.Implementation.ServiceDownloadManager>(Locator.Current.GetService<IDownloadManager>());
-            }
-            finally
-            {
-                activity.PerformDestroy();
-                System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
-                data.Delete(true);
             }
         }
     }

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using Android.OS;
+using Stubs.Server;
+using ValsaNix.Droid;
+using Xamarin.Forms;
+
+namespace Tests.Droid
+{
+    /// <summary>
+    /// The program as Android starts it on the stand-in: MainActivity created and resumed over a fresh data
+    /// folder, with the demo account pointed at a replacement server on a free local port, as the launcher does.
+    /// </summary>
+    internal sealed class Phone : IDisposable
+    {
+        private readonly DirectoryInfo data = Directory.CreateTempSubdirectory();
+
+        public Phone()
+        {
+            System.Environment.SetEnvironmentVariable("VALSANIX_DATA", this.data.FullName);
+            this.Server.Start();
+            Xamarin.Essentials.Preferences.Set("zalvonix.demo_server_url", this.Server.Url.ToString());
+            Looper.PrepareMainLooper();
+            this.Start();
+        }
+
+        public ReplacementServer Server { get; } = new ReplacementServer();
+
+        public MainActivity Activity { get; private set; }
+
+        public Page Shown => this.Activity.ShownPage;
+
+        /// <summary>
+        /// Pumps the main-thread queue until the condition holds; false after the timeout.
+        /// </summary>
+        public bool Until(Func<bool> condition, int seconds = 20)
+        {
+            return Looper.MainLooper.RunUntil(condition, TimeSpan.FromSeconds(seconds));
+        }
+
+        /// <summary>
+        /// Closes the program and starts it again over the same data folder.
+        /// </summary>
+        public void Restart()
+        {
+            this.Close();
+            this.Start();
+        }
+
+        public void Dispose()
+        {
+            this.Close();
+            this.Server.Dispose();
+            System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
+            this.data.Delete(true);
+        }
+
+        private void Start()
+        {
+            Application.Current = null;
+            this.Activity = new MainActivity();
+            this.Activity.PerformCreate(null);
+            this.Activity.PerformResume();
+        }
+
+        private void Close()
+        {
+            this.Activity.PerformPause();
+            this.Activity.PerformDestroy();
+        }
+    }
+}
