@@ -117,6 +117,11 @@ namespace Android.Content
             return this.extras.TryGetValue(name, out var value) ? value as string : null;
         }
 
+        public Java.Lang.Object GetParcelableExtra(string name)
+        {
+            return this.extras.TryGetValue(name, out var value) ? value as Java.Lang.Object : null;
+        }
+
         public string[] GetStringArrayExtra(string name)
         {
             return this.extras.TryGetValue(name, out var value) ? value as string[] : null;

@@ -269,6 +269,14 @@ namespace Android.OS
     {
         private readonly Action<Message> handler;
 
+        /// <summary>
+        /// A handler of the current (main) looper without a callback: messages sent to it are dropped.
+        /// </summary>
+        public Handler()
+            : this(message => { })
+        {
+        }
+
         public Handler(Action<Message> handler)
         {
             this.handler = handler;
@@ -299,6 +307,9 @@ namespace Android.OS
         }
     }
 
+    /// <summary>
+    /// Results sent to it reach <see cref="OnReceiveResult"/>: on the main looper when it has a handler, else at once.
+    /// </summary>
     public class ResultReceiver : Java.Lang.Object, IParcelable
     {
         public ResultReceiver(Handler handler)
@@ -307,5 +318,20 @@ namespace Android.OS
         }
 
         public Handler Handler { get; }
+
+        public void Send(int resultCode, Bundle resultData)
+        {
+            if (this.Handler == null)
+            {
+                this.OnReceiveResult(resultCode, resultData);
+                return;
+            }
+
+            Looper.MainLooper.Post(() => this.OnReceiveResult(resultCode, resultData));
+        }
+
+        protected virtual void OnReceiveResult(int resultCode, Bundle resultData)
+        {
+        }
     }
 }

@@ -313,12 +313,18 @@ namespace Android.Webkit
 
     /// <summary>
     /// A browser view. Loads run on the main looper: the client may intercept the request, then the
-    /// page is fetched (http and https with the CookieManager's cookies, file URLs from disk), its
-    /// title taken from the page, and the client told of start, errors and finish. A response that
-    /// is an attachment or no text goes to the download listener instead.
+    /// page is fetched (http and https with the CookieManager's cookies, file URLs from disk, those
+    /// under android_asset from the app's assets), its title taken from the page, and the client told
+    /// of start, errors and finish. A response that is an attachment or no text goes to the download
+    /// listener instead.
     /// </summary>
     public class WebView : ViewGroup
     {
+        /// <summary>
+        /// The app's assets (the build's Assets folder beside the program) as file URLs name them.
+        /// </summary>
+        private const string AssetFolder = "/android_asset/";
+
         private static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = false });
 
         private WebViewClient client = new WebViewClient();
@@ -462,6 +468,7 @@ namespace Android.Webkit
             else if (content == null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 var path = System.Uri.UnescapeDataString(new System.Uri(url).AbsolutePath);
+                path = path.StartsWith(AssetFolder, StringComparison.Ordinal) ? Path.Combine(AppContext.BaseDirectory, "Assets", path.Substring(AssetFolder.Length)) : path;
                 content = File.Exists(path) ? File.ReadAllText(path) : null;
                 error = content == null ? new WebResourceError(ClientError.FileNotFound, "net::ERR_FILE_NOT_FOUND") : null;
             }

@@ -174,7 +174,8 @@ namespace ValsaNix.Droid
 
         private void RegisterDependencies()
         {
-            Locator.CurrentMutable.RegisterConstant(new ServiceDownloadManager(), typeof(IDownloadManager));
+            // A download's path name is the FilePath the session handler gives it (relative to the download folder).
+            Locator.CurrentMutable.RegisterConstant(new ServiceDownloadManager { PathNameForDownloadedFile = file => file.Headers["FilePath"] }, typeof(IDownloadManager));
             Locator.CurrentMutable.RegisterConstant(new LogSource(), typeof(ILogSource));
         }
 

@@ -33,12 +33,13 @@ namespace ValsaNix.Models
         public Theme NewTheme { get; private set; }
 
         /// <summary>
-        /// Stores the theme for the user's account and applies it; <see cref="ThemeUpdated"/> is raised when it differs
+        /// Stores the theme for the user's account (on the main thread, beside the other uses of the settings) and applies it;
+        /// <see cref="ThemeUpdated"/> is raised when it differs
         /// from the stored one.
         /// </summary>
         public async Task UpdateTheme(IUser user, Theme theme, ICacheHandler cacheHandler = null)
         {
-            var changed = await Locator.Current.GetService<IAccountSettingManager>().UpdateTheme(user.Identifier, theme);
+            var changed = await Device.InvokeOnMainThreadAsync(() => Locator.Current.GetService<IAccountSettingManager>().UpdateTheme(user.Identifier, theme));
             NewTheme = theme;
             currentTheme = theme;
             await Device.InvokeOnMainThreadAsync(() => Apply(theme));

@@ -43,8 +43,10 @@ namespace ValsaNix.Droid.CustomRenderers
 
         private void InitializeWebView()
         {
-            var webView = new Android.Webkit.WebView(this.context);
+            // The renderer's own view shows the documents; the viewer reads downloaded files from the app's folder.
+            var webView = this.Control;
 
+            webView.Settings.AllowFileAccess = true;
             webView.Settings.AllowUniversalAccessFromFileURLs = true;
 
             var layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
@@ -85,7 +87,7 @@ namespace ValsaNix.Droid.CustomRenderers
                     }
                     default:
                     {
-                        var file = new Java.IO.File(webView.Url.AbsoluteUri);
+                        var file = new Java.IO.File(webView.Url.LocalPath);
                         file.SetReadable(true);
                         var uri = Android.Net.Uri.FromFile(file);
                         var myIntent = new Intent(Intent.ActionView);

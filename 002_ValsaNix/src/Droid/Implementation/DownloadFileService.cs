@@ -8,6 +8,8 @@ namespace ValsaNix.Droid.Implementation
     using System.Threading.Tasks;
     using Android.App;
     using Android.Content;
+    using Android.OS;
+    using Plugin.DownloadManager.Abstractions;
     using VelreBex;
     using ValsaNix.Models;
     using Splat;
@@ -18,63 +20,47 @@ namespace ValsaNix.Droid.Implementation
             public DownloadFileService() : base("DownloadFileService"){
             }
 
+            /// <summary>
+            /// Downloads the file with the given headers (the session's token and cookies) and writes it to the path;
+            /// the receiver is told when it runs and when it is completed or failed.
+            /// </summary>
             protected override void OnHandleIntent(Intent intent)
             {
                 var url = intent.GetStringExtra("url");
-                var headers = intent.GetStringArrayExtra("headers");
+                var headers = intent.GetStringArrayExtra("headers") ?? new string[0];
                 var path = intent.GetStringExtra("path");
+                var receiver = intent.GetParcelableExtra("receiver") as ResultReceiver;
 
-                // create cookie container with cookies from the headers
-                CookieContainer cookieContainer = new CookieContainer();
-
-                foreach (var header in headers)
+                Report(receiver, DownloadFileStatus.RUNNING, 0, null);
+                try
                 {
-                    var keyValue = header.Split(':');
-                    if (keyValue.Length == 2)
+                    using var httpClient = new HttpClient(new HttpClientHandler { UseCookies = false });
+                    using var request = new HttpRequestMessage(HttpMethod.Get, url);
+                    foreach (var header in headers.Select(header => header.Split(new[] { ':' }, 2)).Where(keyValue => keyValue.Length == 2))
                     {
-                        if (keyValue[1].Contains(";"))
-                        {
-                            var values = keyValue[1].Split(';');
-                            foreach (var value in values)
-                            {
-                                try
-                                {
-                                    var k_v_Cookie = value.Split('=');
-                                    var key = WebUtility.UrlEncode(k_v_Cookie[0].Trim());
-                                    var cookieValue = WebUtility.UrlEncode(k_v_Cookie[1]);
-                                    cookieContainer.Add(new Uri(url), new Cookie(key, cookieValue));
-                                }
-                                catch (Exception) { }
-                            }
-                        }
-                        else
-                        {
-                            cookieContainer.Add(new Uri(url), new Cookie(keyValue[0], keyValue[1]));
-                        }
+                        request.Headers.TryAddWithoutValidation(header[0], header[1]);
                     }
+
+                    using var response = httpClient.SendAsync(request).Result.EnsureSuccessStatusCode();
+                    var content = response.Content.ReadAsByteArrayAsync().Result;
+                    System.IO.File.WriteAllBytes(path, content);
+                    Report(receiver, DownloadFileStatus.COMPLETED, content.Length, null);
                 }
-
-                HttpClientHandler clientHandler = new HttpClientHandler
+                catch (Exception exception)
                 {
-                    CookieContainer = cookieContainer
-                };
+                    this.Log().Warn(exception, "Download of " + url + " failed");
+                    Report(receiver, DownloadFileStatus.FAILED, 0, exception.Message);
+                }
+            }
 
-                Task.Run(async () =>
-                {
-                    try
-                    {
-                        using var httpClient = new HttpClient(clientHandler);
-
-                        var pdfStream = Task.Run(() => httpClient.GetStreamAsync(url)).Result;
-
-                        using var memoryStream = new System.IO.MemoryStream();
-                        await pdfStream.CopyToAsync(memoryStream);
-                        var byteArray = memoryStream.ToArray();
-                        System.IO.File.WriteAllBytes(path, memoryStream.ToArray());
-                    }
-                    catch (Exception) { }
-                });
-
+            private static void Report(ResultReceiver receiver, DownloadFileStatus status, float bytes, string details)
+            {
+                var data = new Bundle();
+                data.PutInt("status", (int)status);
+                data.PutFloat("totalBytesExpected", bytes);
+                data.PutFloat("totalBytesWritten", bytes);
+                data.PutString("statusDetails", details);
+                receiver?.Send((int)status, data);
             }
         }
 }

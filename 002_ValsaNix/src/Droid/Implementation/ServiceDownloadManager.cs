@@ -86,14 +86,14 @@ namespace ValsaNix.Droid.Implementation
                     }
 
                     var intent = new Intent(context, typeof(DownloadFileService));
-                    var resultReceiver = new ResultReceiver(new Handler(obj =>
+                    var resultReceiver = new StatusReceiver(new Handler(), data =>
                     {
                         if (file is DownloadFileImplementation downloadFileImplementation)
                         {
-                            downloadFileImplementation.Status = (DownloadFileStatus) obj.Data.GetInt("status");
-                            downloadFileImplementation.TotalBytesExpected = obj.Data.GetFloat("totalBytesExpected");
-                            downloadFileImplementation.TotalBytesWritten =  obj.Data.GetFloat("totalBytesWritten");
-                            downloadFileImplementation.StatusDetails = obj.Data.GetString("statusDetails");
+                            downloadFileImplementation.Status = (DownloadFileStatus) data.GetInt("status");
+                            downloadFileImplementation.TotalBytesExpected = data.GetFloat("totalBytesExpected");
+                            downloadFileImplementation.TotalBytesWritten =  data.GetFloat("totalBytesWritten");
+                            downloadFileImplementation.StatusDetails = data.GetString("statusDetails");
 
                             // Completed, failed and cancelled are final, so the file leaves the
                             // queue. Other statuses only update progress.
@@ -106,7 +106,7 @@ namespace ValsaNix.Droid.Implementation
                                     break;
                             }
                         }
-                    }));
+                    });
 
                     intent.PutExtra("receiver", resultReceiver);
                     intent.PutExtra("url", file.Url);
@@ -114,7 +114,8 @@ namespace ValsaNix.Droid.Implementation
                     intent.PutExtra("headers", file.Headers
                         .Select(header => header.Key + ":" + header.Value)
                         .ToArray());
-                    intent.PutExtra("path", PathNameForDownloadedFile(file));
+                    // The file's path name is relative to the app's download folder.
+                    intent.PutExtra("path", Locator.Current.GetService<VelreBex.Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(PathNameForDownloadedFile(file)));
 
                     context.StartService(intent);
                     
@@ -150,6 +151,24 @@ namespace ValsaNix.Droid.Implementation
             var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, file);
 
             CollectionChanged?.Invoke(Queue, args);
+        }
+
+        /// <summary>
+        /// Hands the data of each result the download service sends to the callback, on the handler's thread.
+        /// </summary>
+        private sealed class StatusReceiver : ResultReceiver
+        {
+            private readonly Action<Bundle> received;
+
+            public StatusReceiver(Handler handler, Action<Bundle> received) : base(handler)
+            {
+                this.received = received;
+            }
+
+            protected override void OnReceiveResult(int resultCode, Bundle resultData)
+            {
+                this.received(resultData);
+            }
         }
     }
 }

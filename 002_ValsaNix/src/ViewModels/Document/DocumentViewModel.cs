@@ -175,8 +175,9 @@ namespace ValsaNix.ViewModels.Document
 
         private void DownloadChanged(object sender, ContentState<DownloadResponse>.Update update)
         {
-            // Updates that carry no local file path leave Url unchanged.
-            if (update.New.Content?.FullPath != null)
+            // A download is shown once, when it has finished; updates that carry no local file path leave Url
+            // unchanged.
+            if (update.New.State == State.Finished && update.Old?.State != State.Finished && update.New.Content?.FullPath != null)
             {
                 var fullPath = update.New.Content.FullPath;
                 Url = new Uri(fullPath);
