@@ -372,7 +372,8 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>
-    /// Shows the chosen item, or the title while none is chosen.
+    /// Shows the chosen item, or the title while none is chosen; focused, it opens its list of items as a dialog,
+    /// answered by <see cref="ItemResponder"/> with the index chosen (below 0 for none).
     /// </summary>
     public class PickerRenderer : ViewRenderer<Picker, EditText>
     {
@@ -381,11 +382,19 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
+        public static Func<Picker, Task<int>> ItemResponder { get; set; }
+
         protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
         {
             base.OnElementChanged(e);
+            if (e.OldElement != null)
+            {
+                e.OldElement.FocusChangeRequested -= this.OpenDialog;
+            }
+
             if (e.NewElement != null)
             {
+                e.NewElement.FocusChangeRequested += this.OpenDialog;
                 if (this.Control == null)
                 {
                     this.SetNativeControl(new EditText(this.Context));
@@ -401,6 +410,20 @@ namespace Xamarin.Forms.Platform.Android
             if (e.PropertyName == Picker.SelectedIndexProperty.PropertyName || e.PropertyName == Picker.TitleProperty.PropertyName)
             {
                 this.UpdatePicker();
+            }
+        }
+
+        private async void OpenDialog(object sender, VisualElement.FocusRequestArgs args)
+        {
+            var picker = this.Element;
+            args.Result = args.Focus && ItemResponder != null;
+            if (args.Result)
+            {
+                var index = await ItemResponder(picker);
+                if (index >= 0 && index < picker.Items.Count)
+                {
+                    picker.SelectedIndex = index;
+                }
             }
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for Android (Mono.Android): Android.Webkit. A WebView loads pages over HTTP with the cookie
 // jar of CookieManager, takes its title from the page's <title> and raises the client callbacks on the
-// main looper; scripts go to a settable evaluator, as there is no JavaScript engine.
+// main looper; scripts go to a settable evaluator, at first the page's JavaScript interpreter.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -318,7 +318,7 @@ namespace Android.Webkit
     /// of start, errors and finish. A response that is an attachment or no text goes to the download
     /// listener instead.
     /// </summary>
-    public class WebView : ViewGroup
+    public partial class WebView : ViewGroup
     {
         /// <summary>
         /// The app's assets (the build's Assets folder beside the program) as file URLs name them.
@@ -337,9 +337,10 @@ namespace Android.Webkit
         }
 
         /// <summary>
-        /// Answers the scripts given to EvaluateJavascript with their JSON result; "null" when unset.
+        /// Answers the scripts given to EvaluateJavascript with their JSON result ("null" when unset); at first they
+        /// run in the page (<see cref="RunPageScript"/>).
         /// </summary>
-        public static Func<WebView, string, string> JavaScriptEvaluator { get; set; }
+        public static Func<WebView, string, string> JavaScriptEvaluator { get; set; } = RunPageScript;
 
         public WebSettings Settings { get; } = new WebSettings();
 
@@ -485,6 +486,7 @@ namespace Android.Webkit
             }
 
             this.PageContent = content ?? string.Empty;
+            this.RunPageScripts(url, this.PageContent);
             var title = Regex.Match(this.PageContent, "<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             this.Title = title.Success ? WebUtility.HtmlDecode(title.Groups[1].Value).Trim() : url;
             this.client.OnPageFinished(this, url);

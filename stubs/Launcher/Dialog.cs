@@ -1,5 +1,5 @@
-// Stand-in for the phone's dialogs: those of Acr.UserDialogs and Page.DisplayAlert,
-// DisplayActionSheet and DisplayPromptAsync open here and are answered by the console's commands.
+// Stand-in for the phone's dialogs: those of Acr.UserDialogs, Page.DisplayAlert,
+// DisplayActionSheet and DisplayPromptAsync and a focused picker's list open here and are answered by the console's commands.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -59,6 +59,7 @@ namespace Stubs.Launcher
                 var chosen = (await Ask(null, null, names)).Button;
                 return chosen < config.Options.Count ? config.Options[chosen] : config.Cancel;
             };
+            Xamarin.Forms.Platform.Android.PickerRenderer.ItemResponder = async picker => (await Ask(picker.Title, null, picker.Items.Concat(new[] { "Cancel" }).ToArray())).Button;
             MessagingCenter.Subscribe<Page, AlertArguments>(owner, Page.AlertSignalName, async (page, arguments) =>
             {
                 var buttons = arguments.Accept == null ? new[] { arguments.Cancel } : new[] { arguments.Accept, arguments.Cancel };

@@ -256,7 +256,13 @@ namespace Stubs.Launcher
 
                     return;
                 case WebView web:
-                    this.Add(depth, "web page: " + ((web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.BaseUrl ?? "(html)"));
+                    var shown = (Xamarin.Forms.Platform.Android.Platform.GetRenderer(web) as Xamarin.Forms.Platform.Android.WebViewRenderer)?.Control;
+                    this.Add(depth, "web page: " + (shown?.Url == null ? (web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.BaseUrl ?? "(html)" : shown.Title + " · " + shown.Url));
+                    if (!string.IsNullOrEmpty(shown?.Text))
+                    {
+                        this.Add(depth + 1, shown.Text.Length > 160 ? shown.Text.Substring(0, 160) + "…" : shown.Text);
+                    }
+
                     return;
                 case ListView list:
                     this.ListRows(list, depth);

@@ -213,6 +213,11 @@ namespace Stubs.Server
             public DateTime LastUse { get; set; }
             public string FileGroup { get; set; }
             public string FileHierarchy { get; set; }
+
+            /// <summary>
+            /// The reports opened in the session's report pages, oldest first: the page's active reports.
+            /// </summary>
+            public List<Item> Actives { get; } = new List<Item>();
         }
 
         private async Task Api(HttpListenerContext context)
@@ -778,7 +783,8 @@ namespace Stubs.Server
             switch (method)
             {
                 case "getReferenceNode":
-                    var report = this.FindItem(string.Join("-", arguments));
+                    // By the report's item id, or by the reference an active report's node gives.
+                    var report = this.FindItem(string.Join("-", arguments)) ?? this.data.AllItems(this.data.Items).FirstOrDefault(i => i.Reference == string.Join("-", arguments));
                     if (report?.Reference == null)
                     {
                         throw new ApiError("node not found");
@@ -922,14 +928,7 @@ namespace Stubs.Server
             var reference = report.Reference.Split('-');
             var file = this.File(reference[0], reference[1], reference[2]);
             var title = (string)file?["Title"] ?? report.Name;
-            var node = new JsonObject
-            {
-                ["group"] = reference[0],
-                ["hierarchy"] = reference[1],
-                ["node"] = reference[2],
-                ["name"] = title,
-                ["path"] = "/" + (string)this.FileGroup(reference[0])?["Name"] + "/" + (string)this.FileHierarchy(reference[0], reference[1])?["Name"] + "/" + (string)file?["Name"]
-            };
+            var node = this.ReportNode(report);
             if (frame)
             {
                 var script = "var Zalvonix = { wss: { book: { isLoadInProgress: function () { return false; } }, "
@@ -941,9 +940,34 @@ namespace Stubs.Server
                     + WebUtility.HtmlEncode((string)file?["Text"] ?? string.Empty) + "</p><p id=\"path\">" + WebUtility.HtmlEncode((string)node["path"]) + "</p>");
                 return;
             }
-            var store = "var Ext = { getStore: function (name) { return { data: { items: [ { raw: { referrer: " + node.ToJsonString() + " } } ] } }; } };";
+            List<Item> actives;
+            lock (this.sync)
+            {
+                session.Actives.Remove(report);
+                session.Actives.Add(report);
+                actives = session.Actives.ToList();
+            }
+            var items = new JsonArray(actives.Select(active => (JsonNode)new JsonObject { ["raw"] = new JsonObject { ["referrer"] = this.ReportNode(active) } }).ToArray());
+            var store = "var Ext = { getStore: function (name) { return { data: { items: " + items.ToJsonString() + " } }; } };";
             Page(context, 200, "Zalvonix Web", "<script>" + store + "</script><iframe id=\"WSSIFrame\" src=\"/ui/report/frame?id="
                 + Uri.EscapeDataString(this.ItemId(report)) + "\" style=\"width:100%;height:100%;border:0\"></iframe>");
+        }
+
+        /// <summary>
+        /// The node of a report's file as the report page's store gives it.
+        /// </summary>
+        private JsonObject ReportNode(Item report)
+        {
+            var reference = report.Reference.Split('-');
+            var file = this.File(reference[0], reference[1], reference[2]);
+            return new JsonObject
+            {
+                ["group"] = reference[0],
+                ["hierarchy"] = reference[1],
+                ["node"] = reference[2],
+                ["name"] = (string)file?["Title"] ?? report.Name,
+                ["path"] = "/" + (string)this.FileGroup(reference[0])?["Name"] + "/" + (string)this.FileHierarchy(reference[0], reference[1])?["Name"] + "/" + (string)file?["Name"]
+            };
         }
 
         // ------------------------------------------------------------------ SAML identity provider
