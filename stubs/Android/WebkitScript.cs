@@ -1,6 +1,7 @@
 // Stand-in for Android (Mono.Android): the JavaScript of a WebView's page. The page's inline scripts, and those of
 // its frames, run in a JavaScript interpreter (Jint) over a small document: the elements that have an id (their
-// text and attributes), window.frames and location.reload. Frames share the page's global object.
+// text and attributes), window.frames and location.reload. Frames share the page's global object. The page's
+// text and links are given for the screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +22,16 @@ namespace Android.Webkit
         private static readonly Regex AttributePattern = new Regex("([\\w-]+)=\"([^\"]*)\"");
 
         private Engine engine;
+        private static readonly Regex LinkPattern = new Regex("<a\\b[^>]*\\bhref=\"([^\"]+)\"[^>]*>(.*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
         private List<string> pages = new List<string>();
+        private List<string> pageUrls = new List<string>();
+
+        /// <summary>
+        /// The links of the page and its frames: their text and the address they lead to.
+        /// </summary>
+        public IList<KeyValuePair<string, string>> Links => this.pages.SelectMany((page, index) => LinkPattern.Matches(page).Cast<Match>().Select(link =>
+            new KeyValuePair<string, string>(WebUtility.HtmlDecode(Regex.Replace(link.Groups[2].Value, "<[^>]*>", string.Empty)).Trim(), new System.Uri(new System.Uri(this.pageUrls[index]), WebUtility.HtmlDecode(link.Groups[1].Value)).AbsoluteUri))).ToList();
         private Dictionary<string, Element> elements = new Dictionary<string, Element>();
 
         /// <summary>
@@ -57,6 +67,7 @@ namespace Android.Webkit
         private void RunPageScripts(string url, string content)
         {
             var pages = this.pages = new List<string> { content };
+            this.pageUrls = new List<string> { url };
             foreach (Match frame in FramePattern.Matches(content))
             {
                 try
@@ -65,6 +76,7 @@ namespace Android.Webkit
                     using (var response = this.Fetch(ref frameUrl))
                     {
                         pages.Add(response.Content.ReadAsStringAsync().GetAwaiter().GetResult());
+                        this.pageUrls.Add(frameUrl);
                     }
                 }
                 catch (Exception exception) when (!(exception is OutOfMemoryException))
@@ -89,7 +101,10 @@ namespace Android.Webkit
                         item.SetAttribute(attribute.Groups[1].Value, WebUtility.HtmlDecode(attribute.Groups[2].Value));
                     }
 
-                    elements[item.GetAttribute("id")] = item;
+                    if (item.GetAttribute("id") != null)
+                    {
+                        elements[item.GetAttribute("id")] = item;
+                    }
                 }
 
                 foreach (Match script in ScriptPattern.Matches(page))

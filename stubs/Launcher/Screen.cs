@@ -263,6 +263,11 @@ namespace Stubs.Launcher
                         this.Add(depth + 1, shown.Text.Length > 160 ? shown.Text.Substring(0, 160) + "…" : shown.Text);
                     }
 
+                    foreach (var link in shown?.Links ?? new List<KeyValuePair<string, string>>())
+                    {
+                        this.Add(depth + 1, "link: " + link.Key, () => shown.SimulateNavigation(link.Value));
+                    }
+
                     return;
                 case ListView list:
                     this.ListRows(list, depth);

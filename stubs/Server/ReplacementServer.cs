@@ -177,6 +177,9 @@ namespace Stubs.Server
                 case "/be/preview.php":
                     this.File(context, path == "/be/preview.php");
                     return Task.CompletedTask;
+                case "/ui/report/export":
+                    this.ReportExport(context);
+                    return Task.CompletedTask;
                 case "/ui/report":
                 case "/ui/report/frame":
                     this.ReportPage(context, path.EndsWith("frame", StringComparison.Ordinal));
@@ -937,7 +940,8 @@ namespace Stubs.Server
                     + "wnd: { active: { _title: " + JsonValue.Create(title).ToJsonString() + ", node: { getContentSize: function () { return document.body.scrollWidth + ',' + document.body.scrollHeight; } } } }, "
                     + "app: { activeSheet: { getSize: function () { return [document.body.scrollWidth, document.body.scrollHeight]; } } } } };";
                 Page(context, 200, title, "<script>" + script + "</script><h1>" + WebUtility.HtmlEncode(title) + "</h1><p>"
-                    + WebUtility.HtmlEncode((string)file?["Text"] ?? string.Empty) + "</p><p id=\"path\">" + WebUtility.HtmlEncode((string)node["path"]) + "</p>");
+                    + WebUtility.HtmlEncode((string)file?["Text"] ?? string.Empty) + "</p><p id=\"path\">" + WebUtility.HtmlEncode((string)node["path"]) + "</p>"
+                    + "<p><a href=\"/ui/report/export?iid=" + report.Node + "&amp;id=" + Uri.EscapeDataString(this.ItemId(report)) + "\">PDF</a></p>");
                 return;
             }
             List<Item> actives;
@@ -951,6 +955,61 @@ namespace Stubs.Server
             var store = "var Ext = { getStore: function (name) { return { data: { items: " + items.ToJsonString() + " } }; } };";
             Page(context, 200, "Zalvonix Web", "<script>" + store + "</script><iframe id=\"WSSIFrame\" src=\"/ui/report/frame?id="
                 + Uri.EscapeDataString(this.ItemId(report)) + "\" style=\"width:100%;height:100%;border:0\"></iframe>");
+        }
+
+        /// <summary>
+        /// A report as a PDF document (an attachment named after the report); the session comes from the cookies, or
+        /// from the cookie JDX_SID_&lt;iid&gt; = &lt;session&gt;-&lt;iid&gt; of the report instance.
+        /// </summary>
+        private void ReportExport(HttpListenerContext context)
+        {
+            var iid = context.Request.QueryString["iid"] ?? string.Empty;
+            var instance = context.Request.Cookies["JDX_SID_" + iid]?.Value ?? string.Empty;
+            Session session;
+            Item report;
+            lock (this.sync)
+            {
+                session = this.FindSession(context.Request)
+                    ?? (instance.EndsWith("-" + iid, StringComparison.Ordinal) && this.sessions.TryGetValue(instance.Substring(0, instance.Length - iid.Length - 1), out var byInstance) ? byInstance : null);
+                report = this.FindItem(context.Request.QueryString["id"]);
+            }
+            if (session == null || report?.Reference == null || report.Node != iid)
+            {
+                Page(context, session == null ? 400 : 404, session == null ? "Zalvonix Web - Login" : "404 Not Found", "<p>No such report.</p>");
+                return;
+            }
+
+            var name = (string)this.ReportNode(report)["name"];
+            context.Response.Headers.Add("Content-Disposition", "attachment; filename=" + name.Replace(' ', '_'));
+            Write(context, 200, "OK", "application/pdf", Pdf(name));
+        }
+
+        /// <summary>
+        /// A one-page PDF document showing the text.
+        /// </summary>
+        private static byte[] Pdf(string text)
+        {
+            var stream = "BT /F1 18 Tf 20 80 Td (" + text.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") Tj ET";
+            var objects = new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 144] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+                "<< /Length " + Encoding.ASCII.GetByteCount(stream) + " >>\nstream\n" + stream + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>"
+            };
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (var i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            var xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            offsets.ForEach(offset => pdf.Append(offset.ToString("D10")).Append(" 00000 n \n"));
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace ValsaNix.Droid
             customWebViewClient.ReportWebView = CookieWebView;
             webView.SetWebViewClient(customWebViewClient);
             webView.SetWebChromeClient(new ReportWebViewChromeClient(context));
-            webView.SetDownloadListener(new DownloadListner(context));
+            webView.SetDownloadListener(new DownloadListner(context) { ReportWebView = CookieWebView });
         }
 
         private void AddCookies()
