@@ -238,6 +238,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
+        Immutable = 0x4000000,
         UpdateCurrent = 0x8000000,
     }
 
@@ -353,11 +354,12 @@ namespace Android.App.Job
 {
     public class JobInfo : Java.Lang.Object
     {
-        private JobInfo(int id, ComponentName service, long minLatencyMillis)
+        private JobInfo(int id, ComponentName service, long minLatencyMillis, long intervalMillis)
         {
             this.Id = id;
             this.Service = service;
             this.MinLatencyMillis = minLatencyMillis;
+            this.IntervalMillis = intervalMillis;
         }
 
         public int Id { get; }
@@ -366,11 +368,16 @@ namespace Android.App.Job
 
         public long MinLatencyMillis { get; }
 
+        public long IntervalMillis { get; }
+
+        public bool IsPeriodic => this.IntervalMillis > 0;
+
         public class Builder : Java.Lang.Object
         {
             private readonly int jobId;
             private readonly ComponentName jobService;
             private long minLatencyMillis;
+            private long intervalMillis;
 
             public Builder(int jobId, ComponentName jobService)
             {
@@ -384,9 +391,15 @@ namespace Android.App.Job
                 return this;
             }
 
+            public Builder SetPeriodic(long intervalMillis)
+            {
+                this.intervalMillis = intervalMillis;
+                return this;
+            }
+
             public JobInfo Build()
             {
-                return new JobInfo(this.jobId, this.jobService, this.minLatencyMillis);
+                return new JobInfo(this.jobId, this.jobService, this.minLatencyMillis, this.intervalMillis);
             }
         }
     }
@@ -404,7 +417,8 @@ namespace Android.App.Job
     }
 
     /// <summary>
-    /// Keeps the scheduled jobs by id; the host runs one with <see cref="RunJob"/> when its time has come.
+    /// Keeps the scheduled jobs by id; the host runs one with <see cref="RunJob"/> when its time has come. A periodic
+    /// job stays scheduled for its next period.
     /// </summary>
     public class JobScheduler : Java.Lang.Object
     {
@@ -445,7 +459,10 @@ namespace Android.App.Job
             lock (this.jobs)
             {
                 job = this.jobs.FirstOrDefault(pending => pending.Id == jobId);
-                this.jobs.Remove(job);
+                if (job?.IsPeriodic == false)
+                {
+                    this.jobs.Remove(job);
+                }
             }
 
             if (job == null)

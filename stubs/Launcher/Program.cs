@@ -1,6 +1,7 @@
 // Stand-in for the phone: does Android's part for the Android head on this machine. It creates
 // MainActivity, runs its lifecycle, pumps the main-thread queue, prints the shown page after each
-// command and reads the commands tap N, type N text, pick N item, back and quit from standard input.
+// command and reads the commands tap N, type N text, pick N item, back, open URI, job and quit from
+// standard input; the activities started, notifications posted and toasts shown are printed as they come.
 // Launcher --server URL [--data folder]  (or the environment variables VALSANIX_SERVER, VALSANIX_DATA)
 using System;
 using System.Collections.Concurrent;
@@ -8,6 +9,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Android.App.Job;
+using NotificationManager = Android.App.NotificationManager;
+using Android.Content;
+using Android.Widget;
 using Looper = Android.OS.Looper;
 using ValsaNix.Droid;
 using Xamarin.Forms;
@@ -20,6 +25,9 @@ namespace Stubs.Launcher
         private static readonly BlockingCollection<string> Input = new BlockingCollection<string>();
         private static IReadOnlyList<Target> shown = new List<Target>();
         private static string printed;
+        private static int activities;
+        private static int toasts;
+        private static readonly HashSet<int> notifications = new HashSet<int>();
 
         public static int Main(string[] args)
         {
@@ -43,7 +51,7 @@ namespace Stubs.Launcher
             Environment.SetEnvironmentVariable("VALSANIX_DATA", data);
             Xamarin.Essentials.Preferences.Set("zalvonix.demo_server_url", server);
             Console.WriteLine($"Stand-in phone. Server URL for new accounts: {server}  (data: {data})");
-            Console.WriteLine("Commands: tap N, type N text, pick N item, back, quit");
+            Console.WriteLine("Commands: tap N, type N text, pick N item, back, open URI, job, quit");
 
             Looper.PrepareMainLooper();
             Dialog.Install(Screen);
@@ -78,7 +86,7 @@ namespace Stubs.Launcher
 
                 try
                 {
-                    Run(line.Trim(), activity);
+                    activity = Run(line.Trim(), activity);
                 }
                 catch (Exception exception)
                 {
@@ -95,18 +103,41 @@ namespace Stubs.Launcher
             return 0;
         }
 
-        private static void Run(string line, MainActivity activity)
+        private static MainActivity Run(string line, MainActivity activity)
         {
             var words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 1 && words[0] == "back")
             {
                 activity.OnBackPressed();
-                return;
+                return activity;
+            }
+
+            if (words.Length == 2 && words[0] == "open")
+            {
+                // A link opened on the phone: Android starts the app's activity with the link as its data.
+                activity.PerformPause();
+                var opened = new MainActivity { Intent = new Intent(Intent.ActionView).SetData(Android.Net.Uri.Parse(words[1])) };
+                opened.PerformCreate(null);
+                opened.PerformResume();
+                return opened;
+            }
+
+            if (words.Length == 1 && words[0] == "job")
+            {
+                // The scheduled jobs' time has come: Android runs each.
+                var scheduler = (JobScheduler)activity.GetSystemService(Context.JobSchedulerService);
+                foreach (var job in scheduler.AllPendingJobs)
+                {
+                    Console.WriteLine("(job " + job.Id + " runs)");
+                    scheduler.RunJob(job.Id);
+                }
+
+                return activity;
             }
 
             if (words.Length < 2 || !int.TryParse(words[1], out var number) || number < 1 || number > shown.Count)
             {
-                throw new ArgumentException("commands: tap N, type N text, pick N item, back, quit (N from the screen)");
+                throw new ArgumentException("commands: tap N, type N text, pick N item, back, open URI, job, quit (N from the screen)");
             }
 
             var target = shown[number - 1];
@@ -120,6 +151,7 @@ namespace Stubs.Launcher
             }
 
             action();
+            return activity;
         }
 
         /// <summary>
@@ -185,9 +217,32 @@ namespace Stubs.Launcher
 
         private static void Show(string text)
         {
+            Happened();
             Console.Write(text);
             printed = text;
             shown = Screen.Targets;
+        }
+
+        /// <summary>
+        /// Prints what the app did outside its pages since the last look: activities started (another app asked to
+        /// show something), notifications posted, toasts shown.
+        /// </summary>
+        private static void Happened()
+        {
+            lock (Context.StartedActivities)
+            {
+                Context.StartedActivities.Skip(activities).ToList().ForEach(intent => Console.WriteLine("(activity started: " + intent + ")"));
+                activities = Context.StartedActivities.Count;
+            }
+
+            var manager = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
+            lock (manager.Notifications)
+            {
+                manager.Notifications.Where(posted => notifications.Add(posted.Key)).ToList().ForEach(posted => Console.WriteLine("(notification: " + posted.Value.ContentTitle + " · " + posted.Value.ContentText + ")"));
+            }
+
+            Toast.Shown.Skip(toasts).ToList().ForEach(toast => Console.WriteLine("(toast: " + toast + ")"));
+            toasts = Toast.Shown.Count;
         }
 
         /// <summary>

@@ -18,7 +18,13 @@ namespace ValsaNix.Droid
             // Use uri
             var handler = Locator.Current.GetService<IUrlSchemeHandler>();
 
-            handler.Handle(uri.ToString());
+            if (uri != null)
+            {
+                handler.Handle(uri.ToString());
+            }
+
+            // It shows nothing itself: the app's activity shows the item.
+            this.Finish();
         }
     }
 }

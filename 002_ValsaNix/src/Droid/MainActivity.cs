@@ -156,9 +156,7 @@ namespace ValsaNix.Droid
 
             //schedule every hour
             long HOUR_INTERVAL = 60 * 60 * 1000;
-            // 60 * 60 * 1000 = 3,600,000 ms. This is a minimum delay before the first run, not a
-            // repeating period, so the job runs once unless it is scheduled again.
-            builder.SetMinimumLatency(HOUR_INTERVAL);
+            builder.SetPeriodic(HOUR_INTERVAL);
             var jobInfo = builder.Build();
             var jobScheduler = (Android.App.Job.JobScheduler)GetSystemService(Context.JobSchedulerService);
             var resultOfScheduling = jobScheduler.Schedule(jobInfo);
@@ -187,6 +185,10 @@ namespace ValsaNix.Droid
 
         private void HandleUrlSchemeLaunch(Android.Net.Uri url)
         {
+            if (url != null)
+            {
+                Locator.Current.GetService<ValsaNix.Helpers.IUrlSchemeHandler>().Handle(url.ToString());
+            }
         }
     }
 }

@@ -24,7 +24,8 @@ namespace ValsaNix.Droid.BackgroundFetch
             {
                 this.Log().Info("Perform Background Fetch");
                 await this.FetchItems();
-                this.JobFinished(@params, true);
+                // The job is periodic: done for this period, no retry.
+                this.JobFinished(@params, false);
             });
             return true;
         }
@@ -40,7 +41,7 @@ namespace ValsaNix.Droid.BackgroundFetch
             {
                 this.backgroundFetch = new ValsaNix.BackgroundFetch.BackgroundFetch();
                 var items = await this.backgroundFetch.Fetch();
-                new ValsaNix.Droid.Notification.Notification(MainActivity.Context).Send(NotificationModel.GetNotificationList(items));
+                new ValsaNix.Droid.Notification.Notification(this).Send(NotificationModel.GetNotificationList(items));
                 this.Log().Info("Call Log out");
                 this.backgroundFetch.Logout();
             }

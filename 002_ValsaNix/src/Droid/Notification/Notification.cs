@@ -12,6 +12,7 @@ namespace ValsaNix.Droid.Notification
     public class Notification : IEnableLogger
     {
         private const string ChannelId = "Zalvonix_Channel_Id";
+        private static int lastNotificationId;
         private readonly Context context;
 
         public Notification(Context context)
@@ -65,7 +66,7 @@ namespace ValsaNix.Droid.Notification
                 this.context,
                 0,
                 intent,
-                PendingIntentFlags.UpdateCurrent);
+                PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             var builder = new NotificationCompat.Builder(this.context, ChannelId)
                 .SetContentIntent(pendingIntent)
@@ -76,7 +77,8 @@ namespace ValsaNix.Droid.Notification
             var notification = builder.Build();
             var notificationManager =
                 this.context.GetSystemService(Context.NotificationService) as NotificationManager;
-            var notificationId = (int)Java.Lang.JavaSystem.CurrentTimeMillis();
+            // The posting time, kept apart from the last id so notifications posted in the same millisecond each stay.
+            var notificationId = lastNotificationId = System.Math.Max((int)Java.Lang.JavaSystem.CurrentTimeMillis(), lastNotificationId + 1);
             notificationManager.Notify(notificationId, notification);
 
             builder.SetWhen(Java.Lang.JavaSystem.CurrentTimeMillis());
