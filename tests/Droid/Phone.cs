@@ -51,6 +51,8 @@ namespace Tests.Droid
         {
             this.Close();
             this.Server.Dispose();
+            // A closed program leaves the library marked as in the background; the next test starts as a new process would.
+            VelreBex.VelreBex.IsInBackground = false;
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
             this.data.Delete(true);
         }
