@@ -131,6 +131,8 @@ namespace Tests.Droid
                     folder.Elements.Add(new Stubs.Server.Item { Node = "n20", Type = "document", Name = "Budget", MimeType = "text/plain", Content = new byte[] { 65 }, Parent = folder });
                     var scheduler = (JobScheduler)phone.Activity.GetSystemService(Context.JobSchedulerService);
                     var notifications = ((NotificationManager)phone.Activity.GetSystemService(Context.NotificationService)).Notifications;
+                    // The job runs while the app is in the background.
+                    phone.Activity.PerformPause();
                     scheduler.RunJob(1);
 
                     Assert.True(phone.Until(() => notifications.Count > 0));
@@ -169,11 +171,17 @@ namespace Tests.Droid
             Assert.True(phone.Until(() => phone.Shown is ValsaNix.Views.LandingPage.LandingPageView));
             ((LandingPageViewModel)phone.Shown.BindingContext).TryCommand.Execute(null);
             Assert.True(phone.Until(() => phone.Shown?.BindingContext is GroupHierarchyViewModel));
-            ((GroupHierarchyViewModel)phone.Shown.BindingContext).Done.Execute(null);
             var shell = (AppShellViewModel)Shell.Current.BindingContext;
-            Assert.True(phone.Until(() => shell.ReportItemsViewModel.Items?.Any() == true && Shell.Current.Navigation.ModalStack.Count == 0));
 
-            // The default report opens once the list is there.
+            // The default report opens once the list is there, over the picker when the list came first.
+            Assert.True(phone.Until(() => shell.ReportItemsViewModel.Items?.Any() == true));
+            if (phone.Until(() => phone.Shown is ReportWebViewPage, 2))
+            {
+                phone.Activity.OnBackPressed();
+            }
+
+            ((GroupHierarchyViewModel)phone.Shown.BindingContext).Done.Execute(null);
+            Assert.True(phone.Until(() => Shell.Current.Navigation.ModalStack.Count == 0));
             if (phone.Until(() => phone.Shown is ReportWebViewPage, 2))
             {
                 phone.Activity.OnBackPressed();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Android.OS;
+using Splat;
 using Stubs.Server;
 using ValsaNix.Droid;
 using Xamarin.Forms;
@@ -50,11 +51,24 @@ namespace Tests.Droid
         public void Dispose()
         {
             this.Close();
+            Locator.Current.GetService<VelreBex.Server.ConnectionHandler.IConnectionHandler>().Stop();
             this.Server.Dispose();
             // A closed program leaves the library marked as in the background; the next test starts as a new process would.
             VelreBex.VelreBex.IsInBackground = false;
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
-            this.data.Delete(true);
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    this.data.Delete(true);
+                    return;
+                }
+                catch (IOException) when (attempt < 10)
+                {
+                    // A download the closed program started may still be writing its file.
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
         }
 
         private void Start()

@@ -43,6 +43,8 @@ namespace Tests.Core.Server
 
         public void Dispose()
         {
+            // The test's connection checks stop with it, so none reaches the next test's services.
+            Locator.Current.GetService<IConnectionHandler>().Stop();
             this.backend.Dispose();
         }
 
