@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace ValsaNix.Models.Settings
         public const string CacheKey = "accountSettingManager";
 
         [JsonProperty]
-        private Dictionary<Guid, AccountSetting> accountSettings = new Dictionary<Guid, AccountSetting>();
+        private ConcurrentDictionary<Guid, AccountSetting> accountSettings = new ConcurrentDictionary<Guid, AccountSetting>();
 
         /// <summary>
         /// Before an account is chosen, this is the empty identifier, whose setting holds the defaults.
@@ -81,7 +82,7 @@ namespace ValsaNix.Models.Settings
         /// </summary>
         public void DeleteAccountSetting(Guid accountID)
         {
-            if (accountID != currentAccountId && accountSettings.Remove(accountID))
+            if (accountID != currentAccountId && accountSettings.TryRemove(accountID, out _))
             {
                 Save();
             }
@@ -124,7 +125,7 @@ namespace ValsaNix.Models.Settings
         public void ReplaceAccountSettings(Guid oldAccountId, AccountSetting newAccountSetting)
         {
             var wasCurrent = oldAccountId == currentAccountId || newAccountSetting.Identifier == currentAccountId;
-            accountSettings.Remove(oldAccountId);
+            accountSettings.TryRemove(oldAccountId, out _);
             accountSettings[newAccountSetting.Identifier] = newAccountSetting;
             if (wasCurrent)
             {
