@@ -44,9 +44,9 @@ namespace ValsaNix.ViewModels.Items.Filter
         private IEnumerable<Base> IfFavorite(Base item)
         {
             List<Base> result = new List<Base>();
-            // Any non-group item is cast to ItemBase here, so every non-group type must derive
-            // from it.
-            if (item.ItemType != ItemType.Group && ((ItemBase) item).IsFavorite)
+            // Only ItemBase items carry a favourite flag; stored views are never favourites. The
+            // tree is flattened here, so items of other tabs' types are dropped here as well.
+            if (item is ItemBase && ((ItemBase) item).IsFavorite && itemTypes.Contains(item.ItemType))
             {
                 // The device-tag check applies only when Report or Dataset is among the chosen
                 // types and the current account has FilterByDevice set; otherwise every favourite

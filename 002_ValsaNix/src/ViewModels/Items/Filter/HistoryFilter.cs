@@ -85,7 +85,7 @@ namespace ValsaNix.ViewModels.Items.Filter
         /// </summary>
         private Base FindItem(Base item, string itemId)
         {
-            if (item.ItemType != ItemType.Group && ((ItemBase) item).ItemId == itemId)
+            if (item.ItemType != ItemType.Group && item.ItemId == itemId)
             {
                 if ((itemTypes.Contains(ItemType.Report) || itemTypes.Contains(ItemType.Frameset)) &&
                     Locator.Current.GetService<IAccountSettingManager>().CurrentAccountSetting.FilterByDevice)
