@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Splat;
@@ -6,6 +7,8 @@ using ValsaNix;
 using ValsaNix.Models.Account;
 using ValsaNix.Navigation;
 using ValsaNix.ViewModels;
+using ValsaNix.Models.Items;
+using ValsaNix.ViewModels.Document;
 using ValsaNix.ViewModels.Items;
 using ValsaNix.ViewModels.LandingPage;
 using ValsaNix.ViewModels.Login;
@@ -24,8 +27,7 @@ namespace Tests.Droid
     public class BrowseJobsTests
     {
         /// <summary>
-        /// The demo signs in from the landing page; on this first login the report group is asked for, then the
-        /// shell's tabs list the server's items: a folder opens and goes back, the layout is shared by the tabs,
+        /// The demo signs in from the landing page; the shell's tabs list the server's items: a folder opens and goes back, the layout is shared by the tabs,
         /// pull-to-refresh reloads, the filters narrow the lists, previews arrive and an empty list says so.
         /// </summary>
         [Fact]
@@ -65,16 +67,35 @@ namespace Tests.Droid
             }
         }
 
+        /// <summary>
+        /// A misspelt name searched in the documents tab finds the document inside its folder; selecting the result
+        /// opens it.
+        /// </summary>
+        [Fact]
+        public void AMisspeltSearchFindsAndOpensTheItem()
+        {
+            using (var phone = new Phone())
+            {
+                var documents = (ItemsViewModel)SignInDemo(phone).DocumentsItemsViewModel;
+                Assert.True(phone.Until(() => Names(documents) == "Documents"));
+                var found = documents.SearchModel.Query("Relase");
+                Assert.True(phone.Until(() => found.IsCompleted));
+                Assert.Equal("Release Notes", found.Result.Single().Name);
+                documents.SearchModel.Select(found.Result.Single());
+                Assert.True(phone.Until(() => (phone.Shown.BindingContext as DocumentViewModel)?.Document.Name == "Release Notes"));
+            }
+        }
+
         internal static string Names(ItemsViewModel model) => string.Join(", ", model.Items?.Select(item => item.Name) ?? Enumerable.Empty<string>());
 
         /// <summary>
-        /// "Try the demo" on the landing page, and Done on the report group page of the first login.
+        /// "Try the demo" on the landing page.
         /// </summary>
         internal static AppShellViewModel SignInDemo(Phone phone)
         {
             Assert.True(phone.Until(() => phone.Shown is LandingPageView));
             ((LandingPageViewModel)phone.Shown.BindingContext).TryCommand.Execute(null);
-            return ChooseGroup(phone);
+            return ChooseGroup(phone, asked: false);
         }
 
         /// <summary>
@@ -83,6 +104,8 @@ namespace Tests.Droid
         internal static AppShellViewModel SignIn(Phone phone, string user, string password)
         {
             Assert.True(phone.Until(() => phone.Shown is LandingPageView));
+            // No default report: it may open while the group page is coming up and land in its modal stack.
+            phone.Server.Data.Items.SelectMany(item => item.Elements ?? new List<Stubs.Server.Item>()).Single(item => item.Name == "Sales Overview").Tags.Remove("default_report");
             var accounts = Locator.Current.GetService<IAccountManager>();
             var account = new Account(user, phone.Server.Url.ToString(), user, password, true, SettingType.Default);
             Wait(phone, accounts.AddAccount(account));
@@ -99,15 +122,31 @@ namespace Tests.Droid
             task.GetAwaiter().GetResult();
         }
 
-        private static AppShellViewModel ChooseGroup(Phone phone)
+        /// <summary>
+        /// The report group page the shell shows on a first login (not for the demo, whose shell replaces the landing
+        /// page only after it has asked), closed with Done; then the shell with the reports listed.
+        /// </summary>
+        private static AppShellViewModel ChooseGroup(Phone phone, bool asked = true)
         {
-            Assert.True(phone.Until(() => phone.Shown is GroupHieararchyPage));
-            var group = (GroupHierarchyViewModel)phone.Shown.BindingContext;
-            Assert.Equal("Mobile Demo - Mobile Reports", group.Title);
-            group.Done.Execute(null);
-            Assert.True(phone.Until(() => Application.Current.MainPage.BindingContext is AppShellViewModel shell
-                && Application.Current.MainPage.Navigation.ModalStack.Count == 0 && Names((ItemsViewModel)shell.ReportItemsViewModel) != string.Empty));
+            Assert.True(phone.Until(() => Asked() != null || !asked && Listed()));
+            var group = Asked();
+            if (group != null)
+            {
+                Assert.Equal("Mobile Demo - Mobile Reports", group.Title);
+                group.Done.Execute(null);
+                Assert.True(phone.Until(() => group.Done.CanExecute(null)));
+            }
+
+            // Listed, and settled: the reload Done starts by storing the setting has ended.
+            Assert.True(phone.Until(() => Listed() && Application.Current.MainPage.Navigation.ModalStack.Count == 0
+                && ((AppShellViewModel)Application.Current.MainPage.BindingContext).Server.ItemResource.ContentState.State != VelreBex.Resource.State.Loading));
             return (AppShellViewModel)Application.Current.MainPage.BindingContext;
         }
+
+        private static GroupHierarchyViewModel Asked() =>
+            (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() as NavigationPage)?.RootPage.BindingContext as GroupHierarchyViewModel;
+
+        private static bool Listed() => Application.Current.MainPage.BindingContext is AppShellViewModel shell
+            && Names((ItemsViewModel)shell.ReportItemsViewModel) != string.Empty;
     }
 }
