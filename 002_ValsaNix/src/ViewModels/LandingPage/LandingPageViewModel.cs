@@ -11,7 +11,6 @@ using PropertyChanged;
 using Splat;
 using System;
 using System.Net.Http;
-using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -93,7 +92,7 @@ namespace ValsaNix.ViewModels.LandingPage
         /// logged in. Failures from the Guid, Uri or Login calls are not caught here and reach
         /// TryCommand.
         /// </summary>
-        public async Task<IRemoteServer> LoginToDemoCloud()
+        public async System.Threading.Tasks.Task<IRemoteServer> LoginToDemoCloud()
         {
             IUser user = new ZalvonixUser()
             {
