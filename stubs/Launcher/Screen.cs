@@ -270,8 +270,16 @@ namespace Stubs.Launcher
 
                     return;
                 case ListView list:
+                    if (list.IsPullToRefreshEnabled)
+                    {
+                        this.Add(depth, "pull to refresh", list.BeginRefresh, enabled: enabled);
+                    }
+
                     this.ListRows(list, depth);
                     return;
+                case RefreshView refresh:
+                    this.Add(depth, "pull to refresh", () => refresh.IsRefreshing = true, enabled: enabled);
+                    break;
                 case TableView table:
                     foreach (var section in table.Root)
                     {
