@@ -157,8 +157,8 @@ namespace VelreBex.Server
             });
 
         /// <summary>
-        /// Created once and reused. Auto reload is off, so rights change only when something
-        /// reloads them explicitly.
+        /// Created and loaded once per server and reused. Auto reload is off, so rights change
+        /// only when something reloads them explicitly.
         /// </summary>
         public IResource<UserRights> UserRightsResource
         {
@@ -169,6 +169,8 @@ namespace VelreBex.Server
                     var request = new UserRightsRequest();
                     this.userRights = this.ResourceContainer.GetResource(request);
                     this.userRights.AutoReloadEnabled = false;
+                    // The pooled resource may hold an earlier login's rights: this server's user's are loaded once.
+                    _ = this.userRights.Reload(force: true);
                 }
                 return this.userRights;
             }
