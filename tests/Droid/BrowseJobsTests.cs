@@ -103,7 +103,7 @@ namespace Tests.Droid
         /// </summary>
         internal static AppShellViewModel SignIn(Phone phone, string user, string password)
         {
-            Assert.True(phone.Until(() => phone.Shown is LandingPageView));
+            Assert.True(phone.Until(() => phone.Shown is LandingPageView || phone.Shown?.BindingContext is LoginViewModel));
             // No default report: it may open while the group page is coming up and land in its modal stack.
             phone.Server.Data.Items.SelectMany(item => item.Elements ?? new List<Stubs.Server.Item>()).Single(item => item.Name == "Sales Overview").Tags.Remove("default_report");
             var accounts = Locator.Current.GetService<IAccountManager>();

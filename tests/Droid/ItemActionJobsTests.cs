@@ -28,8 +28,11 @@ namespace Tests.Droid
                 UserDialogs.AlertResponder = config => { alerts.Add(config.Message); return Task.CompletedTask; };
                 try
                 {
-                    var adhoc = (ItemsViewModel)SignIn(phone, "anna", "anna-secret").AdhocItemsViewModel;
-                    Assert.True(phone.Until(() => Names(adhoc) == "Sales, Profit by Month, Bikes in Europe, Units by Year"));
+                    var shell = SignIn(phone, "anna", "anna-secret");
+                    var adhoc = (ItemsViewModel)shell.AdhocItemsViewModel;
+                    // Listed from the item resource's latest content, which the group page's Done has reloaded.
+                    Assert.True(phone.Until(() => Names(adhoc) == "Sales, Profit by Month, Bikes in Europe, Units by Year"
+                        && adhoc.Items.Any(wrapper => shell.Server.ItemResource.ContentState.Content.Elements.Contains(wrapper.BaseItem))));
                     void More(string item, string choice, string newName = null)
                     {
                         option = choice;
@@ -40,7 +43,7 @@ namespace Tests.Droid
                     More("Profit by Month", "Add to favorites");
                     Assert.True(phone.Until(() => phone.Server.Data.Items.Single(item => item.Name == "Profit by Month").IsFavorite));
                     adhoc.SelectedFilter = FilterItemsOptions.Favorites;
-                    Assert.True(phone.Until(() => Names(adhoc) == "Profit by Month"), Names(adhoc));
+                    Assert.True(phone.Until(() => Names(adhoc) == "Profit by Month"));
                     More("Profit by Month", "Remove from favorites");
                     Assert.True(phone.Until(() => adhoc.IsEmptyVisible && Names(adhoc) == string.Empty));
                     adhoc.SelectedFilter = FilterItemsOptions.AllItems;
@@ -69,7 +72,8 @@ namespace Tests.Droid
         }
 
         /// <summary>
-        /// The demo user may not write: "More" offers no actions, and a list row has no context actions.
+        /// A user who may not write is offered no actions by "More", and a list row has no context actions, also
+        /// when a user who may write was signed in before.
         /// </summary>
         [Fact]
         public void AUserWithoutWriteRightsIsOfferedNoActions()
@@ -80,7 +84,10 @@ namespace Tests.Droid
                 UserDialogs.ActionSheetResponder = config => { asked = true; return Task.FromResult(config.Cancel); };
                 try
                 {
-                    var adhoc = (ItemsViewModel)SignInDemo(phone).AdhocItemsViewModel;
+                    var writer = SignIn(phone, "anna", "anna-secret");
+                    Assert.True(phone.Until(() => writer.Server.UserRightsResource.ContentState.Content?.Write == true));
+                    writer.MenuItems.Single(item => item.Text == "Logout").Command.Execute(null);
+                    var adhoc = (ItemsViewModel)SignIn(phone, "ben", "ben-secret").AdhocItemsViewModel;
                     Assert.True(phone.Until(() => Names(adhoc).Contains("Profit by Month")));
                     var report = adhoc.Items.Single(wrapper => wrapper.Name == "Profit by Month");
                     report.LongPressCommand.Execute(null);
