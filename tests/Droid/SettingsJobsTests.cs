@@ -53,7 +53,7 @@ namespace Tests.Droid
                 settings.SecurityModel.PasswordOption.Tapped.Execute(null);
                 settings.Done.Execute(null);
 
-                Assert.True(phone.Until(() => reports.IsEmptyVisible && reports.EmptyTitle == "No reports"));
+                Assert.True(phone.Until(() => reports.IsEmptyVisible && reports.EmptyTitle == "No reports" && settings.Done.CanExecute(null)));
                 var account = Locator.Current.GetService<IAccountManager>().GetAccount(settings.Account.Identifier);
                 Wait(phone, account);
                 Assert.Equal(SettingType.Password, account.Result.Security);
