@@ -89,13 +89,13 @@ namespace Tests.Droid
         internal static string Names(ItemsViewModel model) => string.Join(", ", model.Items?.Select(item => item.Name) ?? Enumerable.Empty<string>());
 
         /// <summary>
-        /// "Try the demo" on the landing page.
+        /// "Try the demo" on the landing page, and Done on the report group page of the first login.
         /// </summary>
         internal static AppShellViewModel SignInDemo(Phone phone)
         {
             Assert.True(phone.Until(() => phone.Shown is LandingPageView));
             ((LandingPageViewModel)phone.Shown.BindingContext).TryCommand.Execute(null);
-            return ChooseGroup(phone, asked: false);
+            return ChooseGroup(phone);
         }
 
         /// <summary>
@@ -123,19 +123,16 @@ namespace Tests.Droid
         }
 
         /// <summary>
-        /// The report group page the shell shows on a first login (not for the demo, whose shell replaces the landing
-        /// page only after it has asked), closed with Done; then the shell with the reports listed.
+        /// The report group page the shell shows on a first login, closed with Done; then the shell with the reports
+        /// listed.
         /// </summary>
-        private static AppShellViewModel ChooseGroup(Phone phone, bool asked = true)
+        private static AppShellViewModel ChooseGroup(Phone phone)
         {
-            Assert.True(phone.Until(() => Asked() != null || !asked && Listed()));
+            Assert.True(phone.Until(() => Asked() != null));
             var group = Asked();
-            if (group != null)
-            {
-                Assert.Equal("Mobile Demo - Mobile Reports", group.Title);
-                group.Done.Execute(null);
-                Assert.True(phone.Until(() => group.Done.CanExecute(null)));
-            }
+            Assert.Equal("Mobile Demo - Mobile Reports", group.Title);
+            group.Done.Execute(null);
+            Assert.True(phone.Until(() => group.Done.CanExecute(null)));
 
             // Listed, and settled: the reload Done starts by storing the setting has ended.
             Assert.True(phone.Until(() => Listed() && Application.Current.MainPage.Navigation.ModalStack.Count == 0

@@ -51,9 +51,11 @@ namespace ValsaNix.ViewModels.LandingPage
                 {
                     AppShellViewModel appVM = new AppShellViewModel();
 
-                    appVM.Server = server;
-
+                    // Given once the shell is shown, as after a login, so the report group page it may ask for
+                    // opens over the shell and not over this page, which the shell replaces.
                     await Locator.Current.GetService<INavigationService>().NavigateTo<AppShellViewModel>(appVM);
+
+                    appVM.Server = server;
                 }
                 
             });
