@@ -110,9 +110,14 @@ namespace ValsaNix.Navigation
                 var modalIndex = modalStack.ToList().FindIndex(modal => modal == page || (modal as NavigationPage)?.RootPage == page);
                 if (modalIndex >= 0)
                 {
-                    // Modal pages above it close together with it.
+                    // Modal pages above it close together with it, as do pages pushed on its own stack.
                     for (var count = modalStack.Count - modalIndex; count > 0; count--)
                     {
+                        if (mainNavigation.ModalStack.Last() is NavigationPage modalNavigation && modalNavigation.Navigation.NavigationStack.Count > 1)
+                        {
+                            await modalNavigation.PopToRootAsync(false);
+                        }
+
                         await mainNavigation.PopModalAsync();
                     }
 
