@@ -15,12 +15,13 @@ namespace Akavache
         public static IScheduler TaskpoolScheduler { get; } = TaskPoolScheduler.Default;
 
         /// <summary>
-        /// The application-wide cache for secrets. Unless a cache is set here, one held in memory
-        /// is made on first use.
+        /// The application-wide cache for secrets. Unless a cache is set here, it is made on first
+        /// use by the registrations of Akavache.Sqlite3 (a file in the app's folder) where that
+        /// assembly is present, else it is held in memory.
         /// </summary>
         public static ISecureBlobCache Secure
         {
-            get => secure ?? (secure = new InMemoryBlobCache(TaskpoolScheduler));
+            get => secure ?? (secure = (ISecureBlobCache)Type.GetType("Akavache.Sqlite3.Registrations, Akavache.Sqlite3")?.GetMethod("CreateSecure")?.Invoke(null, null) ?? new InMemoryBlobCache(TaskpoolScheduler));
             set => secure = value;
         }
 

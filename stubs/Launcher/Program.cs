@@ -41,6 +41,8 @@ namespace Stubs.Launcher
             // account signs in to the replacement server.
             data = string.IsNullOrEmpty(data) ? Path.Combine(Path.GetTempPath(), "valsanix-" + Guid.NewGuid().ToString("N")) : Path.GetFullPath(data);
             Environment.SetEnvironmentVariable("VALSANIX_DATA", data);
+            // As on Android, the local application data folder (where the app's logs go) is the app's folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             Xamarin.Essentials.Preferences.Set("zalvonix.demo_server_url", server);
             Console.WriteLine($"Stand-in phone. Server URL for new accounts: {server}  (data: {data})");
             Console.WriteLine("Commands: tap N, type N text, pick N item, back, quit");

@@ -471,7 +471,8 @@ namespace Stubs.Server
 
         private JsonObject RetrieveList(Session session, JsonObject body, string baseUrl)
         {
-            var root = Text(body, "Root") ?? string.Empty;
+            // A list asked for without a root (the user has not picked a report group yet) is the start hierarchy's.
+            var root = Text(body, "Root") ?? this.data.RootId;
             var types = (Text(body, "ItemType") ?? string.Empty).Trim('{', '}').Split('|');
             List<Item> elements;
             string name;

@@ -17,7 +17,7 @@ namespace Tests.App
         [Fact]
         public async Task SettingsAndThemesOutliveTheManager()
         {
-            await BlobCache.Shutdown();
+            BlobCache.Secure = new InMemoryBlobCache(BlobCache.TaskpoolScheduler);
             Guid first = Guid.NewGuid(), second = Guid.NewGuid();
             var manager = new AccountSettingManager();
             var changes = 0;

@@ -18,7 +18,7 @@ namespace Tests.App
         public async Task SavingValidatesTheEntriesAndStoresOnlyAValidAccount()
         {
             FormsTestPlatform.Start();
-            await BlobCache.Shutdown();
+            BlobCache.Secure = new InMemoryBlobCache(BlobCache.TaskpoolScheduler);
             var accountManager = new AccountManager(null, (IEncryptionProvider)null);
             await accountManager.Initialize(new FormsDeviceWrapper());
             Locator.CurrentMutable.RegisterConstant<IAccountManager>(accountManager);

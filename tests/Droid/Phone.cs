@@ -18,6 +18,8 @@ namespace Tests.Droid
         public Phone()
         {
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", this.data.FullName);
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", this.data.FullName);
+            Akavache.BlobCache.Shutdown().Wait();
             this.Server.Start();
             Xamarin.Essentials.Preferences.Set("zalvonix.demo_server_url", this.Server.Url.ToString());
             Looper.PrepareMainLooper();
@@ -52,6 +54,7 @@ namespace Tests.Droid
             this.Close();
             this.Server.Dispose();
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             this.data.Delete(true);
         }
 

@@ -175,7 +175,9 @@ namespace ValsaNix.Droid
         private void RegisterDependencies()
         {
             Locator.CurrentMutable.RegisterConstant(new ServiceDownloadManager(), typeof(IDownloadManager));
-            Locator.CurrentMutable.RegisterConstant(new LogSource(), typeof(ILogSource));
+            var logSource = new LogSource();
+            NLogLogger.Register(logSource.LogPath);
+            Locator.CurrentMutable.RegisterConstant(logSource, typeof(ILogSource));
         }
 
         private void CreateNotificationChannel()

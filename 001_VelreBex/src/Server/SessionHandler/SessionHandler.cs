@@ -182,11 +182,10 @@ namespace VelreBex.Server.SessionHandler
 
                 this.Log().Info("Set the mobile-backend version to: "+ BackEndVersion.GetBackendString());
 
-                Session = newSession;
-                // A new cancellation source replaces the one cancelled by Logout. Until the first
-                // login it is null, so Fetch and FetchFile without a prior login would depend on
-                // that null.
+                // A new cancellation source replaces the one cancelled by Logout. It is set before
+                // Session, whose change starts fetches that use it.
                 globalCancellationTokenSource = new CancellationTokenSource();
+                Session = newSession;
 
                 // Tokens are written to secure storage only while the app is in the foreground.
                 // RemoveTokensFromSecureStorage applies the same rule.

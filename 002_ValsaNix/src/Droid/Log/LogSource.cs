@@ -8,6 +8,11 @@ namespace ValsaNix.Droid.Log
     {
         private readonly string logPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/logs";
 
+        /// <summary>
+        /// The folder the log files are read from.
+        /// </summary>
+        public string LogPath => this.logPath;
+
         public bool AreLogsAvailable()
         {
             return Directory.Exists(this.logPath);

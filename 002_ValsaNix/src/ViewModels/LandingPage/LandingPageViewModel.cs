@@ -11,6 +11,7 @@ using PropertyChanged;
 using Splat;
 using System;
 using System.Net.Http;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -35,7 +36,7 @@ namespace ValsaNix.ViewModels.LandingPage
             TryCommand = new Command(async () => 
             {
                 Analytics.TrackEvent("Login to Demo");
-                var server = LoginToDemoCloud();
+                var server = await LoginToDemoCloud();
 
                 // Only tablets on iOS get the split layout. Phones and every Android device go to
                 // the app shell.
@@ -92,7 +93,7 @@ namespace ValsaNix.ViewModels.LandingPage
         /// logged in. Failures from the Guid, Uri or Login calls are not caught here and reach
         /// TryCommand.
         /// </summary>
-        public IRemoteServer LoginToDemoCloud()
+        public async Task<IRemoteServer> LoginToDemoCloud()
         {
             IUser user = new ZalvonixUser()
             {
@@ -104,7 +105,7 @@ namespace ValsaNix.ViewModels.LandingPage
 
             RemoteServer server = new RemoteServer(user);
 
-            server.Login();
+            await server.Login();
 
             return server;
         }
