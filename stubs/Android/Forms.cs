@@ -389,6 +389,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Application.Current = application;
+            application.PropertyChanged += this.OnApplicationPropertyChanged;
             this.Show();
         }
 
@@ -416,7 +417,25 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnDestroy();
             Looper.MainLooper.Idle -= this.OnIdle;
+            if (this.application != null)
+            {
+                this.application.PropertyChanged -= this.OnApplicationPropertyChanged;
+            }
+
             this.root?.RemoveAllViews();
+        }
+
+        /// <summary>
+        /// As Android's platform does when it is given a new main page, the modal pages shown over
+        /// the old one go.
+        /// </summary>
+        private void OnApplicationPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            var navigation = this.application.MainPage?.Navigation;
+            while (e.PropertyName == nameof(Application.MainPage) && navigation?.ModalStack.Count > 0)
+            {
+                navigation.PopModalAsync(false);
+            }
         }
 
         private void OnIdle(object sender, EventArgs e)

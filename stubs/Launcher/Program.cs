@@ -1,7 +1,7 @@
 // Stand-in for the phone: does Android's part for the Android head on this machine. It creates
 // MainActivity, runs its lifecycle, pumps the main-thread queue, prints the shown page after each
-// command and reads the commands tap N, type N text, pick N item, back and quit from standard input.
-// Launcher --server URL [--data folder]  (or the environment variables VALSANIX_SERVER, VALSANIX_DATA)
+// command and reads the commands tap N, type N text, pick N item, swipe N, back and quit from standard input.
+// Launcher --server URL [--data folder] [--biometric Fingerprint|Face]  (or VALSANIX_SERVER, VALSANIX_DATA, VALSANIX_BIOMETRIC)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -25,15 +25,28 @@ namespace Stubs.Launcher
         {
             var server = Environment.GetEnvironmentVariable("VALSANIX_SERVER");
             var data = Environment.GetEnvironmentVariable("VALSANIX_DATA");
+            var biometric = Environment.GetEnvironmentVariable("VALSANIX_BIOMETRIC");
             for (var i = 0; i + 1 < args.Length; i += 2)
             {
                 server = args[i] == "--server" ? args[i + 1] : server;
                 data = args[i] == "--data" ? args[i + 1] : data;
+                biometric = args[i] == "--biometric" ? args[i + 1] : biometric;
+            }
+
+            // A phone with a biometric sensor (Fingerprint or Face) recognises its user.
+            if (!string.IsNullOrEmpty(biometric))
+            {
+                Plugin.Fingerprint.CrossFingerprint.AuthenticationType = Enum.Parse<Plugin.Fingerprint.Abstractions.AuthenticationType>(biometric, true);
+                Plugin.Fingerprint.CrossFingerprint.Authenticator = reason =>
+                {
+                    Console.WriteLine($"({biometric}: {reason} - recognised)");
+                    return Plugin.Fingerprint.Abstractions.FingerprintAuthenticationResultStatus.Succeeded;
+                };
             }
 
             if (string.IsNullOrEmpty(server) || args.Length % 2 != 0)
             {
-                Console.Error.WriteLine("usage: Launcher --server URL-of-the-replacement-server [--data folder]");
+                Console.Error.WriteLine("usage: Launcher --server URL-of-the-replacement-server [--data folder] [--biometric Fingerprint|Face]");
                 return 1;
             }
 
@@ -45,7 +58,7 @@ namespace Stubs.Launcher
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             Xamarin.Essentials.Preferences.Set("zalvonix.demo_server_url", server);
             Console.WriteLine($"Stand-in phone. Server URL for new accounts: {server}  (data: {data})");
-            Console.WriteLine("Commands: tap N, type N text, pick N item, back, quit");
+            Console.WriteLine("Commands: tap N, type N text, pick N item, swipe N, back, quit");
 
             Looper.PrepareMainLooper();
             Dialog.Install(Screen);
@@ -108,13 +121,14 @@ namespace Stubs.Launcher
 
             if (words.Length < 2 || !int.TryParse(words[1], out var number) || number < 1 || number > shown.Count)
             {
-                throw new ArgumentException("commands: tap N, type N text, pick N item, back, quit (N from the screen)");
+                throw new ArgumentException("commands: tap N, type N text, pick N item, swipe N, back, quit (N from the screen)");
             }
 
             var target = shown[number - 1];
             var action = words[0] == "tap" ? target.Tap
                 : words[0] == "type" && target.Type != null ? () => target.Type(words.Length > 2 ? words[2] : string.Empty)
                 : words[0] == "pick" && target.Pick != null && words.Length > 2 ? () => target.Pick(words[2])
+                : words[0] == "swipe" ? target.Swipe
                 : (Action)null;
             if (action == null)
             {

@@ -23,6 +23,7 @@ namespace Stubs.Launcher
         public Action Tap;
         public Action<string> Type;
         public Action<string> Pick;
+        public Action Swipe;
     }
 
     /// <summary>
@@ -297,6 +298,18 @@ namespace Stubs.Launcher
                     return;
             }
 
+            var pans = (element as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().ToList();
+            if (pans?.Count > 0)
+            {
+                // A swipe over the view: one pan from its start to its end.
+                this.Add(depth, "swipe area", enabled: enabled).Swipe = () => pans.ForEach(pan =>
+                {
+                    ((IPanGestureController)pan).SendPanStarted(element, 1);
+                    ((IPanGestureController)pan).SendPan(element, 0, 100, 1);
+                    ((IPanGestureController)pan).SendPanCompleted(element, 1);
+                });
+            }
+
             if (element is View view && Tapper(view) != null)
             {
                 var row = new List<string>();
@@ -354,16 +367,22 @@ namespace Stubs.Launcher
                         entry.Text = value;
                         entry.SendCompleted();
                     }, enabled: entry.IsEnabled);
-                    return;
+                    break;
                 case SwitchCell toggle:
                     this.Add(depth, $"switch {(toggle.On ? "on" : "off")}: {toggle.Text}", () => toggle.On = !toggle.On, enabled: toggle.IsEnabled);
-                    return;
+                    break;
                 case TextCell text:
                     this.Add(depth, "row: " + text.Text + (string.IsNullOrEmpty(text.Detail) ? string.Empty : " · " + text.Detail), tap, enabled: text.IsEnabled);
-                    return;
+                    break;
                 case ViewCell viewCell:
                     this.Row(depth, viewCell.View, tap);
-                    return;
+                    break;
+            }
+
+            // The actions a long press on the row offers.
+            foreach (var action in cell.ContextActions)
+            {
+                this.Add(depth + 1, "action: " + action.Text, () => ((IMenuItemController)action).Activate(), enabled: action.IsEnabled);
             }
         }
 

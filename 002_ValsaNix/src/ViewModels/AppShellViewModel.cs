@@ -407,7 +407,7 @@ namespace ValsaNix.ViewModels
                         LoginViewModel.DisplayLoginError(loginException)
                             .ContinueWith(_ =>
                             {
-                                Locator.Current.GetService<INavigationService>().NavigateTo(new StartupViewModel());
+                                LeaveForStartup();
                             });
                     }
                     break;
@@ -428,7 +428,7 @@ namespace ValsaNix.ViewModels
                     // Losing the connection without offline mode enabled in the settings leaves
                     // the main screen for startup.
                     if (AccountSetting != null && !AccountSetting.OfflineMode)
-                        Locator.Current.GetService<INavigationService>().NavigateTo(new StartupViewModel());
+                        LeaveForStartup();
                     break;
             }
             if (oldOffline != isOffline)
@@ -627,7 +627,7 @@ namespace ValsaNix.ViewModels
                     catch (Exception ex)
                     {
                         this.Log().Warn("Exception: " + ex?.ToString());
-                        await Locator.Current.GetService<INavigationService>().NavigateTo(new StartupViewModel());
+                        await LeaveForStartup();
                     }
                 });
 
@@ -784,12 +784,23 @@ namespace ValsaNix.ViewModels
                 }
             }
 
-            // Account setting events are removed before leaving, so setting changes no longer
-            // reach this screen.
-            Locator.Current.GetService<IAccountSettingManager>().RemoveAllEvents();
-            await Locator.Current.GetService<INavigationService>().NavigateTo(new StartupViewModel());
+            await LeaveForStartup();
             // The server is logged out only after startup has replaced this screen.
             Server.Logout();
+        }
+
+        /// <summary>
+        /// Account setting events are removed before leaving, so setting changes no longer reach
+        /// this screen; nor do the events of the connection handler and resources, which the next
+        /// login's server shares.
+        /// </summary>
+        private Task LeaveForStartup()
+        {
+            Locator.Current.GetService<IAccountSettingManager>().RemoveAllEvents();
+            server.ConnectionHandler.ConnectionChanged -= ConnectionChanged;
+            server.ItemResource.OnChange -= ItemsChanged;
+            server.UserRightsResource.OnChange -= UserRightsChanged;
+            return Locator.Current.GetService<INavigationService>().NavigateTo(new StartupViewModel());
         }
     }
 }
