@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Looper = Android.OS.Looper;
 using ValsaNix.Droid;
@@ -62,6 +63,12 @@ namespace Stubs.Launcher
 
             Looper.PrepareMainLooper();
             Dialog.Install(Screen);
+            // Scripts that read the shown page's document get its body (there is no script engine).
+            var evaluator = Android.Webkit.WebView.JavaScriptEvaluator;
+            Android.Webkit.WebView.JavaScriptEvaluator = (view, script) =>
+                script == "document.body == null" ? "false"
+                : script == "document.body.innerHTML" ? Newtonsoft.Json.JsonConvert.SerializeObject(Regex.Match(view.PageContent ?? string.Empty, "(?is)<body[^>]*>(.*)</body>").Groups[1].Value)
+                : evaluator?.Invoke(view, script);
             var reader = new Thread(() =>
             {
                 string line;
