@@ -55,12 +55,14 @@ namespace Tests.Droid
             this.Server.Dispose();
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
             System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            VelreBex.VelreBex.IsInBackground = false;
             this.data.Delete(true);
         }
 
         private void Start()
         {
             Application.Current = null;
+            ValsaNix.ViewModels.Login.LoginViewModel.IsInitalAutoLoginAttempt = true;
             this.Activity = new MainActivity();
             this.Activity.PerformCreate(null);
             this.Activity.PerformResume();

@@ -216,8 +216,9 @@ namespace VelreBex.Resource
                 {
                     // Equal or newer timestamps win unless content is missing or invalidated.
                     // Example: content stored at 10:00 and a response stored at 09:59 is dropped.
-                    if ((contentState.Content == null || contentState.IsInvalidated) ||
-                        response.StoredTimestamp >= contentState.Content.StoredTimestamp)
+                    // No response (a cache miss) leaves the content as it is.
+                    if (response != null && ((contentState.Content == null || contentState.IsInvalidated) ||
+                        response.StoredTimestamp >= contentState.Content.StoredTimestamp))
                     {
                         // Only a remote server's response clears the invalidated and
                         // user-initiated flags. A cache answer keeps them.

@@ -74,8 +74,14 @@ namespace VelreBex.Server
             if (cacheServer != null)
             {
                 // A session change reloads the item list the same way a root id change does, but
-                // only when a cache server exists.
-                sessionHandler.SessionChanged += (sender, args) => this.RootIdChanged(null, null);
+                // only when a cache server exists; after a logout there is nothing to load.
+                sessionHandler.SessionChanged += (sender, session) =>
+                {
+                    if (!(session is UnauthorizedSession))
+                    {
+                        this.RootIdChanged(null, null);
+                    }
+                };
             }
             this.User = user;
             this.SessionHandler = sessionHandler;
