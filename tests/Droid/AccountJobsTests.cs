@@ -8,11 +8,14 @@ using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using Splat;
 using ValsaNix.Models.Account;
+using ValsaNix.Models.Settings;
 using ValsaNix.ViewModels;
 using ValsaNix.ViewModels.Account;
 using ValsaNix.ViewModels.LandingPage;
+using ValsaNix;
 using ValsaNix.ViewModels.Log;
 using ValsaNix.ViewModels.Login;
+using ValsaNix.ViewModels.Settings.GroupHierarchy;
 using ValsaNix.Views.Account;
 using ValsaNix.Views.LandingPage;
 using ValsaNix.Views.Log;
@@ -118,6 +121,8 @@ namespace Tests.Droid
                 Assert.True(phone.Until(() => phone.Shown is LandingPageView));
 
                 landing.TryCommand.Execute(null);
+                Assert.True(phone.Until(() => (Application.Current.MainPage.BindingContext as AppShellViewModel)?.Server != null));
+                Assert.IsType<OnlineSession>(((AppShellViewModel)Application.Current.MainPage.BindingContext).Server.SessionHandler.Session);
                 Assert.True(phone.Until(() => SignedIn()?.ReportItemsViewModel.Items?.Count > 0));
                 var shell = SignedIn();
                 Assert.Equal("test", ((VelreBex.Server.User.ZalvonixUser)shell.Server.User).Username);
@@ -160,8 +165,11 @@ namespace Tests.Droid
                 Logout(SignedIn());
                 list = AccountList(phone);
                 Assert.Equal(new[] { "Local", "Reader" }, list.AccountManager.Accounts.Select(account => account.Name));
+                var anna = list.AccountManager.Accounts[0].Identifier;
                 list.ItemSelectedCommand.Execute(list.AccountManager.Accounts[0]);
-                Assert.True(phone.Until(() => UserName(phone) == "anna"));
+                GroupHierarchyViewModel picker = null;
+                Assert.True(phone.Until(() => (picker = Application.Current.MainPage.Navigation.ModalStack.Select(page => ((NavigationPage)page).RootPage.BindingContext).OfType<GroupHierarchyViewModel>().FirstOrDefault()) != null));
+                picker.Done.Execute(null);
                 Logout(SignedIn());
                 list = AccountList(phone);
                 list.EditCommand.Execute(list.AccountManager.Accounts[0]);
@@ -173,6 +181,7 @@ namespace Tests.Droid
                 Assert.True(phone.Until(() => list.AccountManager.NumberAccounts == 1));
 
                 phone.Restart();
+                Assert.Equal("g1-h1-root", Locator.Current.GetService<IAccountSettingManager>().GetAccountSetting(anna).RootId);
                 Assert.True(phone.Until(() => UserName(phone) == "anna"));
                 Assert.Equal("Anna", Locator.Current.GetService<IAccountManager>().Accounts.Single().Name);
                 Assert.True(phone.Until(() => ((ValsaNix.App)Application.Current).AnalyticRequestTask.IsCompleted));
