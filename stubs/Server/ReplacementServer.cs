@@ -177,6 +177,9 @@ namespace Stubs.Server
                 case "/be/preview.php":
                     this.File(context, path == "/be/preview.php");
                     return Task.CompletedTask;
+                case "/ui/report/export":
+                    this.ReportExport(context);
+                    return Task.CompletedTask;
                 case "/ui/report":
                 case "/ui/report/frame":
                     this.ReportPage(context, path.EndsWith("frame", StringComparison.Ordinal));
@@ -213,6 +216,11 @@ namespace Stubs.Server
             public DateTime LastUse { get; set; }
             public string FileGroup { get; set; }
             public string FileHierarchy { get; set; }
+
+            /// <summary>
+            /// The reports opened in the session's report pages, oldest first: the page's active reports.
+            /// </summary>
+            public List<Item> Actives { get; } = new List<Item>();
         }
 
         private async Task Api(HttpListenerContext context)
@@ -779,7 +787,8 @@ namespace Stubs.Server
             switch (method)
             {
                 case "getReferenceNode":
-                    var report = this.FindItem(string.Join("-", arguments));
+                    // By the report's item id, or by the reference an active report's node gives.
+                    var report = this.FindItem(string.Join("-", arguments)) ?? this.data.AllItems(this.data.Items).FirstOrDefault(i => i.Reference == string.Join("-", arguments));
                     if (report?.Reference == null)
                     {
                         throw new ApiError("node not found");
@@ -923,14 +932,7 @@ namespace Stubs.Server
             var reference = report.Reference.Split('-');
             var file = this.File(reference[0], reference[1], reference[2]);
             var title = (string)file?["Title"] ?? report.Name;
-            var node = new JsonObject
-            {
-                ["group"] = reference[0],
-                ["hierarchy"] = reference[1],
-                ["node"] = reference[2],
-                ["name"] = title,
-                ["path"] = "/" + (string)this.FileGroup(reference[0])?["Name"] + "/" + (string)this.FileHierarchy(reference[0], reference[1])?["Name"] + "/" + (string)file?["Name"]
-            };
+            var node = this.ReportNode(report);
             if (frame)
             {
                 var script = "var Zalvonix = { wss: { book: { isLoadInProgress: function () { return false; } }, "
@@ -939,12 +941,93 @@ namespace Stubs.Server
                     + "wnd: { active: { _title: " + JsonValue.Create(title).ToJsonString() + ", node: { getContentSize: function () { return document.body.scrollWidth + ',' + document.body.scrollHeight; } } } }, "
                     + "app: { activeSheet: { getSize: function () { return [document.body.scrollWidth, document.body.scrollHeight]; } } } } };";
                 Page(context, 200, title, "<script>" + script + "</script><h1>" + WebUtility.HtmlEncode(title) + "</h1><p>"
-                    + WebUtility.HtmlEncode((string)file?["Text"] ?? string.Empty) + "</p><p id=\"path\">" + WebUtility.HtmlEncode((string)node["path"]) + "</p>");
+                    + WebUtility.HtmlEncode((string)file?["Text"] ?? string.Empty) + "</p><p id=\"path\">" + WebUtility.HtmlEncode((string)node["path"]) + "</p>"
+                    + "<p><a href=\"/ui/report/export?iid=" + report.Node + "&amp;id=" + Uri.EscapeDataString(this.ItemId(report)) + "\">PDF</a></p>");
                 return;
             }
-            var store = "var Ext = { getStore: function (name) { return { data: { items: [ { raw: { referrer: " + node.ToJsonString() + " } } ] } }; } };";
+            List<Item> actives;
+            lock (this.sync)
+            {
+                session.Actives.Remove(report);
+                session.Actives.Add(report);
+                actives = session.Actives.ToList();
+            }
+            var items = new JsonArray(actives.Select(active => (JsonNode)new JsonObject { ["raw"] = new JsonObject { ["referrer"] = this.ReportNode(active) } }).ToArray());
+            var store = "var Ext = { getStore: function (name) { return { data: { items: " + items.ToJsonString() + " } }; } };";
             Page(context, 200, "Zalvonix Web", "<script>" + store + "</script><iframe id=\"WSSIFrame\" src=\"/ui/report/frame?id="
                 + Uri.EscapeDataString(this.ItemId(report)) + "\" style=\"width:100%;height:100%;border:0\"></iframe>");
+        }
+
+        /// <summary>
+        /// A report as a PDF document (an attachment named after the report); the session comes from the cookies, or
+        /// from the cookie JDX_SID_&lt;iid&gt; = &lt;session&gt;-&lt;iid&gt; of the report instance.
+        /// </summary>
+        private void ReportExport(HttpListenerContext context)
+        {
+            var iid = context.Request.QueryString["iid"] ?? string.Empty;
+            var instance = context.Request.Cookies["JDX_SID_" + iid]?.Value ?? string.Empty;
+            Session session;
+            Item report;
+            lock (this.sync)
+            {
+                session = this.FindSession(context.Request)
+                    ?? (instance.EndsWith("-" + iid, StringComparison.Ordinal) && this.sessions.TryGetValue(instance.Substring(0, instance.Length - iid.Length - 1), out var byInstance) ? byInstance : null);
+                report = this.FindItem(context.Request.QueryString["id"]);
+            }
+            if (session == null || report?.Reference == null || report.Node != iid)
+            {
+                Page(context, session == null ? 400 : 404, session == null ? "Zalvonix Web - Login" : "404 Not Found", "<p>No such report.</p>");
+                return;
+            }
+
+            var name = (string)this.ReportNode(report)["name"];
+            context.Response.Headers.Add("Content-Disposition", "attachment; filename=" + name.Replace(' ', '_'));
+            Write(context, 200, "OK", "application/pdf", Pdf(name));
+        }
+
+        /// <summary>
+        /// A one-page PDF document showing the text.
+        /// </summary>
+        private static byte[] Pdf(string text)
+        {
+            var stream = "BT /F1 18 Tf 20 80 Td (" + text.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") Tj ET";
+            var objects = new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 144] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+                "<< /Length " + Encoding.ASCII.GetByteCount(stream) + " >>\nstream\n" + stream + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>"
+            };
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (var i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            var xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            offsets.ForEach(offset => pdf.Append(offset.ToString("D10")).Append(" 00000 n \n"));
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        /// <summary>
+        /// The node of a report's file as the report page's store gives it.
+        /// </summary>
+        private JsonObject ReportNode(Item report)
+        {
+            var reference = report.Reference.Split('-');
+            var file = this.File(reference[0], reference[1], reference[2]);
+            return new JsonObject
+            {
+                ["group"] = reference[0],
+                ["hierarchy"] = reference[1],
+                ["node"] = reference[2],
+                ["name"] = (string)file?["Title"] ?? report.Name,
+                ["path"] = "/" + (string)this.FileGroup(reference[0])?["Name"] + "/" + (string)this.FileHierarchy(reference[0], reference[1])?["Name"] + "/" + (string)file?["Name"]
+            };
         }
 
         // ------------------------------------------------------------------ SAML identity provider

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Newtonsoft.Json;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using Splat;
@@ -57,7 +56,6 @@ namespace Tests.Droid
             UserDialogs.ConfirmResponder = null;
             CrossFingerprint.AuthenticationType = AuthenticationType.None;
             CrossFingerprint.Authenticator = null;
-            AWebView.JavaScriptEvaluator = null;
             ModeDetector.OverrideModeDetector(new DefaultModeDetector());
         }
 
@@ -247,7 +245,7 @@ namespace Tests.Droid
 
         /// <summary>
         /// A corporate login shows the identity provider's page; when the page posts its response on to the server
-        /// (played here: the page's document is read through the evaluator), the response found in it signs in.
+        /// (played here as a followed link; the page's body is read through its scripts), the response found in it signs in.
         /// Logging out shows the identity provider's sign-out page before the start.
         /// </summary>
         [Fact]
@@ -257,7 +255,6 @@ namespace Tests.Droid
             {
                 FirstAccount(phone, "Corporate", null, null, saml: true).LoginCommand.Execute(null);
                 Assert.True(phone.Until(() => phone.Shown is SamlAuthPage page && Browser(page)?.PageContent?.Contains("SAMLResponse") == true));
-                AWebView.JavaScriptEvaluator = (view, script) => script == "document.body == null" ? "false" : JsonConvert.SerializeObject(view.PageContent);
                 Browser((ContentPage)phone.Shown).SimulateNavigation(phone.Server.Url.ToString());
                 Assert.True(phone.Until(() => SignedIn()?.Server.User is VelreBex.Server.User.SamlUser));
 

@@ -53,9 +53,10 @@ namespace Tests.Droid
         {
             this.Close();
             this.Server.Dispose();
+            // A closed program leaves the library marked as in the background; the next test starts as a new process would.
+            VelreBex.VelreBex.IsInBackground = false;
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
             System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            VelreBex.VelreBex.IsInBackground = false;
             this.data.Delete(true);
         }
 

@@ -182,8 +182,8 @@ namespace VelreBex.Server.SessionHandler
 
                 this.Log().Info("Set the mobile-backend version to: "+ BackEndVersion.GetBackendString());
 
-                // A new cancellation source replaces the one cancelled by Logout. It is set before
-                // Session, whose change starts fetches that use it.
+                // A new cancellation source replaces the one cancelled by Logout, before the
+                // session that lets Fetch and FetchFile use it.
                 globalCancellationTokenSource = new CancellationTokenSource();
                 Session = newSession;
 
