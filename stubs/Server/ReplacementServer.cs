@@ -1072,8 +1072,9 @@ namespace Stubs.Server
                     new XElement(XName.Get("Subject", "urn:oasis:names:tc:SAML:2.0:assertion"),
                         new XElement(XName.Get("NameID", "urn:oasis:names:tc:SAML:2.0:assertion"), user.Name))));
             var value = Convert.ToBase64String(Encoding.UTF8.GetBytes(assertion.ToString(SaveOptions.DisableFormatting)));
-            Page(context, 200, "Sign in to your account", "<form method=\"post\"><p>Signed in as " + WebUtility.HtmlEncode(user.Name)
-                + "</p><input type=\"hidden\" name=\"SAMLResponse\" value=\"" + value + "\"/></form>");
+            // The form posts the response on to the server; without scripts the page offers a link there.
+            Page(context, 200, "Sign in to your account", "<form method=\"post\" action=\"" + this.Url + "\"><p>Signed in as " + WebUtility.HtmlEncode(user.Name)
+                + "</p><input type=\"hidden\" name=\"SAMLResponse\" value=\"" + value + "\"/></form><p><a href=\"" + this.Url + "\">Continue</a></p>");
             return Task.CompletedTask;
         }
 

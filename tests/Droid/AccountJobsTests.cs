@@ -168,6 +168,7 @@ namespace Tests.Droid
                 GroupHierarchyViewModel picker = null;
                 Assert.True(phone.Until(() => (picker = Application.Current.MainPage.Navigation.ModalStack.Select(page => ((NavigationPage)page).RootPage.BindingContext).OfType<GroupHierarchyViewModel>().FirstOrDefault()) != null));
                 picker.Done.Execute(null);
+                Assert.True(phone.Until(() => UserName(phone) == "anna" && Application.Current.MainPage.Navigation.ModalStack.Count == 0));
                 Logout(SignedIn());
                 list = AccountList(phone);
                 list.EditCommand.Execute(list.AccountManager.Accounts[0]);
