@@ -245,6 +245,7 @@ namespace Tests.Droid
         }
 
         /// <summary>
+        /// A cancelled corporate login leaves the login page, from which another account signs in.
         /// A corporate login shows the identity provider's page; when the page posts its response on to the server
         /// (played here as a followed link; the page's body is read through its scripts), the response found in it signs in.
         /// Logging out shows the identity provider's sign-out page before the start.
@@ -255,6 +256,17 @@ namespace Tests.Droid
             using (var phone = new Phone())
             {
                 FirstAccount(phone, "Corporate", null, null, saml: true).LoginCommand.Execute(null);
+                Assert.True(phone.Until(() => phone.Shown is SamlAuthPage));
+                ((SamlViewModel)phone.Shown.BindingContext).CancelCommand.Execute(null);
+                var list = AccountList(phone);
+                list.CreateNewAccountCommand.Execute(null);
+                SaveAccount(phone, "Local", "anna", "anna-secret");
+                Assert.True(phone.Until(() => phone.Shown is AccountListView));
+                list.ItemSelectedCommand.Execute(list.AccountManager.Accounts.Single(account => account.Name == "Local"));
+                Assert.True(phone.Until(() => UserName(phone) == "anna"));
+                Logout(SignedIn());
+                list = AccountList(phone);
+                list.ItemSelectedCommand.Execute(list.AccountManager.Accounts.Single(account => account.IsSaml));
                 Assert.True(phone.Until(() => phone.Shown is SamlAuthPage page && Browser(page)?.PageContent?.Contains("SAMLResponse") == true));
                 Browser((ContentPage)phone.Shown).SimulateNavigation(phone.Server.Url.ToString());
                 Assert.True(phone.Until(() => SignedIn()?.Server.User is VelreBex.Server.User.SamlUser));

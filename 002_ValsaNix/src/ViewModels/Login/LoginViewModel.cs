@@ -459,6 +459,7 @@ namespace ValsaNix.ViewModels.Login
                 try
                 {
                     await server.Login();
+                    HasException = false;
                 }
                 catch (Exception exception)
                 {
