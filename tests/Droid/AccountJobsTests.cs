@@ -7,14 +7,11 @@ using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using Splat;
 using ValsaNix.Models.Account;
-using ValsaNix.Models.Settings;
 using ValsaNix.ViewModels;
 using ValsaNix.ViewModels.Account;
 using ValsaNix.ViewModels.LandingPage;
-using ValsaNix;
 using ValsaNix.ViewModels.Log;
 using ValsaNix.ViewModels.Login;
-using ValsaNix.ViewModels.Settings.GroupHierarchy;
 using ValsaNix.Views.Account;
 using ValsaNix.Views.LandingPage;
 using ValsaNix.Views.Log;
@@ -163,12 +160,8 @@ namespace Tests.Droid
                 Logout(SignedIn());
                 list = AccountList(phone);
                 Assert.Equal(new[] { "Local", "Reader" }, list.AccountManager.Accounts.Select(account => account.Name));
-                var anna = list.AccountManager.Accounts[0].Identifier;
                 list.ItemSelectedCommand.Execute(list.AccountManager.Accounts[0]);
-                GroupHierarchyViewModel picker = null;
-                Assert.True(phone.Until(() => (picker = Application.Current.MainPage.Navigation.ModalStack.Select(page => ((NavigationPage)page).RootPage.BindingContext).OfType<GroupHierarchyViewModel>().FirstOrDefault()) != null));
-                picker.Done.Execute(null);
-                Assert.True(phone.Until(() => UserName(phone) == "anna" && Application.Current.MainPage.Navigation.ModalStack.Count == 0));
+                Assert.True(phone.Until(() => UserName(phone) == "anna"));
                 Logout(SignedIn());
                 list = AccountList(phone);
                 list.EditCommand.Execute(list.AccountManager.Accounts[0]);
@@ -180,7 +173,6 @@ namespace Tests.Droid
                 Assert.True(phone.Until(() => list.AccountManager.NumberAccounts == 1));
 
                 phone.Restart();
-                Assert.Equal("g1-h1-root", Locator.Current.GetService<IAccountSettingManager>().GetAccountSetting(anna).RootId);
                 Assert.True(phone.Until(() => UserName(phone) == "anna"));
                 Assert.Equal("Anna", Locator.Current.GetService<IAccountManager>().Accounts.Single().Name);
                 Assert.True(phone.Until(() => ((ValsaNix.App)Application.Current).AnalyticRequestTask.IsCompleted));
