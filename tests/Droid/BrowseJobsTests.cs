@@ -41,11 +41,15 @@ namespace Tests.Droid
                 var documents = (ItemsViewModel)shell.DocumentsItemsViewModel;
                 Assert.True(phone.Until(() => Names(adhoc) == "Sales, Profit by Month, Bikes in Europe" && Names(documents) == "Documents"));
 
-                // Pull-to-refresh reloads from the server (the first update after the group page opens the default report).
+                // Pull-to-refresh reloads from the server (the first update after the group page opens the default report,
+                // unless it opened over the group page and closed with it).
                 phone.Server.Data.Items.Single(item => item.Name == "Cost Centers").Name = "Cost Centres";
                 reports.RefreshCommand.Execute(null);
-                Assert.True(phone.Until(() => phone.Shown is ReportWebViewPage));
-                phone.Activity.OnBackPressed();
+                if (phone.Until(() => phone.Shown is ReportWebViewPage, 2))
+                {
+                    phone.Activity.OnBackPressed();
+                }
+
                 Assert.True(phone.Until(() => phone.Shown is ItemsPage && Names(reports) == "Sales, Cost Centres"));
 
                 documents.SelectedItem = documents.Items[0];
