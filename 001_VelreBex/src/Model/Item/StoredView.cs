@@ -30,16 +30,17 @@ namespace VelreBex.Model.Item
 
         /// <summary>
         /// Gives the view a new name, in the item and in its view XML. Returns false when the name
-        /// is empty or unchanged, so there is nothing to save.
+        /// is empty or the view XML has it already, so there is nothing to save.
         /// </summary>
         public bool Rename(string newName)
         {
-            if (string.IsNullOrWhiteSpace(newName) || newName == this.Name)
+            var view = new UnifiedView.UnifiedView(this.ViewContent);
+            if (string.IsNullOrWhiteSpace(newName) || newName == view.Name)
             {
                 return false;
             }
 
-            var view = new UnifiedView.UnifiedView(this.ViewContent) { Name = newName };
+            view.Name = newName;
             this.UpdateContent(view.ToXml(false));
             this.Name = newName;
             return true;

@@ -83,6 +83,7 @@ namespace ValsaNix.ViewModels.Adhoc
             ChartViewModel = new ChartViewModel();
             MapViewModel = new AdhocMapViewModel();
             Server = remoteServer;
+            DatabaseServer = new DatabaseServer { Server = remoteServer };
 
             switch (report)
             {

@@ -36,13 +36,13 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
         public IEnumerable<object> Values { get; set; }
 
         /// <summary>
-        /// Sets the loaded values and the selected value; the detail is then finished.
+        /// Sets the loaded values, keeping the selected value; the detail is then finished, or
+        /// failed when an error is given.
         /// </summary>
-        public void Update(IList<object> values, object value)
+        public void Update(IList<object> values, System.Exception error)
         {
             Values = values;
-            Value = value;
-            State = State.Finished;
+            State = error == null ? State.Finished : State.Failed;
         }
 
         /// <summary>

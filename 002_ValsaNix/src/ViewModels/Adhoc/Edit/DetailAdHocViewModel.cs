@@ -138,7 +138,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                     cellModels.AddRange(this.editViewModel.Cubes.ForEach(cube => new CheckMarkCellModel
                     {
                         Text = cube.Name,
-                        IsSelected = cube.Name.Equals(this.editViewModel.Cube.Name) ? true : false,
+                        IsSelected = cube.Name.Equals(this.editViewModel.Cube?.Name) ? true : false,
                         SubsetID = cube.Id.ToString(),
                         Tapped = new Command(cellModel =>
                         {

@@ -279,8 +279,8 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                });
 
             // Runs only for a finished cube detail. Cube is assigned before the loads below
-            // because both read Cube and Database. With no valid cube selection both are cleared,
-            // and the loads publish empty finished details.
+            // because both read Cube and Database. With no valid cube selection the cube is cleared
+            // (the loaded cubes stay to choose from), and the loads publish empty finished details.
             Add("cubes".GetHashCode(),
               Detail.Identifier.Cube, async (old, latest) =>
               {
@@ -305,7 +305,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                       else
                       {
                           Cube = null;
-                          Cubes = new List<Cube>();
+                          Cubes = latest.Values?.Cast<Cube>().ToList() ?? new List<Cube>();
                       }
                       await LoadDiemnsionsForCube();
                       await LoadStoredViews();
@@ -519,10 +519,9 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             UpdateDetailStateToLoad(Detail.Identifier.Database);
             try
             {
-                // ConfigureAwait(false) lets the rest of this method run off the captured context,
-                // so Databases may raise PropertyChanged from a background thread.
-                DatabaseList databaseList = await RemoteServer.FetchRequest(new RetrieveDatabases())
-                                .ConfigureAwait(continueOnCapturedContext: false);
+                // The rest runs on the captured context: the detail observers it starts change the
+                // view that the cube and dimension loads change on the main thread.
+                DatabaseList databaseList = await RemoteServer.FetchRequest(new RetrieveDatabases());
                 Databases = databaseList?.Databases;
             }
             catch (Exception e)
