@@ -350,13 +350,15 @@ namespace Xamarin.Forms.Platform.Android
     /// shows the page on the screen: the top modal page (else the main page), followed down through
     /// shells, navigation, flyout and tabbed pages to the page they display. Renderers are created
     /// for that page and its elements (and for the pages of the other tabs, which Android keeps
-    /// ready) and laid out over the screen. Lifecycle and back button go to the application.
+    /// ready) and laid out over the screen; pages that leave the screen disappear and pages that
+    /// come on it appear. Lifecycle and back button go to the application.
     /// </summary>
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
         private Application application;
         private ViewGroup root;
         private bool started;
+        private List<Page> shownPages = new List<Page>();
 
         /// <summary>
         /// The page on the screen.
@@ -460,6 +462,21 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return;
             }
+
+            // As the page renderers do when attached and detached: the pages no longer on the
+            // screen disappear, then the pages newly on it appear.
+            var chain = new List<Page>();
+            for (Element element = page; element != null; element = element.Parent)
+            {
+                if (element is Page shownPage)
+                {
+                    chain.Add(shownPage);
+                }
+            }
+
+            this.shownPages.Except(chain).ToList().ForEach(gone => ((IPageController)gone).SendDisappearing());
+            chain.Except(this.shownPages).Reverse().ToList().ForEach(come => ((IPageController)come).SendAppearing());
+            this.shownPages = chain;
 
             var display = Display.Main;
             var screen = new Rectangle(0, 0, display.WidthPixels / display.Density, display.HeightPixels / display.Density);

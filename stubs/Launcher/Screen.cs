@@ -7,9 +7,18 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using Android.Views;
+using MikePhil.Charting.Charts;
+using MikePhil.Charting.Data;
+using ValsaNix.Droid.CustomRenderers.Adhoc;
 using ValsaNix.Models.AdHoc;
+using ValsaNix.ViewModels.Adhoc;
 using ValsaNix.Views.AdHoc;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Entry = Xamarin.Forms.Entry;
+using ChartEntry = MikePhil.Charting.Data.Entry;
+using View = Xamarin.Forms.View;
 
 namespace Stubs.Launcher
 {
@@ -87,6 +96,11 @@ namespace Stubs.Launcher
                 if (page != null)
                 {
                     this.Walk(page, 0, null);
+                }
+
+                if (page != null && this.targets.Count == count)
+                {
+                    this.Chart(page);
                 }
 
                 if (page != null && this.targets.Count == count)
@@ -273,15 +287,24 @@ namespace Stubs.Launcher
 
                     return;
                 case GridView grid:
+                    var rowIndex = 0;
                     foreach (var row in grid.Source ?? new List<IList<IGridCellModel>>())
                     {
                         var cells = row.ToList();
                         var texts = cells.Select(cell => string.Join(" ", this.Texts(this.Content(grid.DataTemplate, cell, grid)))).ToList();
+                        var tappedRow = rowIndex++;
                         this.Add(depth, "grid row: " + string.Join(" | ", texts), pick: value =>
                         {
                             var index = texts.FindIndex(text => string.Equals(Regex.Replace(text, @"^\(\w+\) ", string.Empty), value, StringComparison.OrdinalIgnoreCase));
-                            grid.SelectedCommand?.Execute(cells[index >= 0 ? index : int.Parse(value) - 1]);
+                            TapCell(grid, tappedRow, index >= 0 ? index : int.Parse(value) - 1);
                         });
+                    }
+
+                    return;
+                case Xamarin.Forms.Maps.Map map:
+                    foreach (var pin in map.Pins)
+                    {
+                        this.Add(depth, $"map pin: {pin.Label} ({pin.Position.Latitude}, {pin.Position.Longitude})");
                     }
 
                     return;
@@ -425,6 +448,39 @@ namespace Stubs.Launcher
             this.Walk(view, depth + 1, summary);
 
             target.Text = "row: " + string.Join(" · ", summary.Where(part => !string.IsNullOrWhiteSpace(part)));
+        }
+
+        /// <summary>
+        /// A finger's tap on a cell of the grid: down and up at the cell's centre on the table its
+        /// renderer shows.
+        /// </summary>
+        private static void TapCell(GridView grid, int row, int column)
+        {
+            var table = ((GridViewRenderer)Platform.GetRenderer(grid)).Control;
+            var centre = table.GetRectFor(new IndexPath(row, column)).Center;
+            var time = Java.Lang.JavaSystem.CurrentTimeMillis();
+            table.DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Down, (float)centre.X, (float)centre.Y));
+            table.DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Up, (float)centre.X, (float)centre.Y));
+        }
+
+        /// <summary>
+        /// The series that the page's renderer handed to its chart: per series, the label and the
+        /// value text of each entry.
+        /// </summary>
+        private void Chart(Page page)
+        {
+            if (!(Platform.GetRenderer(page)?.View is ViewGroup view) || view.ChildCount == 0 || !(view.GetChildAt(0) is Chart chart) || chart.Data == null)
+            {
+                return;
+            }
+
+            var axis = (chart as BarLineChartBase)?.XAxis;
+            foreach (BaseDataSet set in chart.Data.DataSets)
+            {
+                var entries = (set as BarDataSet)?.Values.Cast<ChartEntry>() ?? (set as LineDataSet)?.Values ?? (set as PieDataSet)?.Values.Cast<ChartEntry>() ?? Enumerable.Empty<ChartEntry>();
+                var texts = entries.Select((entry, i) => ((entry as PieEntry)?.Label ?? axis?.ValueFormatter?.GetFormattedValue(i, axis)) + " " + (set.ValueFormatter?.GetFormattedValue(entry.Y, entry, i, null) ?? entry.Y.ToString()));
+                this.Add(0, $"chart series {set.Label}: " + string.Join(" | ", texts));
+            }
         }
 
         /// <summary>

@@ -70,6 +70,11 @@ namespace Stubs.Server
         public int Depth { get; set; }
 
         /// <summary>
+        /// Number format and style of the element's cells ("$Format", "$Style"), or null.
+        /// </summary>
+        public JsonObject StyleFormat { get; set; }
+
+        /// <summary>
         /// Levels below this element: 0 for a base element.
         /// </summary>
         public int Level => Children.Count == 0 ? 0 : Children.Max(c => c.Level) + 1;
@@ -311,7 +316,8 @@ namespace Stubs.Server
                 Name = (string)json["Name"],
                 Parent = parent,
                 Depth = parent == null ? 0 : parent.Depth + 1,
-                Location = json["Location"]?.AsArray().Select(v => (double)v).ToArray()
+                Location = json["Location"]?.AsArray().Select(v => (double)v).ToArray(),
+                StyleFormat = json["StyleFormat"]?.AsObject()
             };
             dimension.All.Add(element);
             foreach (var child in json["Children"]?.AsArray() ?? new JsonArray())

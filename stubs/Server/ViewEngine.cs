@@ -1,7 +1,7 @@
 // Replacement of the remote reporting/OLAP server: executes a view XML against a cube. Rows, columns
 // and headers come from the view's subsets and their definitions (stored filters, basic selections,
-// rules, structural expansions); values come from the cube's cells, where a consolidated element sums
-// the base elements below it and a rule aggregates its listed elements.
+// rules, structural expansions, sorting by name); values come from the cube's cells, where a
+// consolidated element sums the base elements below it and a rule aggregates its listed elements.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -229,6 +229,10 @@ namespace Stubs.Server
             {
                 json["Location"] = new JsonObject { ["Latitude"] = element.Location[0], ["Longitude"] = element.Location[1] };
             }
+            if (element.StyleFormat != null)
+            {
+                json["StyleFormat"] = element.StyleFormat.DeepClone();
+            }
             return json;
         }
 
@@ -362,9 +366,10 @@ namespace Stubs.Server
             }
 
             var structurals = definition.Elements().Where(e => e.Name.LocalName == "structural").Select(e => e.Value).ToList();
+            var sorted = Sorted(dimension, definition);
             if (structurals.Count == 0)
             {
-                return dimension.All.Select(e => new Entry { Element = e }).ToList();
+                return sorted.Select(e => new Entry { Element = e }).ToList();
             }
 
             // The default structural (no element) shows the root elements; a structural with an
@@ -384,7 +389,24 @@ namespace Stubs.Server
                 var levelEnd = fields.Count >= 10 && int.TryParse(fields[fields.Count - 2], out var end) ? end : int.MaxValue;
                 visible.UnionWith(element.SelfAndDescendants().Where(e => e.Depth - element.Depth >= levelStart && e.Depth - element.Depth <= levelEnd));
             }
-            return dimension.All.Where(visible.Contains).Select(e => new Entry { Element = e }).ToList();
+            return sorted.Where(visible.Contains).Select(e => new Entry { Element = e }).ToList();
+        }
+
+        /// <summary>
+        /// The dimension's elements in the order of the definition's sorting: sorted by name
+        /// (criterion 2; reverse 2 or 3 descending) below each parent, else in the dimension's order.
+        /// </summary>
+        private static List<Element> Sorted(Dimension dimension, XElement definition)
+        {
+            var fields = ((string)definition.Elements().FirstOrDefault(e => e.Name.LocalName == "sorting") ?? string.Empty).Split(';');
+            if (fields.Length < 6 || fields[1] != "2")
+            {
+                return dimension.All;
+            }
+            var descending = fields[5] == "2" || fields[5] == "3";
+            IEnumerable<Element> Walk(IEnumerable<Element> level) => (descending ? level.OrderByDescending(e => e.Name, StringComparer.OrdinalIgnoreCase) : level.OrderBy(e => e.Name, StringComparer.OrdinalIgnoreCase))
+                .SelectMany(e => new[] { e }.Concat(Walk(e.Children)));
+            return Walk(dimension.Roots).ToList();
         }
 
         /// <summary>

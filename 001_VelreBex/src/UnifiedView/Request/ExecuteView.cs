@@ -72,9 +72,9 @@ namespace VelreBex.UnifiedView.Request
                     for (int l = 0; l < list.Count; l++)
                     {
                         var element = list[l];
-                        // Assumes the previous row has at least as many elements as this one;
-                        // otherwise indexing throws.
-                        var pos = posList?[l];
+                        // Header levels list each header's own elements, so the level before
+                        // may be shorter; an element past its end has no parent position.
+                        var pos = posList?.ElementAtOrDefault(l);
                         element.Axis = axis.Key;
                         element.Index = (uint)l;
                         element.SubsetId = subsetDef.Id;

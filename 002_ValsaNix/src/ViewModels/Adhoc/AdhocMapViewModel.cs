@@ -94,9 +94,9 @@ namespace ValsaNix.ViewModels.Adhoc
                 0.0,
                 (arg1, arg2) => Math.Max(arg1, arg2.Indent));
 
-            // Zip stops at the shorter sequence, so row elements beyond the length of the value
-            // series are dropped, and elements whose value is null produce no pin.
-            var pins = ViewData.Rows.FirstOrDefault().Zip(ViewData.Values.FirstOrDefault(), (first, second) =>
+            // Each row element goes with its row's value in the first column; elements whose value
+            // is null produce no pin.
+            var pins = ViewData.Rows.FirstOrDefault().Zip(ViewData.Values.Select(row => row.FirstOrDefault()), (first, second) =>
             {
                 if (second.HasValue)
                 {

@@ -12,7 +12,7 @@ namespace ValsaNix.Views.AdHoc.Map
         public static readonly BindableProperty PinSourceProperty = BindableProperty.Create(
                propertyName: "PinSource",
                returnType: typeof(IEnumerable<Pin>),
-               declaringType: typeof(GridView),
+               declaringType: typeof(CustomMap),
                propertyChanging: (bindable, oldValue, newValue) =>
                {
                 // A null source is ignored, so existing pins stay on the map rather than being
@@ -44,11 +44,11 @@ namespace ValsaNix.Views.AdHoc.Map
         }
 
         /// <summary>
-        /// Pins are only appended: assigning a new source adds its pins alongside the ones already
-        /// shown, and duplicates are not filtered.
+        /// The map shows the pins of the new source in place of the ones shown before.
         /// </summary>
         private void SetPins(IEnumerable<Pin> pins)
         {
+            Pins.Clear();
             foreach (Pin pin in pins)
             {
                 Pins.Add(pin);
