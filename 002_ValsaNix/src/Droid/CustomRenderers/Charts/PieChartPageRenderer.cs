@@ -56,7 +56,7 @@ namespace ValsaNix.Droid.CustomRenderers.Charts
                         // Uses the config from Configure, so Configure has to run before the first
                         // redraw.
                         pieChartView.Data = pieData.ToDroid(config);
-                        pieChartView.CenterText = pieData.Set.Name;
+                        pieChartView.CenterText = pieData.Parent;
                         // Entry labels are drawn inside slices, so they use the same colour as the
                         // values.
                         pieChartView.SetEntryLabelColor(pieData.Set.ValueTextColor.ToAndroid().ToArgb());

@@ -36,12 +36,12 @@ namespace ValsaNix.ViewModels.Adhoc.Charts
         public bool PieUseValueLines { get; private set; }
 
         /// <summary>
-        /// Indexes wrap around the palette, so series beyond its length reuse colours; an empty
-        /// palette throws.
+        /// Indexes wrap around the palette, so series beyond its length reuse colours; without a
+        /// palette (a theme without chart colours, or none received yet) every series is tinted.
         /// </summary>
         public Xamarin.Forms.Color GetColor(int index)
         {
-            return Colors[index % Colors.Length];
+            return Colors.Length == 0 ? TintColor : Colors[index % Colors.Length];
         }
     }
 }

@@ -123,15 +123,16 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
       // Only the filter-mode constructor leaves this flag false. In ColRow mode the data is
       // already loaded and the cells are already built, so this method does nothing.
       if (!isDatabasesLoaded) {
-        await editViewModel.LoadDatabases().ConfigureAwait(false);
         // The handler rebuilds the copy and the cells every time the Dimensions detail reaches
         // Finished with a DimensionSet value. Any ticks not yet applied on this screen are lost
-        // when that happens.
+        // when that happens. It is added before the load, whose details may all finish before the
+        // load returns.
         editViewModel.Add("dimensions".GetHashCode(), Detail.Identifier.Dimensions, (old, latest) => {
           if (latest.State == State.Finished && latest.Value is DimensionSet) {
             ConfigureDimensionSet();
           }
         });
+        await editViewModel.LoadDatabases().ConfigureAwait(false);
         isDatabasesLoaded = true;
       }
     }
