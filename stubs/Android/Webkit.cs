@@ -1,6 +1,6 @@
 // Stand-in for Android (Mono.Android): Android.Webkit. A WebView loads pages over HTTP with the cookie
 // jar of CookieManager, takes its title from the page's <title> and raises the client callbacks on the
-// main looper; scripts go to a settable evaluator, as there is no JavaScript engine.
+// main looper; scripts go to a settable evaluator, at first the page's JavaScript interpreter.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -313,12 +313,18 @@ namespace Android.Webkit
 
     /// <summary>
     /// A browser view. Loads run on the main looper: the client may intercept the request, then the
-    /// page is fetched (http and https with the CookieManager's cookies, file URLs from disk), its
-    /// title taken from the page, and the client told of start, errors and finish. A response that
-    /// is an attachment or no text goes to the download listener instead.
+    /// page is fetched (http and https with the CookieManager's cookies, file URLs from disk, those
+    /// under android_asset from the app's assets), its title taken from the page, and the client told
+    /// of start, errors and finish. A response that is an attachment or no text goes to the download
+    /// listener instead.
     /// </summary>
-    public class WebView : ViewGroup
+    public partial class WebView : ViewGroup
     {
+        /// <summary>
+        /// The app's assets (the build's Assets folder beside the program) as file URLs name them.
+        /// </summary>
+        private const string AssetFolder = "/android_asset/";
+
         private static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = false });
 
         private WebViewClient client = new WebViewClient();
@@ -331,9 +337,10 @@ namespace Android.Webkit
         }
 
         /// <summary>
-        /// Answers the scripts given to EvaluateJavascript with their JSON result; "null" when unset.
+        /// Answers the scripts given to EvaluateJavascript with their JSON result ("null" when unset); at first they
+        /// run in the page (<see cref="RunPageScript"/>).
         /// </summary>
-        public static Func<WebView, string, string> JavaScriptEvaluator { get; set; }
+        public static Func<WebView, string, string> JavaScriptEvaluator { get; set; } = RunPageScript;
 
         public WebSettings Settings { get; } = new WebSettings();
 
@@ -462,6 +469,7 @@ namespace Android.Webkit
             else if (content == null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 var path = System.Uri.UnescapeDataString(new System.Uri(url).AbsolutePath);
+                path = path.StartsWith(AssetFolder, StringComparison.Ordinal) ? Path.Combine(AppContext.BaseDirectory, "Assets", path.Substring(AssetFolder.Length)) : path;
                 content = File.Exists(path) ? File.ReadAllText(path) : null;
                 error = content == null ? new WebResourceError(ClientError.FileNotFound, "net::ERR_FILE_NOT_FOUND") : null;
             }
@@ -478,6 +486,7 @@ namespace Android.Webkit
             }
 
             this.PageContent = content ?? string.Empty;
+            this.RunPageScripts(url, this.PageContent);
             var title = Regex.Match(this.PageContent, "<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             this.Title = title.Success ? WebUtility.HtmlDecode(title.Groups[1].Value).Trim() : url;
             this.client.OnPageFinished(this, url);

@@ -156,9 +156,7 @@ namespace ValsaNix.Droid
 
             //schedule every hour
             long HOUR_INTERVAL = 60 * 60 * 1000;
-            // 60 * 60 * 1000 = 3,600,000 ms. This is a minimum delay before the first run, not a
-            // repeating period, so the job runs once unless it is scheduled again.
-            builder.SetMinimumLatency(HOUR_INTERVAL);
+            builder.SetPeriodic(HOUR_INTERVAL);
             var jobInfo = builder.Build();
             var jobScheduler = (Android.App.Job.JobScheduler)GetSystemService(Context.JobSchedulerService);
             var resultOfScheduling = jobScheduler.Schedule(jobInfo);
@@ -174,7 +172,8 @@ namespace ValsaNix.Droid
 
         private void RegisterDependencies()
         {
-            Locator.CurrentMutable.RegisterConstant(new ServiceDownloadManager(), typeof(IDownloadManager));
+            // A download's path name is the FilePath the session handler gives it (relative to the download folder).
+            Locator.CurrentMutable.RegisterConstant(new ServiceDownloadManager { PathNameForDownloadedFile = file => file.Headers["FilePath"] }, typeof(IDownloadManager));
             Locator.CurrentMutable.RegisterConstant(new LogSource(), typeof(ILogSource));
         }
 
@@ -186,6 +185,10 @@ namespace ValsaNix.Droid
 
         private void HandleUrlSchemeLaunch(Android.Net.Uri url)
         {
+            if (url != null)
+            {
+                Locator.Current.GetService<ValsaNix.Helpers.IUrlSchemeHandler>().Handle(url.ToString());
+            }
         }
     }
 }
