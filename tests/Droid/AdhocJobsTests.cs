@@ -219,9 +219,9 @@ namespace Tests.Droid
                 Assert.True(phone.Until(() => tab.OpenFilterPage.CanExecute(null)));
                 tab.OpenFilterPage.Execute(null);
                 var sets = Shown<DimensionSetViewModel>(phone);
-                // The page builds its cells again once the edited view's details have loaded.
-                Assert.True(phone.Until(() => sets.Cells?.Count == 3));
-                phone.Until(() => false, 1);
+                // The page builds its cells again whenever the edited view's dimensions load, until all its details have.
+                var edited = (EditViewModel)typeof(DimensionSetViewModel).GetField("editViewModel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sets);
+                Assert.True(phone.Until(() => sets.Cells?.Count == 3 && edited.Details.Values.All(detail => detail.State == ValsaNix.ViewModels.Adhoc.Edit.State.Finished)));
                 var regions = (CheckMarkCellModel)sets.Cells[1][0];
                 sets.NavigateToEditFilterPage(regions);
                 var filter = Shown<EditFilterViewModel>(phone);
