@@ -261,9 +261,10 @@ namespace Tests.Droid
                     UserDialogs.ActionSheetResponder = config => System.Threading.Tasks.Task.FromResult(config.Options.Single(option => option.Text == action));
                     Assert.True(phone.Until(() => items.Items?.Any(item => item.Id == guid) == true));
                     items.Items.Single(item => item.Id == guid).LongPressCommand.Execute(null);
+                    // The server's list is read while it removes the view.
                     Assert.True(phone.Until(() => action == "Rename"
                         ? phone.Server.Data.StoredViews.Any(view => view.Name == "Units per Year" && view.View.Contains("<name>Units per Year</name>"))
-                        : phone.Server.Data.StoredViews.All(view => view.Guid != guid)));
+                        : phone.Server.Data.StoredViews.All(view => view?.Guid != guid)));
                 }
 
                 Assert.True(phone.Until(() => items.Items.All(item => item.Id != guid)));
@@ -277,9 +278,11 @@ namespace Tests.Droid
             {
                 var tab = Open(phone, "Profit by Month");
                 Tap(phone, 1, 0);
-                Assert.True(phone.Until(() => Rows(tab).Length == 3), string.Join(";", Rows(tab)) + " / " + tab.View.ToXml() + " / " + phone.Shown);
+                Assert.True(phone.Until(() => Rows(tab).Length == 3));
                 Assert.DoesNotContain("<structural>", phone.Server.Data.Items.Single(item => item.Name == "Profit by Month").View);
 
+                // Only a user who may write saves.
+                Assert.True(phone.Until(() => tab.Server.UserRightsResource.ContentState.Content?.Write == true));
                 phone.Activity.PerformPause();
                 Assert.True(phone.Until(() => phone.Server.Data.Items.Single(item => item.Name == "Profit by Month").View.Contains("<structural>1;0;False;;;;;0;1;True</structural>")));
             }
