@@ -331,7 +331,7 @@ namespace Tests.Droid
                 items.SelectedItem = items.Items.First(item => item.Name == name);
             }
 
-            Assert.True(phone.Until(() => phone.Shown is AdhocGridPage page && ((AdhocViewModel)page.BindingContext).Cells != null));
+            Assert.True(phone.Until(() => phone.Shown is AdhocGridPage page && ((AdhocViewModel)page.BindingContext).Cells != null && !((AdhocViewModel)page.BindingContext).ShowLoading));
             return (AdHocTabBarViewModel)phone.Shown.Parent.BindingContext;
         }
 
