@@ -289,8 +289,8 @@ namespace Tests.Droid
         }
 
         /// <summary>
-        /// Signs anna in as the landing page signs in the demo user (the server logged in, then the
-        /// shell), takes the first report group and shows the ad hoc list.
+        /// Signs anna in as the landing page signs in the demo user (the server logged in, the shell
+        /// shown, then given the server), takes the first report group and shows the ad hoc list.
         /// </summary>
         private static ItemsViewModel SignIn(Phone phone)
         {
@@ -298,7 +298,10 @@ namespace Tests.Droid
             var server = new RemoteServer(new ZalvonixUser { Username = "anna", Password = "anna-secret", Uri = phone.Server.Url, Identifier = Guid.NewGuid() });
             var login = server.Login();
             Assert.True(phone.Until(() => login.IsCompleted));
-            Locator.Current.GetService<INavigationService>().NavigateTo(new AppShellViewModel { Server = server });
+            var shell = new AppShellViewModel();
+            var shown = Locator.Current.GetService<INavigationService>().NavigateTo(shell);
+            Assert.True(phone.Until(() => shown.IsCompleted));
+            shell.Server = server;
             Shown<GroupHierarchyViewModel>(phone).Done.Execute(null);
 
             // The default report opens at the first load of the reports seen without a modal page
@@ -308,8 +311,8 @@ namespace Tests.Droid
             (phone.Shown.BindingContext as ItemsViewModel)?.RefreshCommand.Execute(null);
             Assert.True(phone.Until(() => phone.Shown is ReportWebViewPage && Loaded()));
             phone.Activity.OnBackPressed();
-            var shell = (Shell)Application.Current.MainPage;
-            shell.CurrentItem = shell.Items[1];
+            var tabs = (Shell)Application.Current.MainPage;
+            tabs.CurrentItem = tabs.Items[1];
             Assert.True(phone.Until(() => (phone.Shown.BindingContext as ItemsViewModel)?.AddAdhocCommand != null));
             return (ItemsViewModel)phone.Shown.BindingContext;
         }
