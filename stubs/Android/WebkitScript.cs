@@ -88,7 +88,7 @@ namespace Android.Webkit
             var elements = this.elements = new Dictionary<string, Element>();
             this.engine = new Engine(options => options.TimeoutInterval(TimeSpan.FromSeconds(5))
                 .SetTypeResolver(new TypeResolver { MemberNameComparer = StringComparer.OrdinalIgnoreCase }));
-            this.engine.SetValue("document", new Document(elements));
+            this.engine.SetValue("document", new Document(elements, Regex.Match(content, "<body[^>]*>(.*)</body>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value));
             this.engine.SetValue("location", new Location(this));
             this.engine.Execute("var window = this; window.frames = [window];");
             foreach (var page in pages)
@@ -125,10 +125,16 @@ namespace Android.Webkit
         {
             private readonly IDictionary<string, Element> elements;
 
-            internal Document(IDictionary<string, Element> elements)
+            internal Document(IDictionary<string, Element> elements, string body)
             {
                 this.elements = elements;
+                this.Body = new Element { InnerHTML = body };
             }
+
+            /// <summary>
+            /// The page's body: its markup as the page gave it.
+            /// </summary>
+            public Element Body { get; }
 
             public Element GetElementById(string id)
             {
@@ -141,6 +147,8 @@ namespace Android.Webkit
             private readonly Dictionary<string, string> attributes = new Dictionary<string, string>();
 
             public string TextContent { get; set; }
+
+            public string InnerHTML { get; set; }
 
             public string GetAttribute(string name)
             {

@@ -19,6 +19,8 @@ namespace Tests.Droid
         public Phone()
         {
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", this.data.FullName);
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", this.data.FullName);
+            Akavache.BlobCache.Shutdown().Wait();
             this.Server.Start();
             Xamarin.Essentials.Preferences.Set("zalvonix.demo_server_url", this.Server.Url.ToString());
             Looper.PrepareMainLooper();
@@ -56,6 +58,7 @@ namespace Tests.Droid
             // A closed program leaves the library marked as in the background; the next test starts as a new process would.
             VelreBex.VelreBex.IsInBackground = false;
             System.Environment.SetEnvironmentVariable("VALSANIX_DATA", null);
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             for (var attempt = 0; ; attempt++)
             {
                 try
@@ -74,6 +77,7 @@ namespace Tests.Droid
         private void Start()
         {
             Application.Current = null;
+            ValsaNix.ViewModels.Login.LoginViewModel.IsInitalAutoLoginAttempt = true;
             this.Activity = new MainActivity();
             this.Activity.PerformCreate(null);
             this.Activity.PerformResume();

@@ -174,7 +174,9 @@ namespace ValsaNix.Droid
         {
             // A download's path name is the FilePath the session handler gives it (relative to the download folder).
             Locator.CurrentMutable.RegisterConstant(new ServiceDownloadManager { PathNameForDownloadedFile = file => file.Headers["FilePath"] }, typeof(IDownloadManager));
-            Locator.CurrentMutable.RegisterConstant(new LogSource(), typeof(ILogSource));
+            var logSource = new LogSource();
+            NLogLogger.Register(logSource.LogPath);
+            Locator.CurrentMutable.RegisterConstant(logSource, typeof(ILogSource));
         }
 
         private void CreateNotificationChannel()
