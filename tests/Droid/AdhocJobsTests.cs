@@ -68,10 +68,11 @@ namespace Tests.Droid
                     },
                     Rows(tab));
                 tab.ToogleMicrochart.Execute(null);
+                // Cells built by a later answer keep the toggled microcharts.
+                Assert.True(phone.Until(() => ((GridValueCellModel)tab.GridViewModel.Cells[3][3]).MicroChartVisible));
                 var janCosts = (GridValueCellModel)tab.GridViewModel.Cells[3][3];
                 Assert.Equal(Color.FromRgb(226, 239, 218), ((GridValueCellModel)tab.GridViewModel.Cells[3][1]).BackgroundColor);
                 Assert.Equal(Color.Default, janCosts.BackgroundColor);
-                Assert.True(janCosts.MicroChartVisible);
                 Assert.Equal(800.0 / 2800, janCosts.MicroChartPercentage, 6);
 
                 // The renderer's table holds a view per shown cell; a tap on "Year" drills down.
