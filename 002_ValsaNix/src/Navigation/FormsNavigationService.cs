@@ -20,6 +20,11 @@ namespace ValsaNix.Navigation
         /// </summary>
         private readonly ConditionalWeakTable<object, Page> pages = new ConditionalWeakTable<object, Page>();
 
+        /// <summary>
+        /// The number of main pages asked for, and the number of the one shown.
+        /// </summary>
+        private int replaceRequests, replaceShown;
+
         /// <inheritdoc />
         public void Register<TView, TViewModel>()
             where TView : INavigationView<TViewModel>
@@ -49,12 +54,20 @@ namespace ValsaNix.Navigation
         {
             return Device.InvokeOnMainThreadAsync(async () =>
             {
+                var request = viewModel.NavigationType == NavigationType.Replace ? ++this.replaceRequests : 0;
                 var page = await this.CreatePage(viewModel);
                 var mainPage = Application.Current.MainPage;
 
                 switch (viewModel.NavigationType)
                 {
                     case NavigationType.Replace:
+                        // A main page asked for earlier, whose page took longer to create, does not replace a later one.
+                        if (request < this.replaceShown)
+                        {
+                            break;
+                        }
+
+                        this.replaceShown = request;
                         Application.Current.MainPage = page is ContentPage ? new NavigationPage(page) : page;
                         break;
                     case NavigationType.Modal:
