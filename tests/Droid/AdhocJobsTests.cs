@@ -310,8 +310,12 @@ namespace Tests.Droid
             bool Loaded() => Application.Current.MainPage.Navigation.ModalStack.Count == 0 && server.ItemResource.ContentState.State == VelreBex.Resource.State.Finished;
             Assert.True(phone.Until(() => Loaded() && phone.Shown.BindingContext is ItemsViewModel || phone.Shown is ReportWebViewPage));
             (phone.Shown.BindingContext as ItemsViewModel)?.RefreshCommand.Execute(null);
-            Assert.True(phone.Until(() => phone.Shown is ReportWebViewPage && Loaded()));
-            phone.Activity.OnBackPressed();
+            // Not when it opened over the group page, which closed it.
+            if (phone.Until(() => phone.Shown is ReportWebViewPage && Loaded(), 5))
+            {
+                phone.Activity.OnBackPressed();
+            }
+
             var tabs = (Shell)Application.Current.MainPage;
             tabs.CurrentItem = tabs.Items[1];
             Assert.True(phone.Until(() => (phone.Shown.BindingContext as ItemsViewModel)?.AddAdhocCommand != null));

@@ -45,12 +45,13 @@ namespace Tests.Droid
                 // unless it opened over the group page and closed with it).
                 phone.Server.Data.Items.Single(item => item.Name == "Cost Centers").Name = "Cost Centres";
                 reports.RefreshCommand.Execute(null);
+                Assert.True(phone.Until(() => Names(reports) == "Sales, Cost Centres"));
                 if (phone.Until(() => phone.Shown is ReportWebViewPage, 2))
                 {
                     phone.Activity.OnBackPressed();
                 }
 
-                Assert.True(phone.Until(() => phone.Shown is ItemsPage && Names(reports) == "Sales, Cost Centres"));
+                Assert.True(phone.Until(() => phone.Shown is ItemsPage));
 
                 documents.SelectedItem = documents.Items[0];
                 Assert.True(phone.Until(() => phone.Shown.BindingContext is ItemsViewModel folder && folder != documents
