@@ -43,7 +43,7 @@ namespace Tests.Droid
                     More("Profit by Month", "Add to favorites");
                     Assert.True(phone.Until(() => phone.Server.Data.Items.Single(item => item.Name == "Profit by Month").IsFavorite));
                     adhoc.SelectedFilter = FilterItemsOptions.Favorites;
-                    Assert.True(phone.Until(() => Names(adhoc) == "Profit by Month"));
+                    Assert.True(phone.Until(() => Names(adhoc) == "Profit by Month" && shell.Server.ItemResource.ContentState.State == VelreBex.Resource.State.Finished));
                     More("Profit by Month", "Remove from favorites");
                     Assert.True(phone.Until(() => adhoc.IsEmptyVisible && Names(adhoc) == string.Empty));
                     adhoc.SelectedFilter = FilterItemsOptions.AllItems;
