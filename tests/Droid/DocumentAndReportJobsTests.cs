@@ -10,10 +10,8 @@ using ValsaNix.Models.Account;
 using ValsaNix.Models.Settings;
 using ValsaNix.ViewModels;
 using ValsaNix.ViewModels.Items;
-using ValsaNix.ViewModels.LandingPage;
 using ValsaNix.ViewModels.Login;
 using ValsaNix.ViewModels.Reports;
-using ValsaNix.ViewModels.Settings.GroupHierarchy;
 using ValsaNix.Views.Document;
 using ValsaNix.Views.Navigation.Items;
 using ValsaNix.Views.Report;
@@ -168,20 +166,9 @@ namespace Tests.Droid
 
         private static AppShellViewModel SignInToDemo(Phone phone)
         {
-            Assert.True(phone.Until(() => phone.Shown is ValsaNix.Views.LandingPage.LandingPageView));
-            ((LandingPageViewModel)phone.Shown.BindingContext).TryCommand.Execute(null);
-            Assert.True(phone.Until(() => phone.Shown?.BindingContext is GroupHierarchyViewModel));
-            var shell = (AppShellViewModel)Shell.Current.BindingContext;
+            var shell = BrowseJobsTests.SignInDemo(phone);
 
-            // The default report opens once the list is there, over the picker when the list came first.
-            Assert.True(phone.Until(() => shell.ReportItemsViewModel.Items?.Any() == true));
-            if (phone.Until(() => phone.Shown is ReportWebViewPage, 2))
-            {
-                phone.Activity.OnBackPressed();
-            }
-
-            ((GroupHierarchyViewModel)phone.Shown.BindingContext).Done.Execute(null);
-            Assert.True(phone.Until(() => Shell.Current.Navigation.ModalStack.Count == 0));
+            // The default report opens once the list is there.
             if (phone.Until(() => phone.Shown is ReportWebViewPage, 2))
             {
                 phone.Activity.OnBackPressed();
