@@ -1,7 +1,8 @@
 // Stand-in for the phone: does Android's part for the Android head on this machine. It creates
 // MainActivity, runs its lifecycle, pumps the main-thread queue, prints the shown page after each
 // command and reads the commands tap N, type N text, pick N item, swipe N, back, open URI, job and quit from
-// standard input; the activities started, notifications posted and toasts shown are printed as they come.
+// standard input; the activities started, addresses handed to the browser, notifications posted and toasts shown
+// are printed as they come.
 // Launcher --server URL [--data folder] [--biometric Fingerprint|Face]  (or VALSANIX_SERVER, VALSANIX_DATA, VALSANIX_BIOMETRIC)
 using System;
 using System.Collections.Concurrent;
@@ -26,6 +27,7 @@ namespace Stubs.Launcher
         private static IReadOnlyList<Target> shown = new List<Target>();
         private static string printed;
         private static int activities;
+        private static int browsed;
         private static int toasts;
         private static readonly HashSet<int> notifications = new HashSet<int>();
 
@@ -241,7 +243,7 @@ namespace Stubs.Launcher
 
         /// <summary>
         /// Prints what the app did outside its pages since the last look: activities started (another app asked to
-        /// show something), notifications posted, toasts shown.
+        /// show something), addresses handed to the browser, notifications posted, toasts shown.
         /// </summary>
         private static void Happened()
         {
@@ -249,6 +251,12 @@ namespace Stubs.Launcher
             {
                 Context.StartedActivities.Skip(activities).ToList().ForEach(intent => Console.WriteLine("(activity started: " + intent + ")"));
                 activities = Context.StartedActivities.Count;
+            }
+
+            lock (Xamarin.Essentials.Browser.OpenedUris)
+            {
+                Xamarin.Essentials.Browser.OpenedUris.Skip(browsed).ToList().ForEach(uri => Console.WriteLine("(browser: " + uri + ")"));
+                browsed = Xamarin.Essentials.Browser.OpenedUris.Count;
             }
 
             var manager = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);

@@ -9,6 +9,7 @@ using Splat;
 using ValsaNix.Models.Account;
 using ValsaNix.ViewModels;
 using ValsaNix.ViewModels.Account;
+using ValsaNix.ViewModels.Items;
 using ValsaNix.ViewModels.LandingPage;
 using ValsaNix.ViewModels.Log;
 using ValsaNix.ViewModels.Login;
@@ -268,6 +269,25 @@ namespace Tests.Droid
                 var signOut = (ContentPage)phone.Shown;
                 Assert.True(phone.Until(() => phone.Shown is LoginPage));
                 Assert.Contains("carla@example.org is signed out", Browser(signOut).PageContent);
+            }
+        }
+
+        /// <summary>
+        /// An ad hoc report left with the shell shows no failure of the reloads that the next user's server starts:
+        /// anna opens one, goes back and logs out, and ben signs in to his shell without an alert.
+        /// </summary>
+        [Fact]
+        public void AReportLeftWithTheShellShowsNoAlertWhenTheNextUserSignsIn()
+        {
+            using (var phone = new Phone())
+            {
+                AdhocJobsTests.Open(phone, "Profit by Month");
+                phone.Activity.OnBackPressed();
+                Assert.True(phone.Until(() => phone.Shown.BindingContext is ItemsViewModel));
+                Logout(SignedIn());
+                FirstAccount(phone, "Reader", "ben", "ben-secret").LoginCommand.Execute(null);
+                Assert.True(phone.Until(() => UserName(phone) == "ben"));
+                Assert.Empty(this.alerts);
             }
         }
 

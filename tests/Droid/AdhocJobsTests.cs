@@ -325,7 +325,7 @@ namespace Tests.Droid
         /// <summary>
         /// Signs in unless signed in already, then taps the rows of the path in the ad hoc list.
         /// </summary>
-        private static AdHocTabBarViewModel Open(Phone phone, params string[] path)
+        internal static AdHocTabBarViewModel Open(Phone phone, params string[] path)
         {
             if (!(phone.Shown.BindingContext is ItemsViewModel))
             {
