@@ -27,7 +27,9 @@ namespace VelreBex
         public static void Init()
         {
             var resolver = Locator.CurrentMutable;
-            resolver.RegisterLazySingleton<ISessionHandler>(() =>
+            // Each server gets its own session, connection handler and resource pool, so the background job's server
+            // leaves the open app's as they are.
+            resolver.Register<ISessionHandler>(() =>
             {
                 // The client sends the cookies the session handler keeps (login cookies for reports and files).
                 var cookies = new CookieContainer();
@@ -37,8 +39,8 @@ namespace VelreBex
             resolver.Register<IPasswordProtectedEncryptionProvider>(() => new PasswordProtectedEncryptionProvider());
             resolver.RegisterLazySingleton<ICacheHandler>(() => new AkavacheCacheHandler());
             resolver.RegisterLazySingleton<ICacheServer>(() => new CacheServer());
-            resolver.RegisterLazySingleton<IConnectionHandler>(() => new ConnectionHandler { FireEvents = new IFireEvent[] { new IntervalTimer(), new ConnectivityHandler() } });
-            resolver.RegisterLazySingleton<IResourceContainer>(() => new ResourceContainer());
+            resolver.Register<IConnectionHandler>(() => new ConnectionHandler { FireEvents = new IFireEvent[] { new IntervalTimer(), new ConnectivityHandler() } });
+            resolver.Register<IResourceContainer>(() => new ResourceContainer());
             resolver.RegisterLazySingleton<IBitmapLoader>(() => new PlatformBitmapLoader());
         }
     }

@@ -104,7 +104,8 @@ namespace Tests.Droid
 
         /// <summary>
         /// The background job MainActivity schedules signs in with the active account, posts one notification for
-        /// each document new since the list was last kept, and stays scheduled for the next hour.
+        /// each document new since the list was last kept, and stays scheduled for the next hour. The open app keeps its
+        /// session and its whole list, with the new document added.
         /// </summary>
         [Fact]
         public void BackgroundFetchNotifiesOfNewDocuments()
@@ -112,6 +113,12 @@ namespace Tests.Droid
             // As on the phone: caches on disk, not those of a test run.
             ModeDetector.OverrideModeDetector(new OnPhone());
             UserDialogs.PromptResponder = config => System.Threading.Tasks.Task.FromResult(new PromptResult(true, "anna-secret"));
+            var alerts = new System.Collections.Generic.List<string>();
+            UserDialogs.AlertResponder = config =>
+            {
+                alerts.Add(config.Message);
+                return System.Threading.Tasks.Task.CompletedTask;
+            };
             try
             {
                 using (var phone = new Phone())
@@ -136,12 +143,25 @@ namespace Tests.Droid
                     Assert.True(phone.Until(() => notifications.Count > 0));
                     Assert.Equal(new[] { "Budget" }, notifications.Values.Select(notification => notification.ContentTitle));
                     Assert.Equal(3600000, scheduler.AllPendingJobs.Single().IntervalMillis);
+
+                    phone.Activity.PerformResume();
+                    var shell = (AppShellViewModel)Application.Current.MainPage.BindingContext;
+                    var reports = (ItemsViewModel)shell.ReportItemsViewModel;
+                    Assert.Equal("Sales, Cost Centers", BrowseJobsTests.Names(reports));
+                    ((IShellController)Shell.Current).OnFlyoutItemSelected(Shell.Current.Items.First(item => item.AutomationId == "documentTab"));
+                    var listed = Open(phone, (ItemsViewModel)shell.DocumentsItemsViewModel, "g1-h1-n4");
+                    Assert.True(phone.Until(() => BrowseJobsTests.Names(listed).EndsWith("Budget")));
+                    reports.RefreshCommand.Execute(null);
+                    Assert.True(phone.Until(() => shell.Server.ItemResource.ContentState.State != VelreBex.Resource.State.Loading));
+                    Assert.Equal(VelreBex.Resource.State.Finished, shell.Server.ItemResource.ContentState.State);
+                    Assert.Empty(alerts);
                 }
             }
             finally
             {
                 ModeDetector.OverrideModeDetector(new DefaultModeDetector());
                 UserDialogs.PromptResponder = null;
+                UserDialogs.AlertResponder = null;
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Android.OS;
-using Splat;
 using Stubs.Server;
 using ValsaNix.Droid;
 using Xamarin.Forms;
@@ -53,7 +52,8 @@ namespace Tests.Droid
         public void Dispose()
         {
             this.Close();
-            Locator.Current.GetService<VelreBex.Server.ConnectionHandler.IConnectionHandler>().Stop();
+            // The program's connection checks stop with it, so none reaches the next test's server.
+            (Application.Current?.MainPage?.BindingContext as ValsaNix.ViewModels.AppShellViewModel)?.Server?.ConnectionHandler.Stop();
             this.Server.Dispose();
             // A closed program leaves the library marked as in the background; the next test starts as a new process would.
             VelreBex.VelreBex.IsInBackground = false;

@@ -56,15 +56,13 @@ namespace VelreBex.Server
         public RemoteServer(IUser user, ICacheServer cacheServer) : this(user, Locator.Current.GetService<ISessionHandler>(), cacheServer, Locator.Current.GetService<IConnectionHandler>(), Locator.Current.GetService<IResourceContainer>()) { }
 
         /// <summary>
-        /// The order of assignments matters. ResourceContainer, SessionHandler and User must be set
-        /// before CacheServer, whose setter forwards the user to the cache and writes the
-        /// container's server list, which reloads the pooled resources through this server.
+        /// The order of assignments matters. ResourceContainer must be set before CacheServer,
+        /// whose setter writes the container's server list. CacheServer must be set before User so
+        /// the user is forwarded to the cache.
         /// </summary>
         public RemoteServer(IUser user, ISessionHandler sessionHandler, ICacheServer cacheServer, IConnectionHandler connectionHandler, IResourceContainer resourceContainer)
         {
             this.ResourceContainer = resourceContainer;
-            this.SessionHandler = sessionHandler;
-            this.User = user;
             if (cacheServer != null)
             {
                 // Cache lookups for missing entries are told not to fail, so a miss can fall
@@ -85,6 +83,8 @@ namespace VelreBex.Server
                     }
                 };
             }
+            this.User = user;
+            this.SessionHandler = sessionHandler;
             this.ConnectionHandler.Server = this;
         }
 
@@ -163,8 +163,8 @@ namespace VelreBex.Server
             });
 
         /// <summary>
-        /// Created and loaded once per server and reused. Auto reload is off, so rights change
-        /// only when something reloads them explicitly.
+        /// Created once and reused. Auto reload is off, so rights change only when something
+        /// reloads them explicitly.
         /// </summary>
         public IResource<UserRights> UserRightsResource
         {
@@ -175,16 +175,14 @@ namespace VelreBex.Server
                     var request = new UserRightsRequest();
                     this.userRights = this.ResourceContainer.GetResource(request);
                     this.userRights.AutoReloadEnabled = false;
-                    // The pooled resource may hold an earlier login's rights: this server's user's are loaded once.
-                    _ = this.userRights.Reload(force: true);
                 }
                 return this.userRights;
             }
         }
 
         /// <summary>
-        /// The cache server comes first in the list, ahead of this server, and is given this
-        /// server's user. Without a cache, this server is the only source.
+        /// The cache server comes first in the list, ahead of this server. Without a cache, this
+        /// server is the only source.
         /// </summary>
         public ICacheServer CacheServer
         {
@@ -194,10 +192,6 @@ namespace VelreBex.Server
                 this.cacheServer = value;
                 if (value != null)
                 {
-                    if (this.user != null)
-                    {
-                        value.User = this.user;
-                    }
                     this.ResourceContainer.Servers = new IServer[] { value, this };
                 }
                 else

@@ -27,11 +27,12 @@ namespace ValsaNix.BackgroundFetch
 
         public IRemoteServer RemoteServer { get
             {
-                // Created lazily with a null argument on first access, so the Logout null check is
-                // always true.
+                // Created lazily with a null user and no cache server on first access, so the Logout
+                // null check is always true. The job saves to the cache itself: the server's answer
+                // holds the documents only, under the cache key of the whole list.
                 if (remoteServer == null)
                 {
-                    remoteServer = new RemoteServer(null);
+                    remoteServer = new RemoteServer(null, (ICacheServer)null);
                 }
                 return remoteServer;
             }
@@ -154,16 +155,16 @@ namespace ValsaNix.BackgroundFetch
             cacheServer = CreateCacheObject();
             var cacheDocs = await GetTheDocsFromTheCache();
             var serverDocs = await FetchTheDocsFromTheServer();
-            var result = ExtractNewDocs(cacheDocs, serverDocs);
             // Reads the cache before the server fetch so the comparison is against the state from
-            // the previous run; newDocs is enumerated lazily, so this call runs before any save
-            // alters the cached group.
-            await CacheTheNewDocs(serverDocs, result);
+            // the previous run; the new documents are listed before the saves add them to the
+            // cached group.
+            var result = ExtractNewDocs(cacheDocs, serverDocs).ToList();
+            await CacheTheNewDocs(cacheDocs, result);
 
             return result;
         }
 
-        private async  Task CacheTheNewDocs(Group serverDocs, IEnumerable<Base> items)
+        private async  Task CacheTheNewDocs(Group cacheDocs, IEnumerable<Base> items)
         {
             // Materialised once because the lazy query would otherwise be re-evaluated on each
             // Count and index access while documents are being saved.
@@ -174,7 +175,7 @@ namespace ValsaNix.BackgroundFetch
                 if (item is ItemBase itemBase)
                 {
 
-                    await SaveDocumentInCache(serverDocs, itemBase);
+                    await SaveDocumentInCache(cacheDocs, itemBase);
                     this.Log().Info("Cache the {0}", itemBase.Name);
                 }
             }

@@ -791,8 +791,8 @@ namespace ValsaNix.ViewModels
 
         /// <summary>
         /// Account setting events are removed before leaving, so setting changes no longer reach
-        /// this screen; nor do the events of the connection handler and resources, which the next
-        /// login's server shares.
+        /// this screen; nor do the events of this server's connection handler and resources, which
+        /// outlive this screen.
         /// </summary>
         private Task LeaveForStartup()
         {

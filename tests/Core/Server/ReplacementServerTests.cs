@@ -35,6 +35,8 @@ namespace Tests.Core.Server
     {
         private readonly ReplacementServer backend = new ReplacementServer();
 
+        private readonly System.Collections.Generic.List<RemoteServer> clients = new System.Collections.Generic.List<RemoteServer>();
+
         public ReplacementServerTests()
         {
             this.backend.Start();
@@ -44,7 +46,7 @@ namespace Tests.Core.Server
         public void Dispose()
         {
             // The test's connection checks stop with it, so none reaches the next test's services.
-            Locator.Current.GetService<IConnectionHandler>().Stop();
+            this.clients.ForEach(client => client.ConnectionHandler.Stop());
             this.backend.Dispose();
         }
 
@@ -267,7 +269,8 @@ namespace Tests.Core.Server
         {
             VelreBex.VelreBex.Init();
             user.Uri = this.backend.Url;
-            return new RemoteServer(user);
+            this.clients.Add(new RemoteServer(user));
+            return this.clients.Last();
         }
 
         /// <summary>

@@ -583,14 +583,13 @@ namespace ValsaNix.ViewModels.Adhoc
         }
 
         /// <summary>
-        /// A network failure shows a localized message instead of the raw exception text. A failure
-        /// of a reload through another server (this report was left with its shell) is not shown.
+        /// A network failure shows a localized message instead of the raw exception text.
         /// </summary>
         private void DataChanged(object sender, ContentState<ViewData>.Update update)
         {
             this.Info($"[ADHOC]: Data changed {update.New.State}");
 
-            if (update.New.State == State.Failed && update.New.Exception != null && Server.ResourceContainer.Servers.Contains(Server))
+            if (update.New.State == State.Failed && update.New.Exception != null)
             {
                 var message = update.New.Exception.Message;
 
