@@ -273,8 +273,8 @@ namespace Tests.Droid
         }
 
         /// <summary>
-        /// An ad hoc report left with the shell shows no failure of the reloads that the next user's server starts:
-        /// anna opens one, goes back and logs out, and ben signs in to his shell without an alert.
+        /// An ad hoc report left with the shell shows no alert when the next user signs in: anna opens one, goes back
+        /// and logs out, and ben signs in to his shell without an alert.
         /// </summary>
         [Fact]
         public void AReportLeftWithTheShellShowsNoAlertWhenTheNextUserSignsIn()
