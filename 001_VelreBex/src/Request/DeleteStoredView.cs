@@ -57,6 +57,7 @@ namespace VelreBex.Request
         public async Task SaveConvertedToCache(DeleteStoredViewResponse response, ICacheServer cache)
         {
             var root = await ((IServer) cache).FetchRequest(RetrieveListRequest, false);
+            if (root == null) return;
             // Searches by Guid only among the root's direct elements.
             var index = root.Elements.FindIndex(i => i.ItemId == Guid);
             if (index >= 0)
