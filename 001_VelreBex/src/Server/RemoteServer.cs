@@ -301,7 +301,12 @@ namespace VelreBex.Server
         {
             // The list is copied before waiting, so saves registered after this point are not
             // awaited.
-            await Task.WhenAll(blockingTask.ToArray());
+            Task[] pending;
+            lock (blockingTask)
+            {
+                pending = blockingTask.ToArray();
+            }
+            await Task.WhenAll(pending);
             // An in-flight login is awaited before logout. If that login faulted, its exception
             // surfaces here.
             await (this.loginTask ?? Task.CompletedTask).ConfigureAwait(false);
