@@ -820,6 +820,7 @@ namespace VelreBex.Server.SessionHandler
 
                                         httpRequest.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                                         httpRequest.Headers.Add("X-JDX-Inst", last_InstanceToken);
+                                        httpRequest.Headers.Add("X-JDX-Token", last_token);
                                         httpRequest.Headers.Add("Cookie", cookie_String);
 
                                         var json = JsonConvert.SerializeObject(logout);
