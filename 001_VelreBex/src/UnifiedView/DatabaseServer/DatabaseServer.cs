@@ -75,9 +75,10 @@ namespace VelreBex.UnifiedView.DatabaseServer
             var request = new ExecuteView { UnifiedView = view };
             var data = await this.Server.ResourceContainer.GetResource<ViewData>(request).Fetch();
 
-            // Size is the longest subset on the axis; Max throws when the axis has no subsets, and
-            // the null from an unset axis list is not checked.
-            return (uint)data.ElementsForAxis(axis).Select(e => e.Count).Max();
+            // Size is the longest subset on the axis; an axis with no subsets or an unset axis list
+            // has size zero.
+            var elements = data.ElementsForAxis(axis);
+            return elements == null ? 0u : (uint)elements.Select(e => e.Count).DefaultIfEmpty(0).Max();
         }
 
         public async Task<IList<string>> GetDimensions(string database, string cube)
