@@ -273,9 +273,9 @@ namespace VelreBex.UnifiedView
                     break;
                 } 
 
-                // An empty filter makes inputBack -1 here and throws, since the slot 0 branch is
-                // reached only after nine delimiters.
-                individualCharacter = filter[inputBack];
+                // Once the filter is used up the end is treated as a delimiter, so the remaining
+                // slots are filled until the slot 0 branch is reached.
+                individualCharacter = inputBack > -1 ? filter[inputBack] : filterDelimiter;
                 if (individualCharacter == filterDelimiter)
                 {
                     filterElements[arrayBack] = curString.ToString();
