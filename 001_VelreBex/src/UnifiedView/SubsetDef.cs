@@ -94,7 +94,7 @@ namespace VelreBex.UnifiedView
 				// id is "ST" plus this id; any other id there yields -1.
 				XElement stored = subsetDef.PreviousNode as XElement;
 				string expectedStoredId = "ST" + Id;
-				string storedId = (string)stored.Attribute(ViewCommon.IdKey);
+				string storedId = (string)stored?.Attribute(ViewCommon.IdKey);
 				if (string.Equals(expectedStoredId, storedId))
 				{
 					int? dim = (int?)stored.Element(ViewCommon.DimensionKey);
@@ -125,12 +125,11 @@ namespace VelreBex.UnifiedView
 		{
 			get
 			{
-				// The stored def is always the element directly before this one; this dereferences
-				// it without a null check, so the subset def needs an element sibling in front of
-				// it.
+				// The stored def is always the element directly before this one; without an
+				// element sibling in front of it, null is returned.
 				XElement stored = subsetDef.PreviousNode as XElement;
 				string expectedStoredId = "ST" + Id;
-				string storedId = (string)stored.Attribute(ViewCommon.IdKey);
+				string storedId = (string)stored?.Attribute(ViewCommon.IdKey);
 				if (string.Equals(expectedStoredId, storedId))
 				{
 					return (string)stored.Element(ViewCommon.StoredKey);
@@ -142,7 +141,7 @@ namespace VelreBex.UnifiedView
 			{
 				XElement stored = subsetDef.PreviousNode as XElement;
 				string expectedStoredId = "ST" + Id;
-				string storedId = (string)stored.Attribute(ViewCommon.IdKey);
+				string storedId = (string)stored?.Attribute(ViewCommon.IdKey);
 
 				if (value == null)
 				{
@@ -334,7 +333,7 @@ namespace VelreBex.UnifiedView
 			{
 				XElement stored = subsetDef.PreviousNode as XElement;
 				string expectedStoredId = "ST" + Id;
-				string storedId = (string)stored.Attribute(ViewCommon.IdKey);
+				string storedId = (string)stored?.Attribute(ViewCommon.IdKey);
 				if (string.Equals(expectedStoredId, storedId))
 				{
 					return (string)stored.Element(ViewCommon.SortingKey);
@@ -348,7 +347,7 @@ namespace VelreBex.UnifiedView
 				// otherwise it is silently ignored.
 				XElement stored = subsetDef.PreviousNode as XElement;
 				string expectedStoredId = "ST" + Id;
-				string storedId = (string)stored.Attribute(ViewCommon.IdKey);
+				string storedId = (string)stored?.Attribute(ViewCommon.IdKey);
 				if (string.Equals(expectedStoredId, storedId))
 				{
 					stored.SetElementValue(ViewCommon.SortingKey, value);
@@ -572,8 +571,8 @@ namespace VelreBex.UnifiedView
 			}
 			XElement stored = subsetDef.PreviousNode as XElement;
 			string expectedStoredId = "ST" + Id;
-			// Dereferences PreviousNode without a null check, like the other stored-def lookups.
-			if (string.Equals(expectedStoredId, (string)stored.Attribute(ViewCommon.IdKey)))
+			// A missing preceding element yields a null id and therefore no match.
+			if (string.Equals(expectedStoredId, (string)stored?.Attribute(ViewCommon.IdKey)))
 			{
 				return true;
 			}
@@ -596,7 +595,7 @@ namespace VelreBex.UnifiedView
 			// this might also apply to a client side stored filter explicitly indicating to look at the serverside definition.
 			// It will not interfere with the use of a client-side filter which may not be indicated as stored subset asis although having been created that way.
 			XElement stored = subsetDef.PreviousNode as XElement;
-			string sorting = (string)stored.Element(ViewCommon.SortingKey);
+			string sorting = (string)stored?.Element(ViewCommon.SortingKey);
 			if (sorting != null && ViewCommon.GetSortingType(sorting) == SortingFilterType.StoredSubsetAsis)
 			{
 				return true;
@@ -617,7 +616,7 @@ namespace VelreBex.UnifiedView
 			{
 				XElement stored = subsetDef.PreviousNode as XElement;
 				string expectedStoredId = "ST" + Id;
-				string storedId = (string)stored.Attribute(ViewCommon.IdKey);
+				string storedId = (string)stored?.Attribute(ViewCommon.IdKey);
 				if (string.Equals(expectedStoredId, storedId))
 				{
 					// The dimension child is replaced by a reference to the stored def, mirroring
