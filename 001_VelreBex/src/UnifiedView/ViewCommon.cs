@@ -173,8 +173,8 @@ namespace VelreBex.UnifiedView
             switch (shortSortingFilter)
             {
                 // This table does not mirror SortingFilter exactly. HeaderSortingFilter here has
-                // criteria 0, not 4, and the pick-list strings here have showDuplicates 1, not 0.
-                // So pick-list strings built by SortingFilter fall through to the default.
+                // criteria 0, not 4. Pick-list strings are accepted with showDuplicates 1 or with
+                // the 0 that SortingFilter writes.
                 case "1;0;;0;;0;1;1;;":
                     return SortingFilterType.HeaderSortingFilter;
                 case "1;4;;0;;0;1;;;":
@@ -190,10 +190,13 @@ namespace VelreBex.UnifiedView
                 case "1;2;;0;;3;1;;;":
                     return SortingFilterType.ReverseSortDescending;
                 case "0;0;;0;;0;1;;;":
+                case "0;0;;0;;0;0;;;":
                     return SortingFilterType.PickListDefinitionOrder;
                 case "0;2;;0;;0;1;;;":
+                case "0;2;;0;;0;0;;;":
                     return SortingFilterType.PickListAscending;
                 case "0;2;;0;;2;1;;;":
+                case "0;2;;0;;2;0;;;":
                     return SortingFilterType.PickListDescending;
                 case ";5;;;;;;;;":
                     return SortingFilterType.StoredSubsetAsis;
