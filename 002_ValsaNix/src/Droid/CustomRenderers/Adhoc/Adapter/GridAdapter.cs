@@ -122,8 +122,8 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc.Adapter
 
         string ITableAdapter.GetItemViewType(int row, int column)
         {
-            // A missing cell makes GetType throw here, because the null check stops before it.
-            return Data?.ElementAtOrDefault(row)?.ElementAtOrDefault(column).GetType().ToString();
+            // A missing cell is typed as an empty cell, matching how GetView draws it.
+            return (Data?.ElementAtOrDefault(row)?.ElementAtOrDefault(column)?.GetType() ?? typeof(GridEmptyCellModel)).ToString();
         }
 
         #endregion
