@@ -8,7 +8,7 @@ using Size = Xamarin.Forms.Size;
 namespace ValsaNix.Droid.CustomRenderers.Adhoc
 {
     /// <summary>
-    /// Measures cell content in pixels, reusing one renderer per cell type so that repeated
+    /// Measures cell content in pixels, reusing one renderer per content view type so that repeated
     /// measuring avoids creating renderers.
     /// </summary>
     public class CellSizeHandler : Views.AdHoc.ICellSizeHandler
@@ -32,14 +32,14 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
             {
                 // A cached renderer is rebound to this cell's view before it measures, so the size
                 // reflects the current content.
-                var renderer = renderes.GetValueOrDefault(cell.GetType());
+                var renderer = renderes.GetValueOrDefault(cell.View.GetType());
                 if (renderer != null) renderer.SetElement(cell.View);
                 if (renderer == null)
                 {
                     renderer = Platform.GetRenderer(cell.View)
                         ?? Platform.CreateRendererWithContext(cell.View, context);
 
-                    renderes[cell.GetType()] = renderer;
+                    renderes[cell.View.GetType()] = renderer;
                 }
 
                 var result = renderer.Element.Measure(double.PositiveInfinity, double.PositiveInfinity, MeasureFlags.IncludeMargins);
