@@ -15,6 +15,7 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
 
         protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            base.OnElementPropertyChanged(sender, e);
             // Sizes are recomputed from the new source before Data is assigned, because assigning
             // Data is what notifies the table to relayout.
             if (e.PropertyName == nameof(GridView.Source) && Control.Adapter is GridAdapter adapter)
