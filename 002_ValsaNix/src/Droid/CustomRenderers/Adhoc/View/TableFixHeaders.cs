@@ -633,14 +633,16 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc.View
 
         private float GetActualMotionX(MotionEvent e)
         {
-            // Adds the scroll offset so the position refers to the unscrolled table, matching the
-            // row and column sums.
-            return (float) (e.GetX() + contentOffset.X);
+            // Adds the scroll offset, except over the frozen columns which do not scroll, so the
+            // position refers to the unscrolled table, matching the row and column sums.
+            var frozenWidth = adapter.ColumnWidths.Take(adapter.FrozenColumns).Sum();
+            return (float) (e.GetX() < frozenWidth ? e.GetX() : e.GetX() + contentOffset.X);
         }
 
         private float GetActualMotionY(MotionEvent e)
         {
-            return (float)(e.GetY() + contentOffset.Y);
+            var frozenHeight = adapter.RowHeights.Take(adapter.FrozenRows).Sum();
+            return (float)(e.GetY() < frozenHeight ? e.GetY() : e.GetY() + contentOffset.Y);
         }
 
         private void PerformItemClick()
