@@ -51,13 +51,13 @@ namespace ValsaNix.Droid.CustomRenderers.Helpers
             {
                 this.Log().Info("ShouldOverrideUrlLoading - NavigateToReportDocumentPage : " + url);
                 string fileName = filename;
-                // Only the text after the first literal "filename=" is used. Any quotes or
-                // trailing parameters stay in the name, and a null header throws.
+                // Only the text after the first literal "filename=" is used, without quotes or
+                // trailing parameters; a null header throws.
                 if (contentDisposition.Contains("filename=", System.StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
-                        var name = contentDisposition.Split("filename=")[1];
+                        var name = contentDisposition.Split("filename=")[1].Split(';')[0].Trim().Trim('"');
                         fileName = this.ToFileName(name);
                     }
                     catch (System.Exception)
@@ -86,7 +86,7 @@ namespace ValsaNix.Droid.CustomRenderers.Helpers
                     {
                         try
                         {
-                            var name = contentDisposition.Split("filename=")[1];
+                            var name = contentDisposition.Split("filename=")[1].Split(';')[0].Trim().Trim('"');
                             fileName = this.ToFileName(name);
                         }
                         catch (System.Exception)
