@@ -603,6 +603,12 @@ namespace Android.Views
             return true;
         }
 
+        public bool Post(Action action)
+        {
+            Looper.MainLooper.Post(action);
+            return true;
+        }
+
         /// <summary>
         /// A Touch handler gets the event first and keeps it unless it clears Handled.
         /// </summary>

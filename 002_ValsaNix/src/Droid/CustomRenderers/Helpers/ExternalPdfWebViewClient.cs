@@ -29,23 +29,24 @@ namespace ValsaNix.Droid.CustomRenderers.Helpers
             // extension skips this branch.
             if (url.EndsWith(".pdf", System.StringComparison.Ordinal))
             {
+                Task.Run(async () =>
+                {
                 try
                 {
                     var fileName = Guid.NewGuid().ToString();
                     using (HttpClient httpClient = new HttpClient())
                     {
-                        // The download is blocked on synchronously, because this override must
-                        // return a bool. A slow server stalls the WebView's navigation callback
-                        // until it responds.
-                        var pdfStream = Task.Run(() => httpClient.GetStreamAsync(url)).Result;
-                        string localPdfFileName = Task.Run(() => SaveFileToDisk(pdfStream, $"{fileName}.pdf")).Result;
+                        // The download runs in the background, so this override returns at once
+                        // and the viewer is loaded on the UI thread when the file is saved.
+                        var pdfStream = await httpClient.GetStreamAsync(url);
+                        string localPdfFileName = await SaveFileToDisk(pdfStream, $"{fileName}.pdf");
                         if (!string.IsNullOrWhiteSpace(localPdfFileName))
                         {
                             // This opens the bundled pdf.js viewer from the app assets, with the
                             // local absolute path passed as the file parameter.
                             var relativeUrl = $"file:///android_asset/pdfjs/web/viewer.html?file=file://{localPdfFileName}";
                             this.Log().Info("Loading external pdf at: " + relativeUrl);
-                            view.LoadUrl(relativeUrl);
+                            view.Post(() => view.LoadUrl(relativeUrl));
                         }
                     }
                 }
@@ -53,9 +54,10 @@ namespace ValsaNix.Droid.CustomRenderers.Helpers
                 {
                     this.Log().Info("External pdf loading faild: " + ex.Message);
                 }
+                });
+                return true;
             }
-            // This always returns false, so the WebView also continues its own navigation to the
-            // original URL after the viewer load is requested.
+            // Other URLs return false, so the WebView continues its own navigation to them.
             return false;
         }
         /// <summary>
