@@ -32,7 +32,10 @@ namespace ValsaNix.Droid.CustomRenderers
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
-            DocumentWebView.LoadDocument = LoadDocument();
+            if (DocumentWebView != null)
+            {
+                DocumentWebView.LoadDocument = LoadDocument();
+            }
         }
 
         private void InitializeWebView()
@@ -76,7 +79,7 @@ namespace ValsaNix.Droid.CustomRenderers
 
         private Action LoadDocument()
         {
-            return () =>
+            return async () =>
             {
                 // First we need to initialize the WebView. The reason we do it this way
                 // instead of doing it in the constructor is that Element is still null when
@@ -110,20 +113,19 @@ namespace ValsaNix.Droid.CustomRenderers
                         var httpClientHandler = new HttpClientHandler { CookieContainer = cookieContainer };
                         using (var httpClient = new HttpClient(httpClientHandler))
                         {
-                            // Blocking on .Result runs the download synchronously within the
-                            // action; Task.Run keeps the awaits off the calling context, which
-                            // avoids a deadlock.
-                            var pdfStream = Task.Run(async () =>
+                            // The download and file write are awaited, so the calling thread is
+                            // not blocked; Task.Run keeps the inner awaits off the calling context.
+                            var pdfStream = await Task.Run(async () =>
                             {
                                 var stream = await httpClient.GetStreamAsync(url);
                                 return stream;
-                            }).Result;
+                            });
 
-                            var fileLocal = Task.Run(async () =>
+                            var fileLocal = await Task.Run(async () =>
                             {
                                 var filePath = await SaveFileToDisk(pdfStream, $"{fileName}.pdf");
                                 return filePath;
-                            }).Result;
+                            });
 
                             if (!string.IsNullOrWhiteSpace(fileLocal))
                             {
