@@ -32,7 +32,7 @@ namespace ValsaNix.Droid.CustomRenderers
             base.OnElementChanged(e);
             var cookieManager = Android.Webkit.CookieManager.Instance;
             cookieManager.RemoveAllCookie();
-            this.Control.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
+            this.Control.Settings.MixedContentMode = MixedContentHandling.NeverAllow;
         }
     }
 }
