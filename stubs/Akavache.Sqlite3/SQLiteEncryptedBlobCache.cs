@@ -94,6 +94,14 @@ namespace Akavache.Sqlite3
             });
         }
 
+        /// <summary>
+        /// Writes are stored before their observable completes, so nothing is pending.
+        /// </summary>
+        public IObservable<Unit> Flush()
+        {
+            return Observable.Return(Unit.Default);
+        }
+
         public void Dispose()
         {
             lock (this.connection)

@@ -42,6 +42,11 @@ namespace Akavache
         /// Removes every entry.
         /// </summary>
         IObservable<Unit> InvalidateAll();
+
+        /// <summary>
+        /// Completes once the writes requested before it are stored.
+        /// </summary>
+        IObservable<Unit> Flush();
     }
 
     /// <summary>

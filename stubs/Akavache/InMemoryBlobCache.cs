@@ -72,6 +72,14 @@ namespace Akavache
             });
         }
 
+        /// <summary>
+        /// Writes are stored before their observable completes, so nothing is pending.
+        /// </summary>
+        public IObservable<Unit> Flush()
+        {
+            return Observable.Return(Unit.Default);
+        }
+
         private IObservable<T> Run<T>(Func<T> operation)
         {
             return Observable.Start(() =>

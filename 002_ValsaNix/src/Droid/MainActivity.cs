@@ -128,7 +128,7 @@ namespace ValsaNix.Droid
             base.OnDestroy();
             // Blocks until Akavache has flushed its pending writes, so cached data is not lost
             // when the activity is torn down.
-            BlobCache.Shutdown().Wait();
+            BlobCache.Secure.Flush().Wait();
         }
 
         protected override void OnResume()
