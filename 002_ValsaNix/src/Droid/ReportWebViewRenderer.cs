@@ -36,9 +36,14 @@ namespace ValsaNix.Droid
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
+            if (CookieWebView == null)
+            {
+                return;
+            }
 
             // These delegates let the shared ReportWebView drive the native WebView; they are
-            // installed on every element change, and Control must already exist when they run.
+            // installed on every element change that has a new element, and Control must already
+            // exist when they run.
             CookieWebView.LoadReport = () => LoadReport();
             CookieWebView.ReloadWebPage = () => {
                 AddCookies();
