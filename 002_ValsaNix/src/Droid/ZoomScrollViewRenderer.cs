@@ -81,11 +81,14 @@ namespace ValsaNix.Droid
             VerticalScrollBarEnabled = true;
             HorizontalScrollBarEnabled = true;
 
-            // Every call returns 10, whatever the zoom level or web view given.
-            ZoomableScroll.SetZoomLevel = (double zoomLevel, ReportWebView webView) =>
+            if (ZoomableScroll != null)
             {
-                return 10;
-            };
+                // Every call returns 10, whatever the zoom level or web view given.
+                ZoomableScroll.SetZoomLevel = (double zoomLevel, ReportWebView webView) =>
+                {
+                    return 10;
+                };
+            }
         }
     }
 }
