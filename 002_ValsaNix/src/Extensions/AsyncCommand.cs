@@ -57,12 +57,17 @@ namespace ValsaNix.Extensions
 
             formsDevice.BeginInvokeOnMainThread(async () =>
             {
-                await function(parameter);
-                // The flag is read again after the await, so changing it mid-run decides whether
-                // the button comes back. Re-enabling runs only if the function completes without
-                // throwing.
-                if (DisableDuringExecution)
-                    IsEnabled = true;
+                try
+                {
+                    await function(parameter);
+                }
+                finally
+                {
+                    // The flag is read again after the await, so changing it mid-run decides whether
+                    // the button comes back. Re-enabling runs even if the function throws.
+                    if (DisableDuringExecution)
+                        IsEnabled = true;
+                }
             });
         }
     }
