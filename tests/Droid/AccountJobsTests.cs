@@ -134,7 +134,8 @@ namespace Tests.Droid
         /// <summary>
         /// The consent is asked at the first start only and kept. Accounts are kept across restarts, which then
         /// open the login page and sign the active account in; a second account is added from the account list
-        /// (one under a name taken saves nothing), chosen to sign in, and the other renamed and deleted.
+        /// (one under a name taken saves nothing), chosen to sign in, and the other renamed and deleted. Deleting
+        /// the active account activates another; deleting the last one returns to the landing page.
         /// </summary>
         [Fact]
         public void AccountsAreKeptAcrossRestartsSwitchedEditedAndDeleted()
@@ -180,6 +181,23 @@ namespace Tests.Droid
                 Assert.Equal(1, consents);
                 Assert.True(Xamarin.Essentials.Preferences.Get("zalvonix.analytics_permission", false));
                 Assert.Single(this.alerts);
+
+                // Deleting the active account, first in the list, makes the next one active; deleting the last
+                // one leads to the landing page.
+                Logout(SignedIn());
+                list = AccountList(phone);
+                list.CreateNewAccountCommand.Execute(null);
+                SaveAccount(phone, "Reader", "ben", "ben-secret");
+                Assert.True(phone.Until(() => phone.Shown is AccountListView && list.AccountManager.NumberAccounts == 2));
+                list.ItemSelectedCommand.Execute(list.AccountManager.Accounts[0]);
+                Assert.True(phone.Until(() => UserName(phone) == "anna"));
+                Logout(SignedIn());
+                list = AccountList(phone);
+                list.DeleteCommand.Execute(list.AccountManager.Accounts[0]);
+                Assert.True(phone.Until(() => list.AccountManager.Accounts.Count == 1));
+                Assert.Equal("Reader", list.AccountManager.ActiveAccount.Name);
+                list.DeleteCommand.Execute(list.AccountManager.Accounts.Single());
+                Assert.True(phone.Until(() => phone.Shown is LandingPageView));
             }
         }
 

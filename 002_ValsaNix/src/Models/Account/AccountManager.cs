@@ -194,7 +194,7 @@ namespace ValsaNix.Models.Account
 
             if (active != null && accountToDelete.Identifier.Equals(active.Identifier))
             {
-                var index = Accounts.IndexOf(accountToDelete);
+                var index = Accounts.IndexOf(Accounts.FirstOrDefault(a => a.Identifier.Equals(accountToDelete.Identifier)));
                 // The previous entry is preferred, for example deleting index 2 activates index 1,
                 // while deleting index 0 activates index 1.
                 if (index >= 1)
@@ -203,7 +203,17 @@ namespace ValsaNix.Models.Account
                 }
                 else
                 {
-                    await SetActiveAccount(Accounts.ElementAtOrDefault(index + 1));
+                    var next = Accounts.ElementAtOrDefault(index + 1);
+                    if (next != null)
+                    {
+                        await SetActiveAccount(next);
+                    }
+                    else
+                    {
+                        ActiveAccount = null;
+                        await cache.DeleteObject(ActiveAccountKey);
+                        ActiveAccountChanged?.Invoke(this, null);
+                    }
                 }
             }
             try
