@@ -42,6 +42,7 @@ namespace ValsaNix.ViewModels.Adhoc
         private IResource<Base> reportResource;
         private IResource<ViewData> viewResource;
         private AdhocReportType reportType;
+        private Action unsubscribeUserRights;
 
 
         #endregion
@@ -151,7 +152,7 @@ namespace ValsaNix.ViewModels.Adhoc
 
             // The toolbar is rebuilt on every rights change. Priority fixes the order of the
             // icons.
-            remoteServer.UserRightsResource.OnChange += (sender, e) =>
+            unsubscribeUserRights = SubscribeOnChange(remoteServer.UserRightsResource, () =>
             {
                 // Setup ToolBar Items
 
@@ -191,7 +192,7 @@ namespace ValsaNix.ViewModels.Adhoc
                 // The whole list is replaced so the property assignment raises a change
                 // notification.
                 ToolbarItems = tmpToolbarItems;
-            };
+            });
 
             // The notifier keeps this instance alive and saving on sleep until
             // UnsubcribeSleepNotify is called.
@@ -318,6 +319,7 @@ namespace ValsaNix.ViewModels.Adhoc
         public void UnsubcribeSleepNotify()
         {
             Locator.Current.GetService<ISleepNotifier>().OnSleep -= OnSleep;
+            unsubscribeUserRights?.Invoke();
         }
         
         public void Init()
@@ -639,6 +641,13 @@ namespace ValsaNix.ViewModels.Adhoc
                 StoredView.Database = unifiedView.Database;
                 StoredView.Cube = unifiedView.Cube;
             }
+        }
+
+        private static Action SubscribeOnChange<T>(IResource<T> resource, Action onChange) where T : class, IResponse
+        {
+            void Handler(object sender, ContentState<T>.Update update) => onChange();
+            resource.OnChange += Handler;
+            return () => resource.OnChange -= Handler;
         }
 
         private void OnSleep(object sender, EventArgs args)
