@@ -77,11 +77,11 @@ namespace ValsaNix.ViewModels.Adhoc
                         var row = Enumerable.Repeat((IGridCellModel)new GridEmptyCellModel(), content.Rows.Count)
                                             .Concat(content.Columns[j].Select(e => new GridHeaderCellModel { Element = e }))
                                             .ToList();
-                        for (int k = 1; k < row.Count; k++)
+                        for (int k = content.Rows.Count; k < row.Count; k++)
                         {
                             if (row[k] is IDecorated decorated)
                             {
-                                styleExtractor.ApplyStyleFormat(0, k - 1, decorated, DecoratorType.Column);
+                                styleExtractor.ApplyStyleFormat(j, k - content.Rows.Count, decorated, DecoratorType.Column);
                             }
                         }
                         result.Add(row);
