@@ -158,7 +158,7 @@ namespace ValsaNix.ViewModels.Adhoc.Charts
                     Entries = entries,
                     ValueTextColor = config.TextColor,
                     Colors = config.Colors,
-                    ValueFormatter = (value, index) => formatter.GetFormattedString(rawValues.ElementAtOrDefault(index) ?? 0)
+                    ValueFormatter = (value, index) => formatter.GetFormattedString(rawValues.Where(v => v.HasValue).ElementAtOrDefault(index) ?? 0)
                 };
 
                 return new PieData
