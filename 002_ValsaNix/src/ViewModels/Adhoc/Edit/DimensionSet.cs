@@ -321,9 +321,9 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 List<Subset> subsetList = new List<Subset>();
                 subsetGroupKeyValue.Value.ForEach(delegate (Subset subset)
                 {
-                    // Subset copies wrap the same XElement instance as the source, so XML edits
-                    // made through the copy can show up in the original.
-                    Subset subset2 = new Subset(subset.XElement);
+                    // Subset copies wrap their own clone of the source XElement, so XML edits
+                    // made through the copy stay out of the original.
+                    Subset subset2 = new Subset(new XElement(subset.XElement));
                     subsetList.Add(subset2);
                 });
                 subsetGroupDic.Add(subsetGroupKeyValue.Key, subsetList);
