@@ -521,8 +521,8 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 			switch (adhocReportType)
 			{
 				case AdhocReportType.Adhoc:
-					// The page is closed before the server request runs. A failed save is only
-					// logged, so the user sees no message.
+					// The page is closed before the server request runs. A failed save is
+					// logged and its message is shown in an alert.
 					var view = editViewModel.Details[Detail.Identifier.View].Value as UnifiedView;
 					if (view != null)
 					{
@@ -578,6 +578,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 								catch (Exception e)
 								{
 									this.Log().Info(e.Message);
+									await Locator.Current.GetService<IUserDialogs>().AlertAsync(e.Message, PageTitle);
 								}
 							}
 							else
@@ -648,6 +649,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 								catch(Exception e)
 								{
 									this.Log().Info(e.Message);
+									await Locator.Current.GetService<IUserDialogs>().AlertAsync(e.Message, PageTitle);
 								}
 							}
 							else
