@@ -197,6 +197,8 @@ namespace Tests.Droid
                 ((SwitchCellModel)edit.Sections[5].Cells[0]).IsOn = true;
                 ((AdhocLabelCellModel)edit.Sections[6].Cells[1]).Tapped.Execute(null);
                 var storedView = Shown<EditStoredViewViewModel>(phone);
+                // The name is prefilled with the report's, which can be saved as it is.
+                Assert.True(storedView.SaveCommand.CanExecute(null));
                 ((AccountEntryCellModel)storedView.Sections[0].Cells[0]).Value = "Profit for all";
                 ((PickerCellModel)storedView.Sections[0].Cells[2]).SelectedIndex = 1;
                 storedView.SaveCommand.Execute(null);

@@ -144,8 +144,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 				Value = string.IsNullOrEmpty(storedView.Name) ? string.Empty : storedView.Name
 			};
 			// Runs on every property change of the cell. Save is enabled only for a non-empty
-			// title, and stays disabled until the cell first raises a change, even with a
-			// prefilled name.
+			// title; a prefilled name enables it right away.
 			this.nameCellModel.PropertyChanged += (s, e) =>
 			{
 				storedView.Name = this.nameCellModel.Value;
@@ -158,6 +157,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 					IsSaveEnable = false;
 				}
 			};
+			IsSaveEnable = !string.IsNullOrEmpty(this.nameCellModel.Value);
 
 			this.descriptionCellModel = new AccountEntryCellModel()
 			{
