@@ -106,10 +106,10 @@ namespace ValsaNix.ViewModels.Adhoc.Style
                                 StyleType styleType)
         {
             string subStyle = mainText.Substring(lastIndex);
-            int index = subStyle.IndexOf(")");
-            // The length passed is the offset of ")" from lastIndex, not from subText, so this
-            // relies on subText appearing right at the start of subStyle.
-            subStyle = subStyle.Substring(subStyle.IndexOf(subText), index);
+            int start = subStyle.IndexOf(subText);
+            int index = subStyle.IndexOf(")", start);
+            // The length passed runs from subText up to the ")" that follows it.
+            subStyle = subStyle.Substring(start, index - start);
             subStyle = subStyle.Substring(subStyle.IndexOf("(") + 1);
             subStyle = subStyle.Replace(")", string.Empty).Replace(";", string.Empty);
             var rgbStyle = new List<string>(subStyle.Split(new string[] { "," },
