@@ -246,7 +246,19 @@ namespace ValsaNix.ViewModels.Items
             // The copy is read from the cache server when one exists, otherwise from the server
             // itself.
             var copyItemServer = (Server as IRemoteServer).CacheServer ?? Server;
-            var copyedItem = await copyItemServer.FetchRequest<Base>(request, false);
+            Base copyedItem;
+            try
+            {
+                copyedItem = await copyItemServer.FetchRequest<Base>(request, false);
+            }
+            catch (Exception ex)
+            {
+                await Locator.Current.GetService<IUserDialogs>()
+                    .AlertAsync(AppResources.Item_Duplicate_Error,
+                        AppResources.Item_Duplicate_Error_Title);
+                this.Log().Warn(ex.Message);
+                return;
+            }
             // Clearing the id makes the saved copy a new item, and it also means
             // DuplicateSuggestion compares the copy against every sibling, including the source.
             copyedItem.ItemId = string.Empty;
