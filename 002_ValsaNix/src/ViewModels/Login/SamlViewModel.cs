@@ -91,9 +91,17 @@ namespace ValsaNix.ViewModels.Login
         [SuppressPropertyChangedWarnings]
         private async Task GetIDPURL(IUser user)
         {
-            var idpUri = await Locator.Current.GetService<ISessionHandler>().RequestSamlAuthUrl(user);
-            Url = idpUri.IdpUrl;
-            EndUrl = user.Uri.AbsoluteUri;
+            try
+            {
+                var idpUri = await Locator.Current.GetService<ISessionHandler>().RequestSamlAuthUrl(user);
+                Url = idpUri.IdpUrl;
+                EndUrl = user.Uri.AbsoluteUri;
+            }
+            catch (Exception e)
+            {
+                this.Log().Warn(e.Message);
+                taskCompletionSource?.TrySetException(e);
+            }
         }
     }
 }
