@@ -969,8 +969,8 @@ namespace ValsaNix.ViewModels.Reports
                             webViewResized = false;
                             State = State.Loading;
                             // Set before the logout so that passes arriving meanwhile return
-                            // early. It is cleared only after a successful login. After a failed
-                            // login it stays set, and later SessionExpired passes do nothing.
+                            // early. It is cleared once the login attempt ends, whether it
+                            // succeeds or fails, so a later SessionExpired pass can try again.
                             reportReLoadingFlag = true;
                             await remoteServer.Logout();
 
@@ -991,6 +991,7 @@ namespace ValsaNix.ViewModels.Reports
                             reportReLoadingFlag = false;
                              } catch (Exception e) {
                               this.Log().Warn("Login failed reportViewModel ! : " + e?.ToString());
+                              reportReLoadingFlag = false;
                              }
                         }
                         break;
@@ -1061,7 +1062,7 @@ namespace ValsaNix.ViewModels.Reports
             var widthText = await EvaluateScriptAsync(widthRequestJS, JSReqstType.Width);
 
             try {
-                var width = Double.Parse(widthText);
+                var width = Double.Parse(widthText, CultureInfo.InvariantCulture);
 
                 if (!NearlyEqual(width, ContentPageWidth() * ScaleValue, 2)) {
                     ReScaleWebView();
@@ -1071,7 +1072,7 @@ namespace ValsaNix.ViewModels.Reports
                 var heightRequestJS = "window.document.getElementById(\"WSSIFrame\").getAttribute(\"height\")";
                 var heightText = await EvaluateScriptAsync(heightRequestJS, JSReqstType.Width);
 
-                var height = Double.Parse(heightText);
+                var height = Double.Parse(heightText, CultureInfo.InvariantCulture);
 
                 if (!NearlyEqual(height, ContentPageHeight() * ScaleValue, 2)) {
                     ReScaleWebView();
@@ -1133,7 +1134,7 @@ namespace ValsaNix.ViewModels.Reports
             try
             {
                 var size = reportSizeResponse.Split(',');
-                var width = Double.Parse(size[0]);
+                var width = Double.Parse(size[0], CultureInfo.InvariantCulture);
 
                 completion(width);
 
