@@ -27,7 +27,15 @@ namespace ValsaNix.ViewModels.Startup
 
         public StartupViewModel()
         {
-            StartupApp();
+            RunStartup();
+        }
+
+        /// <summary>
+        /// Runs the startup so that any failure reaches the application's unhandled exception handler.
+        /// </summary>
+        private async void RunStartup()
+        {
+            await StartupApp();
         }
 
 
