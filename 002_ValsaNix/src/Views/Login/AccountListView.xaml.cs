@@ -48,6 +48,9 @@ namespace ValsaNix.Views.Login
 
         public void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null)
+                return;
+
             accountList.SelectedItem = null;
 
             if ((BindingContext as AccountListViewModel).ItemSelectedCommand.CanExecute(null))
