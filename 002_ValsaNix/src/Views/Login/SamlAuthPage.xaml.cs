@@ -65,9 +65,9 @@ namespace ValsaNix.Views.Login
                     while (bool.Parse(await Browser.EvaluateJavaScriptAsync("document.body == null")) && counter < 10)
                     {
                         counter++;
-                        // Thread.Sleep blocks the calling thread rather than yielding like
-                        // Task.Delay.
-                        System.Threading.Thread.Sleep(500);
+                        // Task.Delay yields rather than blocking the calling thread like
+                        // Thread.Sleep.
+                        await System.Threading.Tasks.Task.Delay(500);
                     }
                 }
 
