@@ -174,9 +174,8 @@ namespace ValsaNix.Views.Navigation.Items.Controls
         public void More_Clicked(object sender, EventArgs e)
         {
             // LongPressCommand must be set before the button is tapped, since a null command
-            // throws here. LongPressCommandParameter is not passed, so the command always receives
-            // null.
-            LongPressCommand.Execute(null);
+            // throws here. LongPressCommandParameter is passed, as on the iOS path.
+            LongPressCommand.Execute(LongPressCommandParameter);
         }
 
         /// <summary>
