@@ -187,7 +187,7 @@ namespace ValsaNix.Views.Navigation.Items.Controls
                 // Clear first so a newly assigned list replaces the long-press actions instead of
                 // adding to them.
                 ContextActions?.Clear();
-                foreach (var menuItem in MenuItems)
+                foreach (var menuItem in MenuItems ?? new List<MenuItem>())
                 {
                     ContextActions?.Add(menuItem);
                 }
