@@ -16,7 +16,7 @@ namespace ValsaNix.Views.Navigation.Items.Controls
             GridView.SetBinding(BackgroundColorProperty, new Binding(nameof(BackgroundColor), BindingMode.OneWay, null, null, null, this));
             SetBinding(BackgroundColorProperty, new Binding(nameof(BackgroundColor), BindingMode.OneWay, null, null, null, this));
             GridView.SetBinding(ItemsView.ItemsSourceProperty, new Binding(nameof(ItemsSource), BindingMode.OneWay, null, null, null, this));
-            GridView.SetBinding(SelectedItemProperty, new Binding(nameof(SelectedItem), BindingMode.TwoWay, null, null, null, this));
+            GridView.SetBinding(SelectableItemsView.SelectedItemProperty, new Binding(nameof(SelectedItem), BindingMode.TwoWay, null, null, null, this));
 
             // The label sits in the EmptyView, so this text shows only when ItemsSource yields no
             // items.
