@@ -38,10 +38,11 @@ namespace ValsaNix.Views.Navigation.Items
         {
             base.OnQueryChanged(oldValue, newValue);
             // The query runs on the main thread and ItemsSource is set after the await. Responses
-            // may finish out of order, so a slower earlier query can overwrite newer results.
+            // may finish out of order, so results are kept only if the text is still current.
             MainThread.BeginInvokeOnMainThread(async () =>
             {
                 var result = await Model.Query(newValue);
+                if (Query != newValue) return;
                 ItemsSource = result;
             });
         }
