@@ -55,6 +55,7 @@ namespace VelreBex.Request
             response.ParentGroupId = RootId;
 
             var root = await cache.FetchRequest(RetrieveListRequest, false);
+            if (root == null) return;
             // Updated cached item from root's elements. First, get index of response in root's element list
             var index = root.Elements.FindIndex(i => i.ItemId == response.ItemId);
             // Check whether the item exists in the cache and then replace or insert.
