@@ -103,10 +103,10 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 {
                     for (int j = 0; j < rowSubsets.Count; j++)
                     {
-                        Subset item2 = rowSubsets[j];
+                        Subset item = rowSubsets[j];
                         // With 1 column dimension and 4 elements in row j = 0, this gives
                         // "$B$11:$B$14".
-                        item2.CellRef = $"${GetCellReference(1 + j)}${10 + viewData.Columns.Count}:" + $"${GetCellReference(1 + j)}${10 + viewData.Columns.Count + viewData.Rows[j].Count - 1}";
+                        item.CellRef = $"${GetCellReference(1 + j)}${10 + viewData.Columns.Count}:" + $"${GetCellReference(1 + j)}${10 + viewData.Columns.Count + viewData.Rows[j].Count - 1}";
                     }
                 }
                 List<Subset> headerSubsets = (unifiedView as UnifiedView)?.Headers.GetSubsets();
@@ -116,8 +116,8 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 if (headerSubsets != null && headerSubsets.Count>0 && headerSubsets[0].CellRef.Equals("$" + GetCellReference(3) + "$6")) {
                     for (int k = 0; k < headerSubsets.Count; k++)
                     {
-                        Subset item3 = headerSubsets[k];
-                            item3.CellRef = "$" + GetCellReference(k + 2) + "$6";
+                        Subset item = headerSubsets[k];
+                        item.CellRef = "$" + GetCellReference(k + 2) + "$6";
                     }
                 }
             }
@@ -138,9 +138,9 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             {
                 if (!SubsetGroup[axis].Any((Subset subset) => subset.Id.Equals(subsetID)))
                 {
-                    Subset subset2 = SubsetGroup[AxisType.Header].Where((Subset subset) => subset.Id == subsetID).First();
-                    SubsetGroup[axis].Add(subset2);
-                    SubsetGroup[AxisType.Header].Remove(subset2);
+                    Subset selectedSubset = SubsetGroup[AxisType.Header].Where((Subset subset) => subset.Id == subsetID).First();
+                    SubsetGroup[axis].Add(selectedSubset);
+                    SubsetGroup[AxisType.Header].Remove(selectedSubset);
                 }
             }
             else if (SubsetGroup[axis].Any((Subset subset) => subset.Id.Equals(subsetID)))
@@ -175,16 +175,15 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 
         /// <summary>
         /// Keeps only the filter paths of the first column and first row subsets and drops every
-        /// other entry, including header filters. This runs only when Type is not the enum's zero
-        /// value.
+        /// other entry, including header filters. This runs only when Type is not Filter.
         /// </summary>
         public void ClearFilterPaths()
         {
-            Subset subset = SubsetGroup[AxisType.Column].FirstOrDefault();
-            Subset subset2 = SubsetGroup[AxisType.Row].FirstOrDefault();
-            if (Type != 0)
+            Subset columnSubset = SubsetGroup[AxisType.Column].FirstOrDefault();
+            Subset rowSubset = SubsetGroup[AxisType.Row].FirstOrDefault();
+            if (Type != DimensionsetType.Filter)
             {
-                ClearHeaderFilterPaths(subset, subset2);
+                ClearHeaderFilterPaths(columnSubset, rowSubset);
             }
         }
 
@@ -200,14 +199,14 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 view.RemoveSubsetDefs(subset.Id);
             }
             view.Headers.RemoveAllSubsets();
-            foreach (Subset subset2 in view.Columns.GetSubsets())
+            foreach (Subset subset in view.Columns.GetSubsets())
             {
-                view.RemoveSubsetDefs(subset2.Id);
+                view.RemoveSubsetDefs(subset.Id);
             }
             view.Columns.RemoveAllSubsets();
-            foreach (Subset subset3 in view.Rows.GetSubsets())
+            foreach (Subset subset in view.Rows.GetSubsets())
             {
-                view.RemoveSubsetDefs(subset3.Id);
+                view.RemoveSubsetDefs(subset.Id);
             }
             view.Rows.RemoveAllSubsets();
             SubsetGroup.ForEach<KeyValuePair<AxisType, IList<Subset>>>(delegate (KeyValuePair<AxisType, IList<Subset>> subsetsInAxises)
@@ -224,9 +223,9 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                         // elements. With one or none, any earlier rule is cleared.
                         if (this.FilterPaths.ContainsKey(item.Id) && this.FilterPaths[item.Id].Count > 1)
                         {
-                            HashSet<string> filerpaths = this.FilterPaths[item.Id];
+                            HashSet<string> filterPaths = this.FilterPaths[item.Id];
                             Dimension dimension = this.DimensionDic[item.Id];
-                            item.Rule = new Rule("Sum " + dimension.Name, CalMemberFunctionTypes.Sum, filerpaths.ToList<string>());
+                            item.Rule = new Rule("Sum " + dimension.Name, CalMemberFunctionTypes.Sum, filterPaths.ToList<string>());
                         }
                         else
                         {
@@ -240,16 +239,16 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                             // Column references start just right of the row-label columns and take
                             // one row each from 9. With 2 row dimensions, column subset 0 gets
                             // "$D$9". An absent row list counts as 1.
-                            int num = (!this.SubsetGroup.ContainsKey(AxisType.Row)) ? 1 : (this.SubsetGroup[AxisType.Row]?.Count ?? 1);
-                            item.CellRef = string.Format("${0}${1}", ValsaNix.ViewModels.Adhoc.Edit.DimensionSet.GetCellReference(1 + num), 9 + i);
+                            int rowCount = (!this.SubsetGroup.ContainsKey(AxisType.Row)) ? 1 : (this.SubsetGroup[AxisType.Row]?.Count ?? 1);
+                            item.CellRef = string.Format("${0}${1}", GetCellReference(1 + rowCount), 9 + i);
                         }
                         else if (subsetsInAxises.Key == AxisType.Row)
                         {
-                            int num2 = (!this.SubsetGroup.ContainsKey(AxisType.Column)) ? 1 : (this.SubsetGroup[AxisType.Column]?.Count ?? 1);
+                            int columnCount = (!this.SubsetGroup.ContainsKey(AxisType.Column)) ? 1 : (this.SubsetGroup[AxisType.Column]?.Count ?? 1);
                             // Row references take one column each from B and sit on row 10 plus
                             // the number of column dimensions. With 1 column dimension, row subset
                             // 0 gets "$B$11".
-                            item.CellRef = string.Format("${0}${1}", ValsaNix.ViewModels.Adhoc.Edit.DimensionSet.GetCellReference(1 + i), 10 + num2);
+                            item.CellRef = string.Format("${0}${1}", GetCellReference(1 + i), 10 + columnCount);
                         }
                         item.Rule = null;
                     }
@@ -323,8 +322,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 {
                     // Subset copies wrap their own clone of the source XElement, so XML edits
                     // made through the copy stay out of the original.
-                    Subset subset2 = new Subset(new XElement(subset.XElement));
-                    subsetList.Add(subset2);
+                    subsetList.Add(new Subset(new XElement(subset.XElement)));
                 });
                 subsetGroupDic.Add(subsetGroupKeyValue.Key, subsetList);
             });
@@ -363,9 +361,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
         }
         Subset GetSubsetById(string subsetId)
         {
-            IEnumerable<Subset> enumerable = SubsetGroup.SelectMany((KeyValuePair<AxisType, IList<Subset>> keyValue) => keyValue.Value);
-            Subset subset = enumerable.FirstOrDefault((Subset s) => s.Id.Equals(subsetId));
-            return subset;
+            return SubsetGroup.SelectMany(keyValue => keyValue.Value).FirstOrDefault(s => s.Id.Equals(subsetId));
         }
         /// <summary>
         /// The type checks also reject null, so an empty column or row axis contributes nothing.
@@ -408,8 +404,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                         }
                         else if (FilterPaths.ContainsKey(subsetId) && FilterPaths[subsetId].Count == 1)
                         {
-                            HashSet<string> filerpaths2 = FilterPaths[subsetId];
-                            subsetDef.Basic = filerpaths2.First() + ";3";
+                            subsetDef.Basic = FilterPaths[subsetId].First() + ";3";
                         }
                         else
                         {
@@ -424,9 +419,9 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 case AxisType.Column:
                     {
                         subsetDef.Sorting = ViewCommon.SortingFilter(2, SortingFilterType.SortConsolidationOrder);
-                        List<string> allStructurals2 = subsetDef.GetAllStructurals();
+                        List<string> allStructurals = subsetDef.GetAllStructurals();
                         subsetDef.RemoveBasics();
-                        if (allStructurals2 != null && allStructurals2.Count >= 1)
+                        if (allStructurals != null && allStructurals.Count >= 1)
                         {
                             this.Log().Info("/// Keeping the old structurals for column");
                         }
@@ -436,7 +431,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                             {
                                 foreach (string current in this.FilterPaths[subsetDef.Id])
                                 {
-                                    string item = ViewCommon.CreateStructuralFilter(current, new int?(0), new bool?(false), null, string.Empty, null, null, new int?(0), new int?(0), new bool?(true));
+                                    string item = ViewCommon.CreateStructuralFilter(current, 0, false, null, string.Empty, null, null, 0, 0, true);
                                     subsetDef.AddStructural(item);
                                 }
                             }
@@ -460,10 +455,10 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                         {
                             if (this.FilterPaths.ContainsKey(subsetDef.Id) && this.FilterPaths[subsetDef.Id].Count > 0)
                             {
-                                foreach (string current2 in this.FilterPaths[subsetDef.Id])
+                                foreach (string current in this.FilterPaths[subsetDef.Id])
                                 {
-                                    string item2 = ViewCommon.CreateStructuralFilter(current2, new int?(0), new bool?(false), null, string.Empty, null, null, new int?(0), new int?(0), new bool?(true));
-                                    subsetDef.AddStructural(item2);
+                                    string item = ViewCommon.CreateStructuralFilter(current, 0, false, null, string.Empty, null, null, 0, 0, true);
+                                    subsetDef.AddStructural(item);
                                 }
                             }
                             else
