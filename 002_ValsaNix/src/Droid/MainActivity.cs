@@ -151,7 +151,7 @@ namespace ValsaNix.Droid
         {
             // The fixed job id means a reschedule replaces the pending job instead of adding
             // another one.
-            System.Int32 BackgroundFetchJobServiceID = 1;
+            int BackgroundFetchJobServiceID = 1;
             var builder = JobSchedulerHelpers.CreateJobBuilderUsingJobId<BackgroundFetchJobService>(this, BackgroundFetchJobServiceID);
 
             //schedule every hour
