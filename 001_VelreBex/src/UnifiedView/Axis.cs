@@ -166,7 +166,7 @@ namespace VelreBex.UnifiedView
         /// Gets the subset position.
         /// </summary>
         /// <param name="id">The id.</param>
-        /// <param name="ignoreHidden">if set to <c>true</c> ignores hidden subsets, if set to <c>false</c> counts them as well.</param>
+        /// <param name="ignoreHidden">if set to <c>true</c> ignores the hidden flag and counts hidden subsets as well, if set to <c>false</c> skips them.</param>
         /// <returns>The position of the subset with the <paramref name="id"/></returns>
         
         public int GetSubsetPosition(string id, bool ignoreHidden)
