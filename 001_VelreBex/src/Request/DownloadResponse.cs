@@ -25,7 +25,8 @@ namespace VelreBex.Request
         [JsonIgnore]
         public string FullPath => FilePath != null ? Locator.Current.GetService<Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(FilePath) : null;
         /// <summary>
-        /// Not serialised, so a response read back from JSON is stamped with the time it was read.
+        /// Not serialised; the cache handler stamps a response read back with the time its entry
+        /// was stored.
         /// </summary>
         [JsonIgnore]
         public DateTime StoredTimestamp { get; set; } = DateTime.UtcNow;
