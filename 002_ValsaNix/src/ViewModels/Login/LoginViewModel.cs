@@ -35,52 +35,52 @@ namespace ValsaNix.ViewModels.Login
         /// <summary>
         /// The account manager.
         /// </summary>
-        private IAccountManager cfx;
+        private IAccountManager accountManager;
 
         /// <summary>
         /// The account login command.
         /// </summary>
-        private ICommand cfy;
+        private ICommand loginCommand;
 
         /// <summary>
         /// The open account list command.
         /// </summary>
-        private ICommand cfz;
+        private ICommand openAccountList;
 
         /// <summary>
         /// The close account list command.
         /// </summary>
-        private ICommand cga;
+        private ICommand closeAccountList;
 
         /// <summary>
         /// The command to navigate to the log page
         /// </summary>
-        private ICommand cgb;
+        private ICommand showLogCommand;
 
         /// <summary>
         /// The is account list open.
         /// </summary>
-        private bool cgc = false;
+        private bool isAccountListOpen = false;
 
         /// <summary>
         /// The account list view model.
         /// </summary>
-        private AccountListViewModel cgd;
+        private AccountListViewModel accountListViewModel;
 
         /// <summary>
         /// The navigation type.
         /// </summary>
-        private NavigationType cge = NavigationType.Replace;
+        private NavigationType navigationType = NavigationType.Replace;
 
         /// <summary>
         /// The has exception.
         /// </summary>
-        private bool cgf = false;
+        private bool hasException = false;
 
         /// <summary>
         /// The exception message.
         /// </summary>
-        private string cgg = default(string);
+        private string exceptionMessage = default(string);
 
         /// <summary>
         /// Only attempt to autologin in when the app is first loaded.
@@ -187,17 +187,17 @@ namespace ValsaNix.ViewModels.Login
         /// <value>The account manager.</value>
         public IAccountManager AccountManager
         {
-            get => cfx;
+            get => accountManager;
             set
             {
                 // Setting the same value raises no PropertyChanged. The other setters follow the
                 // same rule, and ExceptionMessage compares ordinally.
-                if (Equals(cfx, value))
+                if (Equals(accountManager, value))
                 {
                     return;
                 }
 
-                cfx = value;
+                accountManager = value;
                 OnPropertyChanged(nameof(AccountManager));
             }
         }
@@ -208,15 +208,15 @@ namespace ValsaNix.ViewModels.Login
         /// <value>The account login command.</value>
         public ICommand LoginCommand
         {
-            get => cfy;
+            get => loginCommand;
             set
             {
-                if (Equals(cfy, value))
+                if (Equals(loginCommand, value))
                 {
                     return;
                 }
 
-                cfy = value;
+                loginCommand = value;
                 OnPropertyChanged(nameof(LoginCommand));
             }
         }
@@ -227,15 +227,15 @@ namespace ValsaNix.ViewModels.Login
         /// <value>The open account list command.</value>
         public ICommand OpenAccountList
         {
-            get => cfz;
+            get => openAccountList;
             private set
             {
-                if (Equals(cfz, value))
+                if (Equals(openAccountList, value))
                 {
                     return;
                 }
 
-                cfz = value;
+                openAccountList = value;
                 OnPropertyChanged(nameof(OpenAccountList));
             }
         }
@@ -246,15 +246,15 @@ namespace ValsaNix.ViewModels.Login
         /// <value>The close account list command.</value>
         public ICommand CloseAccountList
         {
-            get => cga;
+            get => closeAccountList;
             private set
             {
-                if (Equals(cga, value))
+                if (Equals(closeAccountList, value))
                 {
                     return;
                 }
 
-                cga = value;
+                closeAccountList = value;
                 OnPropertyChanged(nameof(CloseAccountList));
             }
         }
@@ -264,15 +264,15 @@ namespace ValsaNix.ViewModels.Login
         /// </summary>
         public ICommand ShowLogCommand
         {
-            get => cgb;
+            get => showLogCommand;
             private set
             {
-                if (Equals(cgb, value))
+                if (Equals(showLogCommand, value))
                 {
                     return;
                 }
 
-                cgb = value;
+                showLogCommand = value;
                 OnPropertyChanged(nameof(ShowLogCommand));
             }
         }
@@ -283,15 +283,15 @@ namespace ValsaNix.ViewModels.Login
         /// <value>Open state of account list</value>
         public bool IsAccountListOpen
         {
-            get => cgc;
+            get => isAccountListOpen;
             set
             {
-                if (cgc == value)
+                if (isAccountListOpen == value)
                 {
                     return;
                 }
 
-                cgc = value;
+                isAccountListOpen = value;
                 OnPropertyChanged(nameof(IsAccountListOpen));
             }
         }
@@ -302,15 +302,15 @@ namespace ValsaNix.ViewModels.Login
         /// <value>The account list view model.</value>
         public AccountListViewModel AccountListViewModel
         {
-            get => cgd;
+            get => accountListViewModel;
             set
             {
-                if (Equals(cgd, value))
+                if (Equals(accountListViewModel, value))
                 {
                     return;
                 }
 
-                cgd = value;
+                accountListViewModel = value;
                 OnPropertyChanged(nameof(AccountListViewModel));
             }
         }
@@ -321,15 +321,15 @@ namespace ValsaNix.ViewModels.Login
         /// <value>The navigation type.</value>
         public NavigationType NavigationType
         {
-            get => cge;
+            get => navigationType;
             set
             {
-                if (cge == value)
+                if (navigationType == value)
                 {
                     return;
                 }
 
-                cge = value;
+                navigationType = value;
                 OnPropertyChanged(nameof(NavigationType));
             }
         }
@@ -339,15 +339,15 @@ namespace ValsaNix.ViewModels.Login
         /// </summary>
         public bool HasException
         {
-            get => cgf;
+            get => hasException;
             set
             {
-                if (cgf == value)
+                if (hasException == value)
                 {
                     return;
                 }
 
-                cgf = value;
+                hasException = value;
                 OnPropertyChanged(nameof(HasException));
             }
         }
@@ -357,15 +357,15 @@ namespace ValsaNix.ViewModels.Login
         /// </summary>
         public string ExceptionMessage
         {
-            get => cgg;
+            get => exceptionMessage;
             private set
             {
-                if (string.Equals(cgg, value, StringComparison.Ordinal))
+                if (string.Equals(exceptionMessage, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                cgg = value;
+                exceptionMessage = value;
                 OnPropertyChanged(nameof(ExceptionMessage));
             }
         }

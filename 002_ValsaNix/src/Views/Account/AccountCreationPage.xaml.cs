@@ -85,8 +85,8 @@ namespace ValsaNix.Views.Account
             if (ViewModel.IsInternal)
                 return;
 
-            var jecIo = Locator.Current.GetService<IThemeHandler>();
-            var theme = jecIo.CurrentTheme;
+            var themeHandler = Locator.Current.GetService<IThemeHandler>();
+            var theme = themeHandler.CurrentTheme;
 
             Application.Current.Resources["TopBarBackgroundColor"] = theme.TopBarBackgroundColor;
             Application.Current.Resources["TopBarLegibilTextColor"] = theme.TopBarBackgroundColor.LegibilTextColor();
@@ -103,10 +103,10 @@ namespace ValsaNix.Views.Account
             if (ViewModel.IsInternal)
                 return;
 
-            var jecIo = Locator.Current.GetService<IThemeHandler>();
+            var themeHandler = Locator.Current.GetService<IThemeHandler>();
 
             // Set the current theme.
-            var theme = await jecIo.GetTheme(ViewModel.OldAccount?.Identifier);
+            var theme = await themeHandler.GetTheme(ViewModel.OldAccount?.Identifier);
 
             // A fresh dictionary replaces the page's resources, so page-level DynamicResource
             // lookups such as BackgroundColor take the account's colours.

@@ -15,20 +15,20 @@ namespace ValsaNix.Views.Report
             InitializeComponent();
         }
 
-        ReportDocumentViewModel den;
+        ReportDocumentViewModel viewModel;
         public ReportDocumentViewModel ViewModel
         {
-            get { return den; }
+            get { return viewModel; }
             set
             {
                 // Skip the same instance so PropertyChanged fires only when the view model
                 // actually changes.
-                if (Equals(den, value))
+                if (Equals(viewModel, value))
                 {
                     return;
                 }
 
-                den = value;
+                viewModel = value;
 
                 OnPropertyChanged(nameof(ViewModel));
             }

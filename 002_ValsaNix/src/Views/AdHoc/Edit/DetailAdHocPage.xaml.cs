@@ -8,18 +8,18 @@ namespace ValsaNix.Views.AdHoc.Edit
 {
     public partial class DetailAdHocPage : ContentPage, INavigationView<DetailAdHocViewModel>
     {
-        private DetailAdHocViewModel ddi;
+        private DetailAdHocViewModel viewModel;
         public DetailAdHocPage()
         {
             InitializeComponent();
             detailTable.Register<CheckMarkViewCell, CheckMarkCellModel>();
         }
 
-        public DetailAdHocViewModel ViewModel { get => ddi; set {
-                if (Equals(ddi, value))
+        public DetailAdHocViewModel ViewModel { get => viewModel; set {
+                if (Equals(viewModel, value))
                     return;
 
-                ddi = value;
+                viewModel = value;
                 OnPropertyChanged(nameof(ViewModel));
             } }
 

@@ -12,15 +12,15 @@ namespace ValsaNix.Views.AdHoc.Edit
 {
     public partial class EditAdHocPage : ContentPage, INavigationView<EditAdHocViewModel>
     {
-        EditAdHocViewModel ddc;
+        EditAdHocViewModel viewModel;
         public EditAdHocViewModel ViewModel
         {
-            get { return ddc; }
+            get { return viewModel; }
             set
             {
-                if (object.Equals(ddc, value)) return;
+                if (object.Equals(viewModel, value)) return;
 
-                ddc = value;
+                viewModel = value;
                 OnPropertyChanged();
             }
         }

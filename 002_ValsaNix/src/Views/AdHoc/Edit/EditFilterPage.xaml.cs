@@ -9,7 +9,7 @@ namespace ValsaNix.Views.AdHoc.Edit
 {
     public partial class EditFilterPage : ContentPage, INavigationView<EditFilterViewModel>
     {
-        private EditFilterViewModel ddr;
+        private EditFilterViewModel viewModel;
         public EditFilterPage()
         {
             InitializeComponent();
@@ -18,11 +18,11 @@ namespace ValsaNix.Views.AdHoc.Edit
 
         public EditFilterViewModel ViewModel
         {
-            get => ddr;
+            get => viewModel;
             set
             {
-                if (Equals(ddr, value)) return;
-                ddr = value;
+                if (Equals(viewModel, value)) return;
+                viewModel = value;
                 OnPropertyChanged(nameof(ViewModel));
             }
         }

@@ -13,7 +13,7 @@ namespace ValsaNix.Views.Navigation.Items
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItemsPage : ContentPage, INavigationView<ItemsViewModel>
     {
-        ItemsViewModel dep;
+        ItemsViewModel viewModel;
 
         public ItemsPage()
         {
@@ -22,13 +22,13 @@ namespace ValsaNix.Views.Navigation.Items
 
         public ItemsViewModel ViewModel
         {
-            get { return dep; }
+            get { return viewModel; }
             set
             {
-                if (object.Equals(dep, value))
+                if (object.Equals(viewModel, value))
                     return;
 
-                dep = value;
+                viewModel = value;
                 OnPropertyChanged("ViewModel");
             }
         }
