@@ -259,11 +259,10 @@ namespace VelreBex.UnifiedView
         
         public Subset GetSubsetByPosition(uint pos)
         {
-            var se = axis.Elements().ToList();
+            var subsetElements = axis.Elements().ToList();
             // Unlike GetSubsetIdByPosition, hidden subsets are counted here. A position past the
             // end throws ArgumentOutOfRangeException.
-            var firstOrDefault = se[(int)pos];
-            return new Subset(firstOrDefault);
+            return new Subset(subsetElements[(int)pos]);
         }
 
         /// <summary>

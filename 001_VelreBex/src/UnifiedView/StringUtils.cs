@@ -412,27 +412,27 @@ namespace VelreBex.UnifiedView
         /// <returns>utf16 encoded string</returns>
         public static string Utf8ToUtf16(string utf8String)
         {
-            byte[] utf16Bytes = Encoding.UTF8.GetBytes(utf8String);
+            byte[] utf8Bytes = Encoding.UTF8.GetBytes(utf8String);
 
             // Encoding.Unicode needs byte pairs, so an odd count gets one padding byte of 0x20
             // before decoding.
-            if (utf16Bytes.Length % 2 != 0)
+            if (utf8Bytes.Length % 2 != 0)
             {
-                // Create array of bytes with odd number of bytes
-                byte[] bytesOdd = new byte[utf16Bytes.Length + 1];
+                // Create array with room for the padding byte
+                byte[] paddedBytes = new byte[utf8Bytes.Length + 1];
 
                 // Copy bytes into new array
-                utf16Bytes.CopyTo(bytesOdd, 0);
+                utf8Bytes.CopyTo(paddedBytes, 0);
 
                 // Final byte in string is an orphan so pad with a space
-                bytesOdd[utf16Bytes.Length] = (byte)0x20;
+                paddedBytes[utf8Bytes.Length] = (byte)0x20;
 
-                return Encoding.Unicode.GetString(bytesOdd, 0, bytesOdd.Length);
+                return Encoding.Unicode.GetString(paddedBytes, 0, paddedBytes.Length);
             }
 
             // Convert the byte[] into unicode
             // characters and then into a string.
-            return Encoding.Unicode.GetString(utf16Bytes, 0, utf16Bytes.Length);
+            return Encoding.Unicode.GetString(utf8Bytes, 0, utf8Bytes.Length);
 
         }
 

@@ -422,28 +422,28 @@ namespace VelreBex.UnifiedView
         public static string CreateBasicFilter(Dictionary<string, HashSet<string>> definition, int pathMode, bool flat, int? type)
         {
             var sb = new StringBuilder();
-            foreach (var key in definition.Values)
+            foreach (var pathSet in definition.Values)
             {
-                if (key.Count > 0)
+                if (pathSet.Count > 0)
                 {
                     if (flat)
                     {
                         if (pathMode == 2)
                         {
-                            var paths = StringUtils.Split(key.First(), '\\', false);
+                            var paths = StringUtils.Split(pathSet.First(), '\\', false);
                             if (paths.Length > 1)
-                                StringUtils.AddDoubleQuotesAndAppend(sb, StringUtils.EscapeDoubleQuote(key.First()));
+                                StringUtils.AddDoubleQuotesAndAppend(sb, StringUtils.EscapeDoubleQuote(pathSet.First()));
                             else
-                                sb.Append(key.First());
+                                sb.Append(pathSet.First());
                         }
                         else
-                            sb.Append(key.First());
+                            sb.Append(pathSet.First());
                        
                         sb.Append(',');
                     }
                     else
                     {
-                        foreach (string item in key)
+                        foreach (string item in pathSet)
                         {
                             if (pathMode == 2)
                             {

@@ -64,10 +64,10 @@ namespace VelreBex.Server.ConnectionHandler
             {
                 // Raises the event only on a real change, or once after a new login error so the
                 // same state is reported again.
-                bool b = connection != value || triggerForError;
+                bool notify = connection != value || triggerForError;
                 triggerForError = false;
                 connection = value;
-                if (b)
+                if (notify)
                 {
                     InternalConnectionChanged?.Invoke(this, value);
                 }
