@@ -699,8 +699,8 @@ namespace ValsaNix.ViewModels
         {
             Server.User.RootId = rootId;
             AccountSetting.RootId = rootId;
-            var setting = Locator.Current.GetService<IAccountSettingManager>();
-            setting.ReplaceAccountSettings(AccountSetting.Identifier, AccountSetting);
+            var accountSettingManager = Locator.Current.GetService<IAccountSettingManager>();
+            accountSettingManager.ReplaceAccountSettings(AccountSetting.Identifier, AccountSetting);
 
         }
 
@@ -727,12 +727,11 @@ namespace ValsaNix.ViewModels
         private void ChangeStateOfSettingCommand(Connection connection)
         {
             Device.BeginInvokeOnMainThread(() => {
-                // Settings stay disabled for the account whose identifier equals this fixed GUID.
-                // For every other account they are enabled only while Offline or ValidOnline. The
-                // check runs on the main thread, as do the other UI updates made from connection
-                // changes.
-                bool IsBetaServer = Server?.User?.Identifier.Equals(new Guid("04030201-0605-0807-0901-020304050607")) ?? false;
-                if (!IsBetaServer &&
+                // Settings stay disabled for the demo account. For every other account they are
+                // enabled only while Offline or ValidOnline. The check runs on the main thread, as
+                // do the other UI updates made from connection changes.
+                bool isDemoAccount = Server?.User?.Identifier.Equals(new Guid(LandingPage.LandingPageViewModel.DemoIdentifier)) ?? false;
+                if (!isDemoAccount &&
                     (connection == Connection.Offline || connection == Connection.LoggedIn))
                 {
                     (settingsCommand as AsyncCommand).IsEnabled = true;

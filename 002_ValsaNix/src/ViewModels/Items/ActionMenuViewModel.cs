@@ -295,17 +295,17 @@ namespace ValsaNix.ViewModels.Items
                     }
                     break;
                 case StoredView storedView:
-                    var uni = new UnifiedView(storedView.ViewContent);
-                    uni.OverwriteGuid();
-                    uni.Name = storedView.Name;
-                    storedView.UpdateContent(uni.ToXml());
+                    var copiedView = new UnifiedView(storedView.ViewContent);
+                    copiedView.OverwriteGuid();
+                    copiedView.Name = storedView.Name;
+                    storedView.UpdateContent(copiedView.ToXml());
                     // The stored view's id is taken from the new Guid so the copy is stored under
                     // its own id.
-                    storedView.ItemId = uni.Guid;
-                    var request2 = new SaveStoredViewRequest(storedView, Server.User.RootId);
+                    storedView.ItemId = copiedView.Guid;
+                    var saveStoredViewRequest = new SaveStoredViewRequest(storedView, Server.User.RootId);
                     try
                     {
-                        await Server.FetchRequest<SaveStoredViewResponse>(request2);
+                        await Server.FetchRequest<SaveStoredViewResponse>(saveStoredViewRequest);
                     }
                     catch (Exception ex)
                     {
@@ -356,15 +356,15 @@ namespace ValsaNix.ViewModels.Items
 
                         break;
                     case StoredView storedView:
-                        Acr.UserDialogs.ConfirmConfig config2 = new ConfirmConfig()
+                        ConfirmConfig deleteStoredViewConfig = new ConfirmConfig()
                         {
                             Title = AppResources.ActionMenu_Delete_Conformation_Title,
                             Message = AppResources.ActionMenu_Delete_Conformation_Message,
                             OkText = AppResources.ActionMenu_Delete_Conformation_ok
                         };
                     
-                        var result2 = await Locator.Current.GetService<IUserDialogs>().ConfirmAsync(config2);
-                        if (result2)
+                        var deleteStoredViewConfirmed = await Locator.Current.GetService<IUserDialogs>().ConfirmAsync(deleteStoredViewConfig);
+                        if (deleteStoredViewConfirmed)
                         {
                             var request  = new DeleteStoredView(storedView.ItemId, storedView.Database, storedView.Cube, Server.User.RootId);
                             await Server.FetchRequest<DeleteStoredViewResponse>(request);

@@ -236,8 +236,8 @@ namespace ValsaNix.Views.AdHoc
                 var ColumnHeader = Enumerable.Range(0, FrozenRows).Select(r => new IndexPath(r, FrozenColumns)).ToList();
 
                 // Get the last or first vertical/ horizontal seperator of the headers
-                var Last = Enumerable.Range(0, FrozenRows).Select(c => new IndexPath(c, FrozenColumns - 1)).ToList();
-                var First = Enumerable.Range(0, FrozenColumns).Select(r => new IndexPath(FrozenRows - 1, r)).ToList();
+                var Last = Enumerable.Range(0, FrozenRows).Select(row => new IndexPath(row, FrozenColumns - 1)).ToList();
+                var First = Enumerable.Range(0, FrozenColumns).Select(column => new IndexPath(FrozenRows - 1, column)).ToList();
 
                 // Outout
                 return GridViewDecoration.VerticalCellSeperators(ColumnHeaderBottomToBody) // Draw vertical seperator lines of the body

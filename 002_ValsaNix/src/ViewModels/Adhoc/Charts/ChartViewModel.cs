@@ -184,21 +184,21 @@ namespace ValsaNix.ViewModels.Adhoc.Charts
         /// </summary>
         public Tuple<int, int> FirstTreeEnd(IList<AxisElement> values)
         {
-            int firstTreeStart = 0, firstTreeEnd = 0, minIndent = 0;
+            int firstTreeStart = 0, firstTreeEnd = 0, deepestIndent = 0;
 
             for (int i = 0; i < values.Count; i++)
             {
                 var indent = (int)values[i].Indent;
 
-                if (indent > minIndent)
+                if (indent > deepestIndent)
                 {
                     firstTreeStart = i;
                     firstTreeEnd = i;
-                    minIndent = indent;
+                    deepestIndent = indent;
                     continue;
                 }
 
-                if (values[i].Indent == minIndent && firstTreeEnd + 1 == i)
+                if (values[i].Indent == deepestIndent && firstTreeEnd + 1 == i)
                 {
                     firstTreeEnd = i;
                     continue;

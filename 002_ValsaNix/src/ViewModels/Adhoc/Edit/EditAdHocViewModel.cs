@@ -246,8 +246,8 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 				IsEnable = false,
 				Tapped = new Command(async () =>
 				{
-					var cubeSelctionviewModel = new DetailAdHocViewModel(editViewModel, DetailType.Database);
-					await Locator.Current.GetService<INavigationService>().NavigateTo(cubeSelctionviewModel);
+					var databaseSelectionViewModel = new DetailAdHocViewModel(editViewModel, DetailType.Database);
+					await Locator.Current.GetService<INavigationService>().NavigateTo(databaseSelectionViewModel);
 				})
 			};
 

@@ -180,11 +180,11 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
 			};
 			this.writeAccessCellModel.PropertyChanged += (s, e) =>
 			{
-				if (e.PropertyName.Equals("SelectedIndex") && s is PickerCellModel view)
+				if (e.PropertyName.Equals("SelectedIndex") && s is PickerCellModel picker)
 				{
 					// Index 0 is Private and 1 is Global, matching the Elements order above; any
 					// other index makes the view shared.
-					storedView.IsGlobal = view.SelectedIndex == 0 ? false : true;
+					storedView.IsGlobal = picker.SelectedIndex == 0 ? false : true;
 				}
 			};
 

@@ -614,10 +614,10 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 User = user.Username,
             };
 
-            StoredViewList storedViewList1 = null;
+            StoredViewList storedViewList = null;
             try
             {
-                storedViewList1 = await RemoteServer.FetchRequest(retrieveStoredViewsRequest);
+                storedViewList = await RemoteServer.FetchRequest(retrieveStoredViewsRequest);
             }
             catch (Exception e)
             {
@@ -633,7 +633,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                 var detail = new Detail(
                     "storedViews",
                     State.Finished,
-                    storedViewList1?.StoredViews);
+                    storedViewList?.StoredViews);
                 Update(detail, Detail.Identifier.StoredViews);
                 AddStoredViewsToCache(Database, Cube.Name, detail);
             }
