@@ -124,7 +124,7 @@ namespace ValsaNix
                 // Wait() blocks until the secure cache answers. A missing key throws
                 // KeyNotFoundException, and a stored null also yields a fresh manager. Any other
                 // exception propagates out of start-up.
-                manager = Akavache.BlobCache.Secure.GetObject<AccountSettingManager>("accountSettingManager").Wait();
+                manager = Akavache.BlobCache.Secure.GetObject<AccountSettingManager>(AccountSettingManager.CacheKey).Wait();
                  if (manager == null)
                     manager = new AccountSettingManager();
             }

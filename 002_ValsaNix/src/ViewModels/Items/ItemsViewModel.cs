@@ -264,8 +264,8 @@ namespace ValsaNix.ViewModels.Items
             {
                 // A null root clears the list and returns early, leaving the empty notice and the
                 // default report untouched.
-                System.Action r = () => Items = new ObservableCollection<IItemWrapper>();
-                Device.BeginInvokeOnMainThread(r);
+                Action clearItems = () => Items = new ObservableCollection<IItemWrapper>();
+                Device.BeginInvokeOnMainThread(clearItems);
 
                 return;
             }
@@ -304,7 +304,7 @@ namespace ValsaNix.ViewModels.Items
                     item.ContextActions = model.GetMenuItems();
                 }
 
-                System.Action p = () =>
+                Action showItems = () =>
                 {
                     // A fresh collection replaces the old one, so entries from the previous update
                     // never remain.
@@ -315,7 +315,7 @@ namespace ValsaNix.ViewModels.Items
                     }
                 };
 
-                Device.BeginInvokeOnMainThread(p);
+                Device.BeginInvokeOnMainThread(showItems);
 
                 // The empty notice appears only for an empty result that is not still loading. A
                 // loading update with no entries hides it.

@@ -39,7 +39,7 @@ namespace ValsaNix.ViewModels.Reports
         private State state;
         private bool validatedSize;
         private bool webViewResized;
-        private CancellationTokenSource cancellationToken;
+        private CancellationTokenSource cancellationTokenSource;
 
         /// <summary>
         /// 0 means the report width is not known yet. ScaleValue is then 1.
@@ -619,7 +619,7 @@ namespace ValsaNix.ViewModels.Reports
                         EvaluateScriptAsync($"window.document.getElementById(\"ext-element-2\").setAttribute(\"style\", \"width: {newWidth}px !important; height: {newHeight}px !important;\")", JSReqstType.None);
                         EvaluateScriptAsync("document.body.style.backgroundColor = \"white\"", JSReqstType.None);
 
-                        if (!cancellationToken.IsCancellationRequested)
+                        if (!cancellationTokenSource.IsCancellationRequested)
                         {
                             ScheduleCheck();
                         }
@@ -754,7 +754,6 @@ namespace ValsaNix.ViewModels.Reports
                 RPCNodePathResponse reportNodePathResponse = null;
                 await Task.Run(async () => {
 
-                    string testItemId = reportItem.ItemId;
                     Node node = await remoteServer.FetchRequest(new RPCReferenceNodeRequest(reportItem.ItemId));
                     await remoteServer.FetchRequest(new RPCSetGroupRequest(node));
                     await remoteServer.FetchRequest(new RPCSetHierarchyRequest(node));
@@ -865,7 +864,7 @@ namespace ValsaNix.ViewModels.Reports
         /// drives the displaying checks and the re-login. Only a pass whose token is still the
         /// current, uncancelled source may schedule the next one. This keeps a single loop alive.
         /// </summary>
-        void StartCheck(CancellationTokenSource localCancellationToken)
+        void StartCheck(CancellationTokenSource localCancellationTokenSource)
         {
             // CheckStatus takes an Action<State>, so this async lambda runs as async void.
             // CheckStatus does not wait for it to finish.
@@ -885,7 +884,7 @@ namespace ValsaNix.ViewModels.Reports
                             var updateReportSiz = await UpdateReportSize((width) => {
                                 if (width.HasValue && !NearlyEqual(width.GetValueOrDefault(), reportWidth)) {
                                     reportWidth = width.GetValueOrDefault();
-                                    if(localCancellationToken.Equals(cancellationToken))
+                                    if(localCancellationTokenSource.Equals(cancellationTokenSource))
                                     {
                                         ReScaleWebView();
                                     }
@@ -896,7 +895,7 @@ namespace ValsaNix.ViewModels.Reports
                                 // this seems to be a lonely job but it is not, because the scale value etc are
                                 // evaluated dynamically, in order to not to run into a loop we should call it
                                 // a little bit delayed.
-                                if (localCancellationToken.Equals(cancellationToken) && !localCancellationToken.IsCancellationRequested)
+                                if (localCancellationTokenSource.Equals(cancellationTokenSource) && !localCancellationTokenSource.IsCancellationRequested)
                                 {
                                     ScheduleCheck();
                                 }
@@ -905,13 +904,13 @@ namespace ValsaNix.ViewModels.Reports
                             if (checkedFrameSize && updateReportSiz) {
                                 validatedSize = checkedFrameSize;
                                 webViewResized = true;
-                                if (localCancellationToken.Equals(cancellationToken) && !localCancellationToken.IsCancellationRequested)
+                                if (localCancellationTokenSource.Equals(cancellationTokenSource) && !localCancellationTokenSource.IsCancellationRequested)
                                 {
                                     ScheduleCheck();
                                 }
                             } else  if (!checkedFrameSize) {
                                 validatedSize = true;
-                                if (localCancellationToken.Equals(cancellationToken) && !localCancellationToken.IsCancellationRequested) {
+                                if (localCancellationTokenSource.Equals(cancellationTokenSource) && !localCancellationTokenSource.IsCancellationRequested) {
                                     ScheduleCheck();
                                 }
                             }
@@ -936,7 +935,7 @@ namespace ValsaNix.ViewModels.Reports
                             var updateReportSiz = await UpdateReportSize((width) => {
                                 reportWidth = width.HasValue ? width.GetValueOrDefault() : reportWidth;
 
-                                if (localCancellationToken.Equals(cancellationToken) && !localCancellationToken.IsCancellationRequested)
+                                if (localCancellationTokenSource.Equals(cancellationTokenSource) && !localCancellationTokenSource.IsCancellationRequested)
                                 {
                                     ReScaleWebView();
                                 }
@@ -997,7 +996,7 @@ namespace ValsaNix.ViewModels.Reports
                         break;
                 }
 
-                if (localCancellationToken.Equals(cancellationToken) && !localCancellationToken.IsCancellationRequested)
+                if (localCancellationTokenSource.Equals(cancellationTokenSource) && !localCancellationTokenSource.IsCancellationRequested)
                 {
                     ScheduleCheck();
                 }
@@ -1012,8 +1011,8 @@ namespace ValsaNix.ViewModels.Reports
         /// </summary>
         async Task ScheduleCheck (bool immidiate = false)
         {
-            if (cancellationToken != null && !cancellationToken.IsCancellationRequested) {
-                cancellationToken.Cancel();
+            if (cancellationTokenSource != null && !cancellationTokenSource.IsCancellationRequested) {
+                cancellationTokenSource.Cancel();
             }
 
             if (!PageIsDisplaying) return;
@@ -1021,9 +1020,9 @@ namespace ValsaNix.ViewModels.Reports
                 await Task.Delay(1000);
             }
 
-            cancellationToken = new CancellationTokenSource();
+            cancellationTokenSource = new CancellationTokenSource();
 
-            StartCheck(cancellationToken);
+            StartCheck(cancellationTokenSource);
         }
 
         /// <summary>

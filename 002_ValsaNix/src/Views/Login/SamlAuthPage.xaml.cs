@@ -21,7 +21,7 @@ namespace ValsaNix.Views.Login
 
             // Handles Navigating, not Navigated, so the login logic can cancel a page before it
             // loads; the handler still scans the current body for the assertion each time.
-            Browser.Navigating += Navigated;
+            Browser.Navigating += OnBrowserNavigating;
             Cancel.Text = Resx.Account_BarButtonTitle_Cancel;
             Title = Resx.SAML_Authentication;
         }
@@ -45,7 +45,7 @@ namespace ValsaNix.Views.Login
             return System.Threading.Tasks.Task.CompletedTask;
         }
 
-        private async void Navigated(object sender, WebNavigatingEventArgs e)
+        private async void OnBrowserNavigating(object sender, WebNavigatingEventArgs e)
         {
             if (ViewModel.ShouldLoad != null)
             {
