@@ -44,16 +44,16 @@ namespace ValsaNix.Droid
                     // Depends on the exact layout nesting that Xamarin.Forms uses for section
                     // header rows; a change in that layout makes these casts yield null.
                     var titleTextView = (((cell as LinearLayout).GetChildAt(0) as LinearLayout).GetChildAt(1) as LinearLayout).GetChildAt(0) as TextView;
-                    var whiteSeptator = (cell as LinearLayout).GetChildAt(1);
-                    var titleSeptator = (cell as LinearLayout).GetChildAt(0);
+                    var sectionSeparator = (cell as LinearLayout).GetChildAt(1);
+                    var titleRow = (cell as LinearLayout).GetChildAt(0);
 
                     titleTextView.SetTextColor(customTableView.SectionColor.ToAndroid());
                     titleTextView.TextSize = 13;
                     // The upper-case text is written back into the recycled view, so a recycled
                     // header keeps the changed text.
                     titleTextView.Text = titleTextView.Text.ToUpper();
-                    whiteSeptator.SetBackgroundColor(customTableView.SectionColor.ToAndroid());
-                    titleSeptator.SetBackgroundColor(Color.FromHex("#efeff4").ToAndroid());
+                    sectionSeparator.SetBackgroundColor(customTableView.SectionColor.ToAndroid());
+                    titleRow.SetBackgroundColor(Color.FromHex("#efeff4").ToAndroid());
                 }
 
                 return cell;

@@ -16,17 +16,17 @@ namespace ValsaNix.Droid.Implementation
     {
         public Size Mesaure(string text, Font font)
         {
-            var fontFamily = Typeface.Default;
+            var typeface = Typeface.Default;
 
             if (font.FontFamily != null)
             {
-                fontFamily = Typeface.Create(font.FontFamily, TypefaceStyle.Normal);
+                typeface = Typeface.Create(font.FontFamily, TypefaceStyle.Normal);
             }
 
             // you can use any context you want
             var textView = new TextView(Application.Context)
             {
-                Typeface = fontFamily
+                Typeface = typeface
             };
 
             textView.SetText(text, TextView.BufferType.Normal);

@@ -24,7 +24,7 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
 
         }
 
-        public void UpdateContent(DataTemplate template, object dataContext, GridView view)
+        public void UpdateContent(DataTemplate template, object dataContext, GridView gridView)
         {
             // The template is resolved once per holder, so a recycled holder keeps its first cell;
             // view-type keys keep reuse to the same model type.
@@ -33,7 +33,7 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
                 if (template is DataTemplateSelector selector)
                 {
                     // A selector picks its template using the GridView's parent as the container.
-                    cell = selector.SelectTemplate(dataContext, (view as Element).Parent).CreateContent() as ViewCell;
+                    cell = selector.SelectTemplate(dataContext, gridView.Parent).CreateContent() as ViewCell;
                 }
                 else
                 {
@@ -43,7 +43,7 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
 
             cell.BindingContext = dataContext;
             // Setting Parent lets the cell resolve resources and bindings through the grid.
-            cell.Parent = view;
+            cell.Parent = gridView;
 
             renderer = Platform.GetRenderer(cell.View) ?? Platform.CreateRendererWithContext(cell.View, Context);
             // Registering the renderer lets GetRenderer return it on the next update instead of
@@ -82,10 +82,10 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc
             var width = MeasureSpec.GetSize(widthMeasureSpec);
             var height = MeasureSpec.GetSize(heightMeasureSpec);
 
-            var widthDensity = Context.FromPixels(width);
-            var heightDensity = Context.FromPixels(height);
+            var widthInUnits = Context.FromPixels(width);
+            var heightInUnits = Context.FromPixels(height);
 
-            var measure = renderer.Element.Measure(widthDensity, heightDensity, MeasureFlags.IncludeMargins);
+            var measure = renderer.Element.Measure(widthInUnits, heightInUnits, MeasureFlags.IncludeMargins);
 
             // A zero spec means unconstrained, so the size comes from the element's laid-out size
             // or else its requested size, converted to pixels.

@@ -64,12 +64,12 @@ namespace ValsaNix.Droid.CustomRenderers.Charts
                         }
 
                         var barData = ((Element as BaseChartPage).BindingContext as ChartViewModel).BarData;
-                        MikePhil.Charting.Data.BarData bData = barData.ToDroid();
+                        var droidBarData = barData.ToDroid();
                         // The X labels come from the first set's entry names in order, so label i
                         // belongs to bar index i.
                         barChart.XAxis.ValueFormatter = barData.XAxisFormattter();
                         
-                        barChart.Data = bData;
+                        barChart.Data = droidBarData;
                         
                         barChart.Data.NotifyDataChanged();
                         // Notifies both the data and the chart before FitScreen so the zoom is
@@ -78,7 +78,7 @@ namespace ValsaNix.Droid.CustomRenderers.Charts
                         barChart.FitScreen();
                         // Caps how many X units show at once so a wide data set scrolls instead of
                         // squeezing; the group count is passed so grouped bars are allowed for.
-                        barChart.SetVisibleXRangeMaximum(barChartPage.GetXRange(20f, bData.DataSetCount).ToFloat());
+                        barChart.SetVisibleXRangeMaximum(barChartPage.GetXRange(20f, droidBarData.DataSetCount).ToFloat());
 
                         // Notifies again because changing the visible range happens after the
                         // first refresh.

@@ -37,7 +37,7 @@ namespace ValsaNix.Droid.CustomRenderers.Charts
 
         public static LineData ToDroid(this ViewModels.Adhoc.Charts.ChartData.LineData data)
         {
-            var data2 = new LineData(data.LineSets.Select(set =>
+            return new LineData(data.LineSets.Select(set =>
             {
                 var dataSet = new LineDataSet(set.Values.Select(entry => new Entry((float)entry.X, (float)entry.Y)).ToArray(), set.Name)
                 {
@@ -49,8 +49,6 @@ namespace ValsaNix.Droid.CustomRenderers.Charts
                 dataSet.SetMode(set.LineCubic ? LineDataSet.Mode.CubicBezier : LineDataSet.Mode.Linear);
                 return dataSet;
             }).ToArray());
-
-            return data2;
         }
 
         public static PieData ToDroid(this ViewModels.Adhoc.Charts.ChartData.PieData data, ChartConfiguration config)

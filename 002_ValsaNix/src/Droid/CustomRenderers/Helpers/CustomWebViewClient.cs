@@ -44,13 +44,13 @@ namespace ValsaNix.Droid.CustomRenderers.Helpers
                 {
                     // This throws if ReportWebView is null or has no ReportURL. The catch then
                     // falls through to return false, so the pop-up loads the URL itself.
-                    var firstUri = Android.Net.Uri.Parse(this.ReportWebView.ReportURL);
-                    var secondUri = Android.Net.Uri.Parse(url);
+                    var reportUri = Android.Net.Uri.Parse(this.ReportWebView.ReportURL);
+                    var requestedUri = Android.Net.Uri.Parse(url);
                     // Same host as the report means same-site content, which goes back into the
                     // main WebView. Any other host opens in the system browser.
-                    var useDummy = firstUri.Host == secondUri.Host;
+                    var isSameHost = reportUri.Host == requestedUri.Host;
 
-                    if (useDummy)
+                    if (isSameHost)
                     {
                         this.Log().Info("ShouldOverrideUrlLoading - LoadOnMainWebView : " + url);
                         ////Open our url in the original Webview not the DummyWebView

@@ -575,19 +575,19 @@ namespace ValsaNix.Droid.CustomRenderers.Adhoc.View
             // and the corner cell on top, so scrolled cells slide beneath the headers.
             if (row < adapter.FrozenRows && column < adapter.FrozenColumns)
             {
-                zIndex = 61;
+                zIndex = ZIndex.HeaderCornerCell;
             }
             else if (row < adapter.FrozenRows)
             {
-                zIndex = 50;
+                zIndex = ZIndex.HeaderColumnCell;
             }
             else if (column < adapter.FrozenColumns)
             {
-                zIndex = 55;
+                zIndex = ZIndex.HeaderRowCell;
             }
             else
             {
-                zIndex = 21;
+                zIndex = ZIndex.ValueCell;
             }
 
             InsertView(view, zIndex);
