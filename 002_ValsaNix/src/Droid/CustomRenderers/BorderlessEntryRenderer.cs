@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
 using ValsaNix.Views;
@@ -24,7 +23,7 @@ namespace ValsaNix.Droid.CustomRenderers
 
             if (e.OldElement == null)
             {
-                this.Control.Background = (Drawable)null;
+                this.Control.Background = null;
                 this.Control.TextAlignment = Android.Views.TextAlignment.ViewStart;
                 this.Control.Typeface = Android.Graphics.Typeface.Monospace;
             }

@@ -35,8 +35,8 @@ namespace ValsaNix.Droid.CustomRenderers
 
             if (e.NewElement is DocumentWebView webView)
             {
-               this.InitializeWebView();
-                ((DocumentWebView)this.Element).ReloadWebPage = this.ReloadWebPage();
+                this.InitializeWebView();
+                webView.ReloadWebPage = this.ReloadWebPage();
                 this.ReloadWebPage()();
             }
         }

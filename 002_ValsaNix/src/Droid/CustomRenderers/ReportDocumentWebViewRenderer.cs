@@ -100,8 +100,8 @@ namespace ValsaNix.Droid.CustomRenderers
                             // The value taken is the text after the first '=' and before any '&';
                             // for example, "x?iid=42&y=1" gives 42. This assumes iid is the first
                             // parameter.
-                            var urlMatch = url.Split(new char[] { '=' });
-                            var iidValue = urlMatch[1].Split(new char[] { '&' })[0];
+                            var urlParts = url.Split(new char[] { '=' });
+                            var iidValue = urlParts[1].Split(new char[] { '&' })[0];
                             // The download sends a cookie named JDX_SID_ plus the iid, with the
                             // session id followed by "-" and the iid, e.g. "abc-42".
                             cookieContainer.Add(new Uri(url), new Cookie("JDX_SID_" + iidValue, jdxSid + "-" + iidValue));
@@ -115,24 +115,16 @@ namespace ValsaNix.Droid.CustomRenderers
                         {
                             // The download and file write are awaited, so the calling thread is
                             // not blocked; Task.Run keeps the inner awaits off the calling context.
-                            var pdfStream = await Task.Run(async () =>
-                            {
-                                var stream = await httpClient.GetStreamAsync(url);
-                                return stream;
-                            });
+                            var pdfStream = await Task.Run(() => httpClient.GetStreamAsync(url));
 
-                            var fileLocal = await Task.Run(async () =>
-                            {
-                                var filePath = await SaveFileToDisk(pdfStream, $"{fileName}.pdf");
-                                return filePath;
-                            });
+                            var localFilePath = await Task.Run(() => SaveFileToDisk(pdfStream, $"{fileName}.pdf"));
 
-                            if (!string.IsNullOrWhiteSpace(fileLocal))
+                            if (!string.IsNullOrWhiteSpace(localFilePath))
                             {
                                 // The file is opened through the bundled pdf.js viewer from
                                 // assets, which reads it using the file-access settings enabled
                                 // above.
-                                var path = $"file:///android_asset/pdfjs/web/viewer.html?file=file://{fileLocal}";
+                                var path = $"file:///android_asset/pdfjs/web/viewer.html?file=file://{localFilePath}";
                                 LogHost.Log(this).Info("Loading external pdf at: " + path);
                                 Control.LoadUrl(path);
                             }

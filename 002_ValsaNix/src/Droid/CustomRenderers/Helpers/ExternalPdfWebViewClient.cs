@@ -39,14 +39,14 @@ namespace ValsaNix.Droid.CustomRenderers.Helpers
                         // The download runs in the background, so this override returns at once
                         // and the viewer is loaded on the UI thread when the file is saved.
                         var pdfStream = await httpClient.GetStreamAsync(url);
-                        string localPdfFileName = await SaveFileToDisk(pdfStream, $"{fileName}.pdf");
-                        if (!string.IsNullOrWhiteSpace(localPdfFileName))
+                        string localPdfPath = await SaveFileToDisk(pdfStream, $"{fileName}.pdf");
+                        if (!string.IsNullOrWhiteSpace(localPdfPath))
                         {
                             // This opens the bundled pdf.js viewer from the app assets, with the
                             // local absolute path passed as the file parameter.
-                            var relativeUrl = $"file:///android_asset/pdfjs/web/viewer.html?file=file://{localPdfFileName}";
-                            this.Log().Info("Loading external pdf at: " + relativeUrl);
-                            view.Post(() => view.LoadUrl(relativeUrl));
+                            var viewerUrl = $"file:///android_asset/pdfjs/web/viewer.html?file=file://{localPdfPath}";
+                            this.Log().Info("Loading external pdf at: " + viewerUrl);
+                            view.Post(() => view.LoadUrl(viewerUrl));
                         }
                     }
                 }

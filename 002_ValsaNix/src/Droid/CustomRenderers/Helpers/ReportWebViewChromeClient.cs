@@ -61,7 +61,7 @@ namespace ValsaNix.Droid.CustomRenderers.Helpers
                 // A null renderer switches CustomWebViewClient into pop-up routing mode.
                 var customWebViewClient = new CustomWebViewClient(this.context, null);
                 var parent = view.Parent;
-                customWebViewClient.ReportWebView = (parent as ReportWebViewRenderer)?.Element as ReportWebView ?? null;
+                customWebViewClient.ReportWebView = (parent as ReportWebViewRenderer)?.Element as ReportWebView;
                 dummyWebView.SetWebViewClient(customWebViewClient);
                 var downloadListner = new DownloadListner(this.context);
                 downloadListner.ReportWebView = (parent as ReportWebViewRenderer)?.Element as ReportWebView;
