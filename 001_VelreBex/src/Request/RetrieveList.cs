@@ -64,7 +64,7 @@ namespace VelreBex.Request
 
 			//Stored views are stored seperately tagged as such, but we want to present them as they were regular report
 			//files, so we put them in the same collections.
-			if (response.StoredViews != null && ((server as IRemoteServer) != null))
+			if (response.StoredViews != null && server is IRemoteServer)
 			{
 				try
 				{

@@ -704,7 +704,7 @@ namespace VelreBex.UnifiedView
 		public List<string> GetAllStructurals()
 		{
 			// Returned in document order; HaveSameExpandState sorts the list before comparing.
-			IEnumerable<string> structurals = subsetDef.Elements(ViewCommon.StructuralKey).Select(structural => (string)structural.Value);
+			IEnumerable<string> structurals = subsetDef.Elements(ViewCommon.StructuralKey).Select(structural => structural.Value);
 			return structurals.ToList();
 		}
 

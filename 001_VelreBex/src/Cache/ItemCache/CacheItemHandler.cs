@@ -86,7 +86,7 @@ namespace VelreBex.Cache.ItemCache
                 response = new TResponse();
             }
 
-            return (ICacheItem)response;
+            return response;
         }
 
         public async Task DeleteAsync<TResponse>(IList<string> keyList) where TResponse : class, ICacheItem, new()

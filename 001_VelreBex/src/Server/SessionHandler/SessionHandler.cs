@@ -405,9 +405,7 @@ namespace VelreBex.Server.SessionHandler
 
             var stream = await httpResponse.Content.ReadAsStreamAsync();
 
-            var result = await request.ParseResponse(stream);
-
-            return result;
+            return await request.ParseResponse(stream);
         }
 
         public async Task<TResponse> Fetch<TRequest, TResponse>(IUser user, TRequest request)
@@ -753,8 +751,7 @@ namespace VelreBex.Server.SessionHandler
                     }
                 }, cancelationTokenSrc.Token);
 
-                var result = await outerTask;
-                return result;
+                return await outerTask;
             }
             catch (System.Exception e)
             {
