@@ -36,10 +36,10 @@ namespace VelreBex.Cache.EncryptionProvider
 
         private byte[] EncryptAes(byte[] data, string password, byte[] salt)
         {
-            var derivedPassword = CreateDerivedKey(password, salt);
+            var derivedKey = CreateDerivedKey(password, salt);
 
             var encryption = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesCbcPkcs7);
-            var encryptingKey = encryption.CreateSymmetricKey(derivedPassword);
+            var encryptingKey = encryption.CreateSymmetricKey(derivedKey);
             try
             {
                 var encryptedData = WinRTCrypto.CryptographicEngine.Encrypt(encryptingKey, data);
@@ -53,10 +53,10 @@ namespace VelreBex.Cache.EncryptionProvider
 
         private byte[] DecryptAes(byte[] data, string password, byte[] salt)
         {
-            var derivedPassword = CreateDerivedKey(password, salt);
+            var derivedKey = CreateDerivedKey(password, salt);
 
             var decryption = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesCbcPkcs7);
-            var decryptingKey = decryption.CreateSymmetricKey(derivedPassword);
+            var decryptingKey = decryption.CreateSymmetricKey(derivedKey);
             try
             {
                 var decryptedData = WinRTCrypto.CryptographicEngine.Decrypt(decryptingKey, data);

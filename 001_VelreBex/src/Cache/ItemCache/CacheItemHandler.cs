@@ -39,11 +39,11 @@ namespace VelreBex.Cache.ItemCache
                 // This sets ItemType, which Key is built from, so it changes which record later
                 // calls read and write.
                 ItemType = itemType;
-                ICacheItem rsponse = await GetAsync<TResponse>();
+                ICacheItem cacheItem = await GetAsync<TResponse>();
                 // Stores the current time as a UTC file time, so caching the same key again
                 // overwrites its previous time.
-                rsponse.CacheDict[key] = DateTime.Now.ToFileTimeUtc();
-                await SaveAsync(rsponse);
+                cacheItem.CacheDict[key] = DateTime.Now.ToFileTimeUtc();
+                await SaveAsync(cacheItem);
                 this.Log().Info("Cache the {0}", key);
             }
             catch (System.Exception e)
@@ -93,10 +93,10 @@ namespace VelreBex.Cache.ItemCache
         {
             try
             {
-                ICacheItem rsponse = await GetAsync<TResponse>();
+                ICacheItem cacheItem = await GetAsync<TResponse>();
                 // Keys that are not present are skipped without an error.
-                keyList.ForEach(c => rsponse.CacheDict.Remove(c));
-                await SaveAsync(rsponse);
+                keyList.ForEach(c => cacheItem.CacheDict.Remove(c));
+                await SaveAsync(cacheItem);
                 this.Log().Info("Delete the {0} from Cache", keyList);
             }
             catch (System.Exception e)

@@ -49,14 +49,12 @@ namespace VelreBex.Request.Report
 			string path = (string)objectCopy["path"];
 			// Doubled slashes are collapsed to one, for example "a//b" becomes "a/b".
 			path = path.Replace("//", "/");
-			RPCNodePathResponse responseObject = new RPCNodePathResponse(path);
-            return responseObject;
+			return new RPCNodePathResponse(path);
 		}
 
 		public string GetRequestBody()
 		{
-			var object_string = JsonConvert.SerializeObject(body[0]);
-			return object_string;
+			return JsonConvert.SerializeObject(body[0]);
 		}
 
 		public System.Threading.Tasks.Task ProcessResponse(RPCNodePathResponse response, IServer server)

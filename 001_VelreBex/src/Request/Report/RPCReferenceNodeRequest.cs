@@ -50,8 +50,7 @@ namespace VelreBex.Request.Report
         public string GetRequestBody()
         {
             // Only the inner call list is sent, without the outer array.
-            var object_string = JsonConvert.SerializeObject(body[0]);
-            return object_string;
+            return JsonConvert.SerializeObject(body[0]);
         }
 
         public Node DynamicDeserialize(String jsonstring)

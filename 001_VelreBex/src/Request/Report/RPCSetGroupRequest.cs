@@ -50,8 +50,7 @@ namespace VelreBex.Request.Report
 
         public string GetRequestBody()
 		{
-			var object_string = JsonConvert.SerializeObject(body[0]);
-			return object_string;
+			return JsonConvert.SerializeObject(body[0]);
 		}
 
 		public System.Threading.Tasks.Task ProcessResponse(EmptyResponse response, IServer server)
