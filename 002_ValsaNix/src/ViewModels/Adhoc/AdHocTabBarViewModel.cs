@@ -42,7 +42,7 @@ namespace ValsaNix.ViewModels.Adhoc
         private IResource<Base> reportResource;
         private IResource<ViewData> viewResource;
         private AdhocReportType reportType;
-        private Action unsubscribeUserRights;
+        private EventHandler<ContentState<UserRights>.Update> userRightsChanged;
 
 
         #endregion
@@ -152,7 +152,7 @@ namespace ValsaNix.ViewModels.Adhoc
 
             // The toolbar is rebuilt on every rights change. Priority fixes the order of the
             // icons.
-            unsubscribeUserRights = SubscribeOnChange(remoteServer.UserRightsResource, () =>
+            remoteServer.UserRightsResource.OnChange += userRightsChanged = (sender, e) =>
             {
                 // Setup ToolBar Items
 
@@ -192,7 +192,7 @@ namespace ValsaNix.ViewModels.Adhoc
                 // The whole list is replaced so the property assignment raises a change
                 // notification.
                 ToolbarItems = tmpToolbarItems;
-            });
+            };
 
             // The notifier keeps this instance alive and saving on sleep until
             // UnsubcribeSleepNotify is called.
@@ -319,7 +319,7 @@ namespace ValsaNix.ViewModels.Adhoc
         public void UnsubcribeSleepNotify()
         {
             Locator.Current.GetService<ISleepNotifier>().OnSleep -= OnSleep;
-            unsubscribeUserRights?.Invoke();
+            Server.UserRightsResource.OnChange -= userRightsChanged;
         }
         
         public void Init()
@@ -641,13 +641,6 @@ namespace ValsaNix.ViewModels.Adhoc
                 StoredView.Database = unifiedView.Database;
                 StoredView.Cube = unifiedView.Cube;
             }
-        }
-
-        private static Action SubscribeOnChange<T>(IResource<T> resource, Action onChange) where T : class, IResponse
-        {
-            void Handler(object sender, ContentState<T>.Update update) => onChange();
-            resource.OnChange += Handler;
-            return () => resource.OnChange -= Handler;
         }
 
         private void OnSleep(object sender, EventArgs args)
