@@ -42,6 +42,8 @@ namespace Tests.Droid
                 var pdf = Path.Combine(System.Environment.GetEnvironmentVariable("VALSANIX_DATA"), "Downloads", "04030201-0605-0807-0901-020304050607", "document-g1-h1-n5.pdf");
                 Assert.True(phone.Until(() => Web(phone.Shown)?.Title == "PDF.js viewer"));
                 Assert.Equal("file:///android_asset/pdfjs/web/viewer.html?file=file://" + pdf, Web(phone.Shown).Url);
+                // The viewer reads the file through file access alone, not with access to every origin.
+                Assert.False(Web(phone.Shown).Settings.AllowUniversalAccessFromFileURLs);
                 Assert.Equal(phone.Server.Data.AllItems(phone.Server.Data.Items).First(item => item.Node == "n5").Content, File.ReadAllBytes(pdf));
 
                 phone.Activity.OnBackPressed();

@@ -236,7 +236,7 @@ namespace VelreBex.UnifiedView
 				// The getter always returns a new empty list and never reads the stored element.
 				return new List<string>();
 			}
-			set { subsetDef.SetElementValue(ViewCommon.PropertyNamesKey, value); }
+			set { subsetDef.SetElementValue(ViewCommon.PropertyNamesKey, value == null ? null : string.Join(ViewCommon.ParametersSeparator.ToString(), value)); }
 		}
 
 		/// <summary>
@@ -248,7 +248,7 @@ namespace VelreBex.UnifiedView
 			{
 				return new List<string>();
 			}
-			set { subsetDef.SetElementValue(ViewCommon.PropertiesKey, value); }
+			set { subsetDef.SetElementValue(ViewCommon.PropertiesKey, value == null ? null : string.Join(ViewCommon.ParametersSeparator.ToString(), value)); }
 		}
 
 		/// <summary>

@@ -167,7 +167,8 @@ namespace Tests.Core.Server
             Assert.Equal(new[] { "Years", "Regions", "Products", "Measures" }, await olap.GetDimensions("Demo", "Sales"));
             // Dimension ids are the database's, so the Stock cube's first dimension has id 1.
             Assert.Equal(new[] { (1, "Regions", true), (2, "Products", false) }, stock.Dimensions.Select(d => (d.Id, d.Name, d.HasGeoInformation)));
-            var global = await olap.GetFilters("Demo", new[] { "Regions", "Products" }, true);
+            // A name no cube holds, as one differing in letter case, has no filters.
+            var global = await olap.GetFilters("Demo", new[] { "Regions", "products", "Products" }, true);
             var own = await olap.GetFilters("Demo", new[] { "Regions" }, false);
             Assert.Equal(new[] { "Europe only" }, global["Regions"]);
             Assert.Equal(new[] { "Bikes" }, global["Products"]);

@@ -102,10 +102,17 @@ namespace VelreBex.UnifiedView.DatabaseServer
             var dict = new SubsetDict();
             foreach (var dimension in dimensionNames)
             {
+                // A name that no cube holds has no filters.
+                var found = await GetDimension(database, dimension);
+                if (found == null)
+                {
+                    continue;
+                }
+
                 var request = new RetrieveFilters()
                 {
                     Database = database,
-                    DimensionId = (await GetDimension(database, dimension)).Id
+                    DimensionId = found.Id
                 };
 
                 var filters = await this.Server.ResourceContainer.GetResource<ServerFilterList>(request).Fetch();

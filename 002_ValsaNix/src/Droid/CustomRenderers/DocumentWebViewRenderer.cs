@@ -47,7 +47,7 @@ namespace ValsaNix.Droid.CustomRenderers
             var webView = this.Control;
 
             webView.Settings.AllowFileAccess = true;
-            webView.Settings.AllowUniversalAccessFromFileURLs = true;
+            webView.Settings.AllowUniversalAccessFromFileURLs = false;
 
             var layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             webView.LayoutParameters = layoutParams;
@@ -72,12 +72,13 @@ namespace ValsaNix.Droid.CustomRenderers
                     case "application/internet-shortcut":
                     case "text/html":
                     {
+                        this.Control.Settings.AllowFileAccessFromFileURLs = false;
                         this.Control.LoadUrl(webView.Url.AbsoluteUri);
                         break;
                     }
                     case "application/pdf":
                     {
-                        this.Control.Settings.AllowUniversalAccessFromFileURLs = true;
+                        this.Control.Settings.AllowFileAccessFromFileURLs = true;
                         var url = string.Format("file:///android_asset/pdfjs/web/viewer.html?file=file://{0}", webView.Url.AbsolutePath);
 
                         this.Log().Info("Loading pdf at: " +  url);

@@ -47,6 +47,12 @@ namespace ValsaNix.Droid.Implementation
 
         public void Abort(IDownloadFile file)
         {
+            // The service stops the download to the file's path, waiting or running, and reports it cancelled.
+            if (DownloadFileService.Downloads.TryGetValue(Locator.Current.GetService<VelreBex.Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(PathNameForDownloadedFile(file)), out var cancellation))
+            {
+                cancellation.Cancel();
+            }
+
             RemoveFile(file);
         }
 
@@ -115,7 +121,9 @@ namespace ValsaNix.Droid.Implementation
                         .Select(header => header.Key + ":" + header.Value)
                         .ToArray());
                     // The file's path name is relative to the app's download folder.
-                    intent.PutExtra("path", Locator.Current.GetService<VelreBex.Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(PathNameForDownloadedFile(file)));
+                    var path = Locator.Current.GetService<VelreBex.Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(PathNameForDownloadedFile(file));
+                    intent.PutExtra("path", path);
+                    DownloadFileService.Downloads[path] = new System.Threading.CancellationTokenSource();
 
                     context.StartService(intent);
                     

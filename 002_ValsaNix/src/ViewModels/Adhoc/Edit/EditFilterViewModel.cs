@@ -313,8 +313,8 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
             string final = View.ToXml(true);
 
             View.SubsetForId(SubsetDefId).ZeroSuppression = 0;
-            // For a column subset the rows are skipped, and for a row subset the columns, so that
-            // the result carries the edited axis.
+            // For a column subset the rows are skipped, for a row subset the columns, and for a
+            // header both, so that the result carries the edited axis.
             switch (AxisType)
             {
                 case AxisType.Column:
@@ -325,7 +325,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                     break;
                 case AxisType.Header:
                     View.Columns.SwitchSkip(true);
-                    View.Columns.SwitchSkip(true);
+                    View.Rows.SwitchSkip(true);
                     break;
             }
 
@@ -474,6 +474,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                                         // Moves the index back by the removed count, so it points
                                         // at the same cell after the list shifts.
                                         j -= toRemove.Count;
+                                        toRemove.Clear();
                                     }
 
                                     // The last content element does not stop the scan, so cells
@@ -491,6 +492,7 @@ namespace ValsaNix.ViewModels.Adhoc.Edit
                                     {
                                         FilterCells.RemoveRange(toRemove);
                                         j -= toRemove.Count;
+                                        toRemove.Clear();
                                     }
                                 }
                             }

@@ -79,8 +79,7 @@ namespace ValsaNix.ViewModels.Items.FilterSelector
                 return false;
             }
 
-            // Checks groups recursively: an item of type Other is treated as a Group and searched
-            // for any offline report, so a non-Group item of that type would fail the cast.
+            // Checks groups recursively: an item of type Group is searched for any offline report.
             return item.ItemType == ItemType.Document
                    || (item.ItemType == ItemType.Group && ((Group)item).InvokeCondition(IsOfflineFilterAvailable, false).Contains(true));
         }
