@@ -48,7 +48,7 @@ namespace ValsaNix.Droid.Implementation
         public void Abort(IDownloadFile file)
         {
             // The service stops the download to the file's path, waiting or running, and reports it cancelled.
-            if (DownloadFileService.Downloads.TryGetValue(Locator.Current.GetService<VelreBex.Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(PathNameForDownloadedFile(file)), out var cancellation))
+            if (DownloadFileService.Downloads.TryGetValue(DownloadPath(file), out var cancellation))
             {
                 cancellation.Cancel();
             }
@@ -120,8 +120,7 @@ namespace ValsaNix.Droid.Implementation
                     intent.PutExtra("headers", file.Headers
                         .Select(header => header.Key + ":" + header.Value)
                         .ToArray());
-                    // The file's path name is relative to the app's download folder.
-                    var path = Locator.Current.GetService<VelreBex.Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(PathNameForDownloadedFile(file));
+                    var path = DownloadPath(file);
                     intent.PutExtra("path", path);
                     DownloadFileService.Downloads[path] = new System.Threading.CancellationTokenSource();
 
@@ -135,6 +134,14 @@ namespace ValsaNix.Droid.Implementation
                     Crashes.TrackError(e);
                 } 
             });
+        }
+
+        /// <summary>
+        /// The file's path name is relative to the app's download folder.
+        /// </summary>
+        private string DownloadPath(IDownloadFile file)
+        {
+            return Locator.Current.GetService<VelreBex.Cache.Filesystem.IFilesystemHandler>().GetDownloadPath(PathNameForDownloadedFile(file));
         }
 
         private void AddFile(IDownloadFile file)
