@@ -41,7 +41,6 @@ namespace ValsaNix.Droid.Implementation
                 Report(receiver, DownloadFileStatus.RUNNING, 0, null);
                 try
                 {
-                    cancellation.ThrowIfCancellationRequested();
                     using var httpClient = new HttpClient(new HttpClientHandler { UseCookies = false });
                     using var request = new HttpRequestMessage(HttpMethod.Get, url);
                     foreach (var header in headers.Select(header => header.Split(new[] { ':' }, 2)).Where(keyValue => keyValue.Length == 2))
